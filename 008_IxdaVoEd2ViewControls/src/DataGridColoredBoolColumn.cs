@@ -1,0 +1,72 @@
+namespace IxdaVo.Ed2_ViewControls
+{
+	using System.Data;
+	using System.Windows.Forms;
+	using System.Drawing;
+
+
+	/// <summary>
+	/// The base class for colored data grid columns
+	/// </summary>
+	public class DataGridColoredBoolColumn : DataGridBoolColumn
+	{
+		/// <summary>
+		/// Inits this colored data grid bool column
+		/// </summary>
+		public DataGridColoredBoolColumn() : base()
+		{
+		}
+
+		/// <summary>
+		/// Override to any code.  strives to make the selected row blue, grey out the not enabled rows, and use the existing bool column for the specific value
+		/// </summary>
+		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
+		{
+			// Any failure in the shading, such as no current row or a non-bool cell, is swallowed.
+			// The finally still paints the cell with whatever brushes were set by then.
+			try
+			{
+				try
+				{
+					DataRowView dr = (DataRowView)source.Current;
+
+					// Reads column 6 of the underlying table as the row's enable flag, so that
+					// column must hold a bool. rowNum indexes the table's Rows, not the view, so
+					// the shading matches the grid only while the two orders agree.
+					bool bChecked = (bool)dr.DataView.Table.Rows[rowNum][6];
+
+					if (rowNum == source.Position)
+					{
+						backBrush = new SolidBrush(Color.RoyalBlue);
+
+						if (false == bChecked)
+						{
+							foreBrush = new SolidBrush(Color.Gray);
+						}
+						else
+						{
+							foreBrush = new SolidBrush(Color.White);
+						}
+					}
+					else
+					{
+						// Enabled rows that are not selected keep the brushes the grid passed in.
+						if (false == bChecked)
+						{
+							backBrush = new SolidBrush(Color.Gainsboro);
+							foreBrush = new SolidBrush(Color.Gray);
+			
+						}
+					}
+				}
+				catch
+				{
+				}
+			}
+			finally
+			{
+				base.Paint(g, bounds, source, rowNum, backBrush, foreBrush, alignToRight);
+			}
+		}
+	}
+}
