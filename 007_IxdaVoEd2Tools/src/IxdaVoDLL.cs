@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Text;
 using System.IO.Ports;
-using IxdaVo.Ed2_Utils;
 
 namespace IxdaVo.Ed2_Tools
 {

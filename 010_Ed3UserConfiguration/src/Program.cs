@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
+using IxdaVo.Ed2_Utilities;
 
 namespace Ed3UserConfiguration
 {
@@ -14,7 +15,7 @@ namespace Ed3UserConfiguration
         {
             try
             {                
-                strWorkingDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\RENRAVEL\\ED3\\";
+                strWorkingDir = ApplicationSettings.GetWorkingDirectory();
                 listDirectories = new List<string>();
                 AD = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer");
 
@@ -46,37 +47,7 @@ namespace Ed3UserConfiguration
         {
             foreach (string strDirectory in listDirectories)
             {                
-                CreateDirWithAcls(strDirectory, "Everyone");
-            }
-        }
-
-        public static void CreateDirWithAcls(string strSitePath, string strUserName)
-        {
-            try
-            {
-                System.IO.Directory.CreateDirectory(strSitePath);
-
-                System.IO.DirectoryInfo dInfo = new System.IO.DirectoryInfo(strSitePath);
-                System.Security.AccessControl.DirectorySecurity dSecurity = dInfo.GetAccessControl();
-
-                string strAddUser = strUserName;
-
-                dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(strAddUser, System.Security.AccessControl.FileSystemRights.FullControl,
-                    System.Security.AccessControl.InheritanceFlags.ContainerInherit,
-                    System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow));
-
-                dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(strAddUser, System.Security.AccessControl.FileSystemRights.FullControl,
-                    System.Security.AccessControl.InheritanceFlags.ObjectInherit,
-                    System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow));
-
-                dInfo.SetAccessControl(dSecurity);
-
-
-                Console.WriteLine("User Directory " + strSitePath + " created with full user rights for " + strUserName);
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("Error: Creating User Directory " + strSitePath + ",Reason: " + ex.Message);
+                ApplicationSettings.CreateDirWithAcls(strDirectory, "Everyone");
             }
         }
 
