@@ -24,7 +24,7 @@ namespace IxdaVo.Ed2_Utilities
 			{
 				int nPid = int.Parse(File.ReadAllText(strLockFile).Trim());
 				Process other = Process.GetProcessById(nPid);
-				if ((nPid != current.Id) && !other.HasExited && (other.ProcessName == current.ProcessName))
+				if ((nPid != current.Id) && !other.HasExited)
 				{
 					return false;
 				}

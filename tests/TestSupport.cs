@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+// The tests share process-wide settings (ED3_WORKING_DIR) and WinForms: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Ed3Tests
+{
+	public static class TestSupport
+	{
+		/// <summary>
+		/// A new empty folder, ending in a separator, set as the data folder (ED3_WORKING_DIR).
+		/// </summary>
+		public static string NewWorkingDirectory()
+		{
+			string strDir = Path.Combine(Path.GetTempPath(), "ed3test-" + Guid.NewGuid().ToString("N")) + "/";
+			Directory.CreateDirectory(strDir);
+			Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
+			return strDir;
+		}
+
+		/// <summary>
+		/// Runs the body on an STA thread, as a WinForms program does, and rethrows what it throws.
+		/// </summary>
+		public static void RunSta(Action body)
+		{
+			Exception failure = null;
+			Thread thread = new Thread(() =>
+			{
+				try { body(); }
+				catch (Exception ex) { failure = ex; }
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			thread.Join();
+			if (failure != null)
+				throw new Exception("STA body failed", failure);
+		}
+	}
+
+	/// <summary>
+	/// The test assembly's entry: a program that holds the single-instance lock for the given
+	/// milliseconds, exiting 1 when another copy already runs.
+	/// </summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			if (!IxdaVo.Ed2_Utilities.SingleInstance.IsSingleInstance())
+				return 1;
+			if (args.Length > 0)
+				Thread.Sleep(int.Parse(args[0]));
+			return 0;
+		}
+	}
+}
