@@ -151,7 +151,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnDose.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDose.Location = new System.Drawing.Point(477, 7);
 			this.btnDose.Name = "btnDose";
-			this.btnDose.Size = new System.Drawing.Size(128, 18);
+			this.btnDose.Size = new System.Drawing.Size(128, 23);
 			this.btnDose.TabIndex = 75;
 			this.btnDose.Text = "Accumulated Dose";
 			this.btnDose.Click += new System.EventHandler(this.btnDose_Click);
@@ -163,7 +163,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnDoserate.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDoserate.Location = new System.Drawing.Point(342, 7);
 			this.btnDoserate.Name = "btnDoserate";
-			this.btnDoserate.Size = new System.Drawing.Size(128, 18);
+			this.btnDoserate.Size = new System.Drawing.Size(128, 23);
 			this.btnDoserate.TabIndex = 74;
 			this.btnDoserate.Text = "Instantaneous Doserate";
 			this.btnDoserate.Click += new System.EventHandler(this.btnDoserate_Click);
@@ -175,7 +175,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnCPS.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnCPS.Location = new System.Drawing.Point(207, 7);
 			this.btnCPS.Name = "btnCPS";
-			this.btnCPS.Size = new System.Drawing.Size(128, 18);
+			this.btnCPS.Size = new System.Drawing.Size(128, 23);
 			this.btnCPS.TabIndex = 73;
 			this.btnCPS.Text = "Counts Per Second";
 			this.btnCPS.Click += new System.EventHandler(this.btnCPS_Click);
@@ -187,7 +187,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnCounts.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnCounts.Location = new System.Drawing.Point(72, 7);
 			this.btnCounts.Name = "btnCounts";
-			this.btnCounts.Size = new System.Drawing.Size(128, 18);
+			this.btnCounts.Size = new System.Drawing.Size(128, 23);
 			this.btnCounts.TabIndex = 72;
 			this.btnCounts.Text = "Counts";
 			this.btnCounts.Click += new System.EventHandler(this.btnCounts_Click);

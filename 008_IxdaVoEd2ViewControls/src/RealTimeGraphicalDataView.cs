@@ -248,7 +248,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnDose.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDose.Location = new System.Drawing.Point(416, 7);
 			this.btnDose.Name = "btnDose";
-			this.btnDose.Size = new System.Drawing.Size(128, 18);
+			this.btnDose.Size = new System.Drawing.Size(128, 23);
 			this.btnDose.TabIndex = 75;
 			this.btnDose.Text = "User Doserate";
 			this.btnDose.Click += new System.EventHandler(this.btnDose_Click);
@@ -260,7 +260,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnDoserate.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDoserate.Location = new System.Drawing.Point(280, 7);
 			this.btnDoserate.Name = "btnDoserate";
-			this.btnDoserate.Size = new System.Drawing.Size(128, 18);
+			this.btnDoserate.Size = new System.Drawing.Size(128, 23);
 			this.btnDoserate.TabIndex = 74;
 			this.btnDoserate.Text = "Instantaneous Doserate";
 			this.btnDoserate.Click += new System.EventHandler(this.btnDoserate_Click);
@@ -272,7 +272,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnCPS.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnCPS.Location = new System.Drawing.Point(144, 7);
 			this.btnCPS.Name = "btnCPS";
-			this.btnCPS.Size = new System.Drawing.Size(128, 18);
+			this.btnCPS.Size = new System.Drawing.Size(128, 23);
 			this.btnCPS.TabIndex = 73;
 			this.btnCPS.Text = "Counts Per Second";
 			this.btnCPS.Click += new System.EventHandler(this.btnCPS_Click);
@@ -284,7 +284,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnCounts.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnCounts.Location = new System.Drawing.Point(8, 7);
 			this.btnCounts.Name = "btnCounts";
-			this.btnCounts.Size = new System.Drawing.Size(128, 18);
+			this.btnCounts.Size = new System.Drawing.Size(128, 23);
 			this.btnCounts.TabIndex = 72;
 			this.btnCounts.Text = "Counts";
 			this.btnCounts.Click += new System.EventHandler(this.btnCounts_Click);
@@ -294,7 +294,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.btnResetZoom.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
 			this.btnResetZoom.Location = new System.Drawing.Point(643, 15);
 			this.btnResetZoom.Name = "btnResetZoom";
-			this.btnResetZoom.Size = new System.Drawing.Size(75, 20);
+			this.btnResetZoom.Size = new System.Drawing.Size(75, 23);
 			this.btnResetZoom.TabIndex = 71;
 			this.btnResetZoom.Text = "Reset Zoom";
 			this.btnResetZoom.Click += new System.EventHandler(this.btnResetZoom_Click);

@@ -382,6 +382,10 @@ namespace IxdaVo.Ed2_ViewControls
             //
             // dataGrid1.TableStyles
             //
+            // The style applies only while the bound table is named "TrialData". Each column
+            // MappingName below must match its data column name exactly, spaces included.
+            // Named before it is added: a second style with an empty name is refused under Mono.
+            this.dataGridTableStyle1.MappingName = "TrialData";
             this.dataGrid1.TableStyles.AddRange(new System.Windows.Forms.DataGridTableStyle[] {this.dataGridTableStyle1});
 
             //
@@ -396,9 +400,6 @@ namespace IxdaVo.Ed2_ViewControls
             this.dataGridTableStyle1.GridLineStyle = System.Windows.Forms.DataGridLineStyle.Solid;
             this.dataGridTableStyle1.HeaderBackColor = System.Drawing.Color.LightSteelBlue;
             this.dataGridTableStyle1.HeaderForeColor = System.Drawing.Color.Black;
-            // The style applies only while the bound table is named "TrialData". Each column
-            // MappingName below must match its data column name exactly, spaces included.
-            this.dataGridTableStyle1.MappingName = "TrialData";
 
             //
             // dataGridBoolColumn1

@@ -561,6 +561,8 @@ namespace IxdaVo.Ed2_ViewControls
             this.dataGridTextBoxColumn15 = new DataGridColoredTextBoxColumn();
             this.dataGridTextBoxColumn16 = new DataGridColoredTextBoxColumn();
 
+            // Named before it is added: a second style with an empty name is refused under Mono.
+            this.dataGridTableStyle1.MappingName = "TrialData";
             dataGrid1.TableStyles.AddRange(new System.Windows.Forms.DataGridTableStyle[] {
              this.dataGridTableStyle1});
 
@@ -572,7 +574,6 @@ namespace IxdaVo.Ed2_ViewControls
             this.dataGridTableStyle1.GridLineStyle = System.Windows.Forms.DataGridLineStyle.Solid;
             this.dataGridTableStyle1.HeaderBackColor = System.Drawing.Color.LightSteelBlue;
             this.dataGridTableStyle1.HeaderForeColor = System.Drawing.Color.Black;
-            this.dataGridTableStyle1.MappingName = "TrialData";
            
             this.dataGridBoolColumn1.AllowNull = false;
             this.dataGridBoolColumn1.HeaderText = "\nEnabled";
