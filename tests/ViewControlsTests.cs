@@ -110,18 +110,19 @@ namespace Ed3Tests
 		[Fact]
 		public void TextualDataViewShowsTrialAndSupervisorEditsEnabledRows()
 		{
+			// Record 2 (the P1 peak) disabled: peaks and totals come from records 1 and 3.
 			TrialDataSummary tm = StoreRealTimeTrial();
-			TrialDataSet ds = new TrialDataSet(tm, true);
-			tm.DisabledRows = ds.RetrieveData();
+			TrialDataSet ds = DisableSecondRecord(tm);
 			TextualDataView view = new TextualDataView();
 			using (Form frmHost = Host(view))
 			{
 				view.DoserateUnits("uSv/h");
 				view.EnableView(tm, ds, true);
-				Assert.Equal("40.000 uSv/h", Find(view, "tbMaxDoserateP1").Text);
-				Assert.Equal((70.0 / 360).ToString("F3") + " uSv", Find(view, "tbTotalDoseP1").Text);
+				Assert.Equal("20.000 uSv/h", Find(view, "tbMaxDoserateP1").Text);
+				Assert.Equal((30.0 / 360).ToString("F3") + " uSv", Find(view, "tbTotalDoseP1").Text);
 				Assert.Equal("9.000 uSv/h", Find(view, "tbMaxDoserateP2").Text);
-				Assert.Equal("0 Rows Disabled", Find(view, "tbNoDisabled").Text);
+				Assert.Equal((12.0 / 360).ToString("F3") + " uSv", Find(view, "tbTotalDoseP2").Text);
+				Assert.Equal("1 Rows Disabled", Find(view, "tbNoDisabled").Text);
 				string strPassword = Environment.GetEnvironmentVariable("ED3_SUPERVISOR_PASSWORD");
 				List<string> lstSeen = new List<string>();
 
