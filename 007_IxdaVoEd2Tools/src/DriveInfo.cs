@@ -40,6 +40,23 @@ namespace IxdaVo.Ed2_Tools
         }
 
         /// <summary>
+        /// Holds a card folder (off Windows) as a drive: the folder itself stands where the
+        /// drive letter would, so callers' DriveLetter + "\\" + name reaches the card's files.
+        /// </summary>
+        /// <param name="strFolder">The card folder, without a trailing separator</param>
+        /// <param name="strVolume">The Volume Name of the card</param>
+        /// <param name="space">The Size of the card in Bytes</param>
+        public DriveInfo ( string strFolder , string strVolume , double space )
+        {
+            strDriveLetter = strFolder;
+            if (space >= 1)
+            {
+                strVolumeName = strVolume;
+                nVolumeSize = (int)(space / 1048576); // Bytes to MB (/1048576)
+            }
+        }
+
+        /// <summary>
         /// Creates an Empty Drive Info Object
         /// </summary>
         public DriveInfo()

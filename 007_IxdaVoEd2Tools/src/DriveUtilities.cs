@@ -123,6 +123,12 @@ namespace IxdaVo.Ed2_Tools
         static public ArrayList GetRemovableDrives()
         {
             ArrayList alDriveInfo = new ArrayList();
+            // Off Windows there are no drive letters: the card folders named by the setting
+            // ED3_CARD_FOLDERS stand in for the removable drives.
+            if (System.IO.Path.DirectorySeparatorChar != '\\')
+            {
+                return GetCardFolders();
+            }
             uint hd = GetLogicalDrives();
             // Checks one bit per letter from A upward by shifting the mask right. Bit 0 is A, and
             // drive letters 0–30 are checked.
@@ -170,6 +176,33 @@ namespace IxdaVo.Ed2_Tools
                     }
                 }
             }		
+            return alDriveInfo;
+        }
+
+        /// <summary>
+        /// Lists each existing folder of ED3_CARD_FOLDERS (separated by the path separator, ':' on
+        /// Linux) as a removable disk named after the folder. Its size is ED3_CARD_SIZE_MB when
+        /// that is set, else the size of the disk holding the folder.
+        /// </summary>
+        static private ArrayList GetCardFolders()
+        {
+            ArrayList alDriveInfo = new ArrayList();
+            string strFolders = Environment.GetEnvironmentVariable("ED3_CARD_FOLDERS");
+            string strSize = Environment.GetEnvironmentVariable("ED3_CARD_SIZE_MB");
+            if (strFolders == null)
+                return alDriveInfo;
+            foreach (string strEntry in strFolders.Split(System.IO.Path.PathSeparator))
+            {
+                string strFolder = strEntry.TrimEnd('/');
+                if (strFolder.Length == 0 || !System.IO.Directory.Exists(strFolder))
+                    continue;
+                double total;
+                if (strSize != null && strSize.Length > 0)
+                    total = double.Parse(strSize, System.Globalization.CultureInfo.InvariantCulture) * 1048576;
+                else
+                    total = new System.IO.DriveInfo(strFolder).TotalSize;
+                alDriveInfo.Add(new DriveInfo(strFolder, System.IO.Path.GetFileName(strFolder), total));
+            }
             return alDriveInfo;
         }
     }

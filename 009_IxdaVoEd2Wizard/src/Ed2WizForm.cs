@@ -30,7 +30,7 @@ namespace IxdaVo.Ed2_Wizard
 		/// </summary>
 		private void wizFrame_Cancel(IxdaVo.Ed2_Wizard.WizardEvent wizEvent, System.EventArgs e)
 		{
-			if (wizEvent == IxdaVo.Ed2_Wizard.WizardEvent.CANCEL)
+			if (wizEvent == IxdaVo.Ed2_Wizard.WizardEvent.Close)
 			{
 				// Set before Close so a cancel from the wizard frame closes the window without the
 				// confirmation prompt.

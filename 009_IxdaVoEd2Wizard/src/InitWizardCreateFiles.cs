@@ -396,10 +396,13 @@ namespace IxdaVo.Ed2_Wizard
                 string strDir = wizardData.SelectedDrive.DriveLetter + @"\";
                 tbActions.Text += "Erasing current files on the instrument...\r\n";
                 Application.DoEvents();
-                string [] aStrFiles = System.IO.Directory.GetFiles(strDir, "*.txt");
+                // The extension is matched here without regard to case, as Windows matches
+                // "*.txt"; the pattern itself would match case where the file system does.
+                string [] aStrFiles = System.IO.Directory.GetFiles(strDir);
                 foreach(string strFile in aStrFiles)
                 {
-                    System.IO.File.Delete(strFile);
+                    if(System.IO.Path.GetExtension(strFile).StartsWith(".txt", StringComparison.OrdinalIgnoreCase))
+                        System.IO.File.Delete(strFile);
                 }
                 bRet = true;
             }

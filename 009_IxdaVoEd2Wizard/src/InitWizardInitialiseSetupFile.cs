@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using IxdaVo.Ed3;
 using IxdaVo;
 
 namespace IxdaVo.Ed2_Wizard

@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Forms;
 using IxdaVo.Ed2_Tools;
-using IxdaVo.Ed2_Data;
 using IxdaVo.Ed2_DataAccess;
 using IxdaVo.Ed2_Wizard;
-using IxdaVo.Ed2_RtDataAccess;
 
 namespace IxdaVo.Ed2_Wizard
 {
@@ -15,4 +13,11 @@ namespace IxdaVo.Ed2_Wizard
     public delegate void WizFrameCtrlEventHandler(WizardEvent wizEvent, EventArgs e);
     public delegate void ReportWizEventHandler(object sender, ReportWizEventArgs eTM);
     #endregion Event Handlers
+
+    /// <summary>
+    /// The arguments of a ReportWizEventHandler; it carries nothing of its own.
+    /// </summary>
+    public class ReportWizEventArgs : EventArgs
+    {
+    }
 }

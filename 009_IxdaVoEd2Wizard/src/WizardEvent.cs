@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using IxdaVo.Ed2_Tools ;
-using IxdaVo.Ed2_Data;
 using IxdaVo.Ed2_DataAccess;
-using IxdaVo.Ed2_RtDataAccess;
 
 namespace IxdaVo.Ed2_Wizard
 {
