@@ -14,15 +14,17 @@ namespace IxdaVo.Ed2_Utilities
 		public static bool CheckAuthenticated()
 		{
 			string strPassword = Environment.GetEnvironmentVariable("ED3_SUPERVISOR_PASSWORD");
+			bool bAccepted = false;
 			using (LoginForm login = new LoginForm())
 			{
 				if ((login.ShowDialog() == DialogResult.OK) && (strPassword != null) && (strPassword.Length > 0)
 					&& (login.Password == strPassword))
 				{
 					bLoggedIn = true;
+					bAccepted = true;
 				}
 			}
-			return bLoggedIn;
+			return bAccepted;
 		}
 
 		/// <summary>
