@@ -98,7 +98,7 @@ namespace IxdaVo.Ed2_Wizard
 			dataFile.StoreData = true;
 			dataFile.eventActionMsg += delegate(object obj, EventArgs e) { tbActions.AppendText(obj.ToString() + "\r\n"); };
 			dataFile.eventFileCreated += delegate(object obj, EventArgs e) { bLoaded = (bool)obj; };
-			tbActions.AppendText("Reading data file " + dataFile.FullPath + "...\r\n");
+			tbActions.AppendText("Reading the data file on " + wizardData.SelectedDrive.DriveLetter + "...\r\n");
 			dataFile.LoadDataFile();
 			if (!bLoaded || dataFile.TrialsData.Count == 0)
 			{
