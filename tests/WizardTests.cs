@@ -405,7 +405,7 @@ namespace Ed3Tests
 			TestSupport.RunSta(() =>
 			{
 				string strCard = NewCards(2, "card")[0];
-				WriteCard(strCard, "4711", false, 1, 3, 5);
+				WriteCard(strCard, "6021", false, 1, 3, 5);
 
 				Wizard wiz = new Wizard(PASSWORD);
 				wiz.Analyse(0);
@@ -416,7 +416,7 @@ namespace Ed3Tests
 
 				string strStore = IxdaVo.Ed2_DataAccess.DataBaseConnection.GetDatabaseDirectory().Replace('\\', '/');
 				List<object[]> trials = Query(strStore + "Ed3Manager.mdb",
-					"SELECT TrialNo, SamplesTaken, CalFileRef, SetupFileRef, DataFileRef FROM TrialManager WHERE SerialNo = 4711 ORDER BY TrialNo");
+					"SELECT TrialNo, SamplesTaken, CalFileRef, SetupFileRef, DataFileRef FROM TrialManager WHERE SerialNo = 6021 ORDER BY TrialNo");
 				Assert.Equal(2, trials.Count);
 				Assert.Equal(Convert.ToInt32(trials[1][0]), wiz.Form.UploadTmReference);
 				string strCal = File.ReadAllText(strCard + "/CAL.TXT");
