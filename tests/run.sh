@@ -3,6 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build Ed3Suite.sln -nologo -v q
+gcc -shared -fPIC -O2 -o bin/libptymodem.so stubs/PtyModem/ptymodem.c -ldl
 export MONO_IOMAP=all
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Ed3Tests.dll -noshadow "$@"
+xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/bin/libptymodem.so" mono "$runner" tests/bin/Ed3Tests.dll -noshadow "$@"

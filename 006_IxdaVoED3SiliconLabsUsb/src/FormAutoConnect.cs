@@ -294,6 +294,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 // Logged before Open, so a failed open shows this line followed by the Error line.
                 WriteToLog("Port " + serialPort1.PortName  + " opened");
                 serialPort1.Open();                
+                IxdaVo.Ed2_SerialPort.DataReceivedPump.Start(serialPort1);
 
             }
             catch (Exception exc)

@@ -73,7 +73,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             // serialPort1
             // 
             this.serialPort1.BaudRate = 115200;
-            this.serialPort1.DiscardNull = true;
             this.serialPort1.DtrEnable = true;
             this.serialPort1.RtsEnable = true;
             this.serialPort1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.serialPort1_DataReceived);

@@ -299,6 +299,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 serialPort1.StopBits = StopBits.One;
                 WriteToLog("Port " + serialPort1.PortName + " opened");
                 serialPort1.Open();
+                IxdaVo.Ed2_SerialPort.DataReceivedPump.Start(serialPort1);
             }
             catch (Exception ex)
             {

@@ -1520,6 +1520,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 WriteToLog("Port " + serialPort1.PortName + " opened");
                 // open it
                 serialPort1.Open();
+                IxdaVo.Ed2_SerialPort.DataReceivedPump.Start(serialPort1);
             }
             catch (Exception ex)
             {
@@ -1690,7 +1691,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             // serialPort1
             // 
             this.serialPort1.BaudRate = 115200;
-            this.serialPort1.DiscardNull = true;
             this.serialPort1.DtrEnable = true;
             this.serialPort1.RtsEnable = true;
             this.serialPort1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.serialPort1_DataReceived);

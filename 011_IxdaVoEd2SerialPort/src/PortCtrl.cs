@@ -112,7 +112,6 @@ namespace IxdaVo.Ed2_SerialPort
             // serialPort
             // 
             this.serialPort.BaudRate = 115200;
-            this.serialPort.DiscardNull = true;
             this.serialPort.DtrEnable = true;
             this.serialPort.RtsEnable = true;
             this.serialPort.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.serialPort1_DataReceived);
@@ -193,6 +192,7 @@ namespace IxdaVo.Ed2_SerialPort
                 if (serialPort.IsOpen == false)
                 { 
                     serialPort.Open();
+                    DataReceivedPump.Start(serialPort);
                     bRtn = true;
                 }
                 else bRtn = true;
@@ -252,6 +252,7 @@ namespace IxdaVo.Ed2_SerialPort
             // instead of reaching the Err message below.
             if (serialPort.IsOpen == false)
                 serialPort.Open();
+            DataReceivedPump.Start(serialPort);
             if (serialPort.IsOpen)
             {
                 // Signal transmission:
