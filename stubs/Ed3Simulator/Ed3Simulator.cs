@@ -9,6 +9,7 @@
 //   --detectors <n>    0, 1 or 2 probes (2; 0 gives the "no probes" calibration)
 //   --dongle           a dongle in command mode, not paired, in front of the ED3
 //   --paired           a dongle already paired with the ED3 and in bypass mode
+//                      (with --dongle: paired, but in command mode until AT Reset)
 //   --address <12>     the ED3's Bluetooth address (00ED30001234)
 //   --silent           never answer anything          --bad-checksum   ED3 replies carry a wrong checksum
 //   --stall-after <n>  stop the data frames after n frames, still answering commands
@@ -47,7 +48,7 @@ namespace Ed3Simulator
 					case "--sample": nSample = int.Parse(args[++i]); break;
 					case "--detectors": nDetectors = int.Parse(args[++i]); break;
 					case "--address": strAddress = args[++i]; break;
-					case "--dongle": bDongle = true; bBypass = false; bConnected = false; break;
+					case "--dongle": bDongle = true; bBypass = false; break;
 					case "--paired": bDongle = true; strAutoConnect = strAddress; break;
 					case "--silent": bSilent = true; break;
 					case "--bad-checksum": bBadChecksum = true; break;
@@ -60,6 +61,7 @@ namespace Ed3Simulator
 			{
 				strAutoConnect = strAddress;
 			}
+			bConnected = bBypass;
 			string strTypes = (nDetectors > 0 ? "01" : "00") + "0300" + (nDetectors > 1 ? "02" : "00") + "0128";
 			strCal = Block(strSerial.PadLeft(4, '0') + "VER.1.1" + "ED3-A" + "0000" + " $Sv/h     $Sv  " + nDetectors.ToString("D3") + "0000"
 				+ strTypes + "003200003200003200003200" + "20260101" + "20270101");

@@ -38,12 +38,13 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 		public static int getNumDevices(ref uint numDevices)
 		{
 			string[] strDongles = GetDongles();
+			// Written through the same key path as the project's lookup reads it: Mono's registry keeps
+			// each spelling of a path as a key of its own until it is saved.
+			RegistryKey rkUsb = Registry.LocalMachine.CreateSubKey("System").CreateSubKey("CurrentControlSet\\Enum\\USB\\");
 			for (uint i = 0; i < strDongles.Length; i++)
 			{
-				using (RegistryKey rk = Registry.LocalMachine.CreateSubKey("System\\CurrentControlSet\\Enum\\USB\\" + strVidPid + "\\" + SerialOf(i) + "\\Device Parameters"))
-				{
-					rk.SetValue("PortName", "COM" + strDongles[i].Trim());
-				}
+				RegistryKey rk = rkUsb.CreateSubKey(strVidPid + "\\\\" + SerialOf(i) + "\\\\Device Parameters\\\\");
+				rk.SetValue("PortName", "COM" + strDongles[i].Trim());
 			}
 			numDevices = (uint)strDongles.Length;
 			return CP210x_SUCCESS;
