@@ -502,12 +502,12 @@ namespace IxdaVo.Ed2_RealTimeDataController
 					string strCalFileToWrite = calFile.WriteCalFileString();
 					// Identical config text is stored only once. A reference of 0 means the text
 					// is not yet stored, so it is inserted and then looked up again.
-					int calConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strCalFileToWrite, ConfigType.CalibrationFile);
+					int calConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strCalFileToWrite, ConfigType.CAL);
 					if(calConfigRef == 0)
 					{
-						if(RealTimeDatabaseAccess.InsertIntoRealTimeConfigFiles(strCalFileToWrite, ConfigType.CalibrationFile))
+						if(RealTimeDatabaseAccess.InsertIntoRealTimeConfigFiles(strCalFileToWrite, ConfigType.CAL))
 						{
-							calConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strCalFileToWrite, ConfigType.CalibrationFile);
+							calConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strCalFileToWrite, ConfigType.CAL);
 						}
 						else
 						{
@@ -517,12 +517,12 @@ namespace IxdaVo.Ed2_RealTimeDataController
 
 					//insert the setup data and get a reference
 					string strSetupFileToWrite = setupFile.WriteSetupFileString();
-					int setupConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strSetupFileToWrite, ConfigType.SetupFile);
+					int setupConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strSetupFileToWrite, ConfigType.SETUP);
 					if(setupConfigRef == 0)
 					{
-						if(RealTimeDatabaseAccess.InsertIntoRealTimeConfigFiles(strSetupFileToWrite, ConfigType.SetupFile))
+						if(RealTimeDatabaseAccess.InsertIntoRealTimeConfigFiles(strSetupFileToWrite, ConfigType.SETUP))
 						{
-							setupConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strSetupFileToWrite, ConfigType.SetupFile);
+							setupConfigRef = RealTimeDatabaseAccess.GetRealTimeConfigFileReference(strSetupFileToWrite, ConfigType.SETUP);
 						}
 
 						else
@@ -2294,7 +2294,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		{
 			switch( ePortArgs.msgType )
 				{
-					case MsgType.Error	:
+					case MsgType.Err	:
 						ProcessErrorResponse(false, ePortArgs.strResponse);
 						break;
 					case MsgType.Ring :
@@ -2319,7 +2319,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 							WriteToLogInvoker(ePortArgs.strResponse, CommType.Tx );
 						}
 						break;
-					case MsgType.Command :
+					case MsgType.Cmd :
 						// Pump response to Cmd window
 						if (cbCmd.Checked )
 						{
