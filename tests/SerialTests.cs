@@ -68,7 +68,7 @@ namespace Ed3Tests
 		/// <summary>
 		/// Runs the body on an STA thread (the forms need one) and rethrows what it throws.
 		/// </summary>
-		static void RunSta(Action body)
+		internal static void RunSta(Action body)
 		{
 			Exception exc = null;
 			Thread thread = new Thread(delegate()
@@ -94,7 +94,7 @@ namespace Ed3Tests
 		/// <summary>
 		/// A WinForms timer that hands every open form to the answer callback, for the modal boxes.
 		/// </summary>
-		static System.Windows.Forms.Timer Answer(Action<Form> answer)
+		internal static System.Windows.Forms.Timer Answer(Action<Form> answer)
 		{
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 100;
@@ -109,7 +109,7 @@ namespace Ed3Tests
 			return timer;
 		}
 
-		static bool PumpUntil(Func<bool> done, int nMs)
+		internal static bool PumpUntil(Func<bool> done, int nMs)
 		{
 			Stopwatch sw = Stopwatch.StartNew();
 			while (!done() && sw.ElapsedMilliseconds < nMs)
@@ -120,12 +120,12 @@ namespace Ed3Tests
 			return done();
 		}
 
-		static T Find<T>(Form frm, string strName) where T : Control
+		internal static T Find<T>(Form frm, string strName) where T : Control
 		{
 			return (T)frm.Controls.Find(strName, true)[0];
 		}
 
-		static bool IsMessageBox(Form frm, string strCaption)
+		internal static bool IsMessageBox(Form frm, string strCaption)
 		{
 			return frm.GetType().Name == "MessageBoxForm" && frm.Text == strCaption;
 		}

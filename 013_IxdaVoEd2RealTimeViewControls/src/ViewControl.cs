@@ -58,7 +58,7 @@ namespace IxdaVo.Ed2_RealTimeViewControls
 			set
 			{
 				bEnableView = value;
-				lvData.Enabled = value;
+				lvData.ForeColor = value ? SystemColors.WindowText : SystemColors.GrayText;
 			}
 		}
 
