@@ -97,5 +97,16 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			timerAutoClose.Stop();
 			Hide();
 		}
+
+		// The form is reused, so a close by the user only hides it.
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			if (e.CloseReason == CloseReason.UserClosing)
+			{
+				e.Cancel = true;
+				Hide();
+			}
+			base.OnFormClosing(e);
+		}
 	}
 }
