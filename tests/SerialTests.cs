@@ -56,6 +56,8 @@ namespace Ed3Tests
 		}
 	}
 
+	// ED3_DONGLES and the open forms are process-wide, so these run apart from the controller's tests.
+	[Collection("Ed3 data folder")]
 	public class SerialTests
 	{
 		static SerialTests()
