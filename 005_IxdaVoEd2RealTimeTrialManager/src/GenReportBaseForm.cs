@@ -340,19 +340,19 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
             {
                 gbDateRange.Enabled = false;
                 gbRowRange.Enabled = false;
-                rrdRange.eRowRange = ReportRange.eReportAll;
+                rrdRange.eRowRange = ReportRange.AllRows;
             }	
             else if (rbExportRowRange.Checked)
             {
                 gbDateRange.Enabled = false;
                 gbRowRange.Enabled = true;
-                rrdRange.eRowRange = ReportRange.eReportRows;                
+                rrdRange.eRowRange = ReportRange.SelectedRows;                
             }  
             else if (rbExportDateRange.Checked)
             {
                 gbDateRange.Enabled = true;
                 gbRowRange.Enabled = false;
-                rrdRange.eRowRange = ReportRange.eReportDate;
+                rrdRange.eRowRange = ReportRange.DatedRows;
             }
         }
 
@@ -362,12 +362,12 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
         /// </summary>
         protected ReportRangeData RetrieveSelectedRangeData()
         {
-            if (rrdRange.eRowRange == ReportRange.eReportRows)
+            if (rrdRange.eRowRange == ReportRange.SelectedRows)
             {
                 rrdRange.nFirstSelectedRow = (int)nudStartRow.Value;
                 rrdRange.nLastSelectedRow = (int)nudEndRow.Value;
             }
-            else if (rrdRange.eRowRange == ReportRange.eReportDate)
+            else if (rrdRange.eRowRange == ReportRange.DatedRows)
             {
                 // Joins the date from one picker with the time from another and drops
                 // milliseconds, e.g. 3 May plus 14:05:09 gives 3 May 14:05:09.
@@ -387,7 +387,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
 
             RetrieveSelectedRangeData();
 
-            if (rrdRange.eRowRange == ReportRange.eReportRows)
+            if (rrdRange.eRowRange == ReportRange.SelectedRows)
             {
                 // Equal start and end rows are rejected, so a row range always covers at least two
                 // rows.
@@ -397,7 +397,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
                     bValidated = false;
                 }
             }
-            else if (rrdRange.eRowRange == ReportRange.eReportDate)
+            else if (rrdRange.eRowRange == ReportRange.DatedRows)
             {
                 // Equal start and end times are rejected as well.
                 if (rrdRange.dtFirstRecord >= rrdRange.dtLastRecord)

@@ -144,7 +144,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
    this.btnEnd.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
    this.btnEnd.Location = new System.Drawing.Point(212, 408);
    this.btnEnd.Name = "btnEnd";
-   this.btnEnd.Size = new System.Drawing.Size(56, 16);
+   this.btnEnd.Size = new System.Drawing.Size(56, 23);
    this.btnEnd.TabIndex = 23;
    this.btnEnd.Text = "End >>";
    this.btnEnd.Click += new System.EventHandler(this.btnEnd_Click);
@@ -157,7 +157,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
    this.btnBegin.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
    this.btnBegin.Location = new System.Drawing.Point(23, 408);
    this.btnBegin.Name = "btnBegin";
-   this.btnBegin.Size = new System.Drawing.Size(56, 16);
+   this.btnBegin.Size = new System.Drawing.Size(56, 23);
    this.btnBegin.TabIndex = 22;
    this.btnBegin.Text = "<< Start";
    this.btnBegin.Click += new System.EventHandler(this.btnBegin_Click);
@@ -170,7 +170,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
    this.btnPrevious.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
    this.btnPrevious.Location = new System.Drawing.Point(86, 408);
    this.btnPrevious.Name = "btnPrevious";
-   this.btnPrevious.Size = new System.Drawing.Size(56, 16);
+   this.btnPrevious.Size = new System.Drawing.Size(56, 23);
    this.btnPrevious.TabIndex = 21;
    this.btnPrevious.Text = "< Previous";
    this.btnPrevious.Click += new System.EventHandler(this.btnPrevious_Click);
@@ -183,7 +183,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
    this.btnNext.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
    this.btnNext.Location = new System.Drawing.Point(149, 408);
    this.btnNext.Name = "btnNext";
-   this.btnNext.Size = new System.Drawing.Size(56, 16);
+   this.btnNext.Size = new System.Drawing.Size(56, 23);
    this.btnNext.TabIndex = 20;
    this.btnNext.Text = "Next >";
    this.btnNext.Click += new System.EventHandler(this.btnNext_Click);
