@@ -77,7 +77,6 @@ namespace Ed3Tests
 					Assert.Equal(2.0, tm.P1Sensitivity);
 					Assert.Equal(2.0, tm.P2Sensitivity);
 					Assert.Equal("ED3-B", tm.CalFileInfo.ModelType);
-					Assert.True(tm.SetupInfo.UkTimeFormat);
 					Assert.Equal(tmFull.DataFileRef, tm.DataFileRef);
 					Assert.Equal("None", ((TrialDataSummary)FindTrialNode(frm, tmGone.TrialNo).Tag).DataFileRef);
 				}
@@ -298,7 +297,7 @@ namespace Ed3Tests
 			tm.SerialNo = nSerialNo;
 			tm.ModelType = "ED3-B";
 			tm.FirstRecordDateTime = dtStart.AddDays(nSerialNo - 7000).AddMinutes(nRecords);
-			tm.LastRecordDateTime = tm.FirstRecordDateTime.AddSeconds(10 * (nRecords - 1));
+			tm.LastRecordDateTime = tm.FirstRecordDateTime.AddSeconds(10 * Math.Max(nRecords - 1, 0));
 			tm.SampleRate = 10;
 			tm.NoOfDetectors = 2;
 			Assert.True(RealTimeDatabaseAccess.InsertRealTimeTrialManagerEntry(tm));

@@ -69,7 +69,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
             tvTrialNames = new TreeView();
             tvTrialNames.Name = "tvTrialNames";
             tvTrialNames.Dock = DockStyle.Left;
-            tvTrialNames.Width = 280;
+            tvTrialNames.Width = 260;
             tvTrialNames.HideSelection = false;
             tvTrialNames.AfterSelect += new TreeViewEventHandler(tvTrialNames_AfterSelect);
             splitter1 = new Splitter();
@@ -132,7 +132,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
             Controls.Add(tvTrialNames);
             Controls.Add(msMain);
             MainMenuStrip = msMain;
-            ClientSize = new Size(1000, 740);
+            ClientSize = new Size(1060, 740);
             Name = "TrialManagerForm";
             StartPosition = FormStartPosition.CenterScreen;
             Text = "ED3 Real Time Session Manager";
@@ -192,7 +192,8 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
                     tnSerial = tvTrialNames.Nodes.Add("Serial No " + tmData.SerialNo);
                 tnSerial.Nodes.Add(CreateTrialNode(tmData));
             }
-            tvTrialNames.ExpandAll();
+            foreach (TreeNode tnNode in tvTrialNames.Nodes)
+                tnNode.Expand();
             tvTrialNames.EndUpdate();
         }
 
