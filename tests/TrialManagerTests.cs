@@ -84,6 +84,13 @@ namespace Ed3Tests
 				{
 					Assert.NotNull(FindTrialNode(frm, tmFull.TrialNo));
 					Assert.Null(FindTrialNode(frm, tmEmpty.TrialNo));
+
+					// The controller's new-trial message (0x4644) reloads the list.
+					TrialDataSummary tmNew = StoreTrial(7003, 1);
+					Assert.Null(FindTrialNode(frm, tmNew.TrialNo));
+					Message msg = Message.Create(frm.Handle, 0x4644, IntPtr.Zero, IntPtr.Zero);
+					typeof(Form).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { msg });
+					Assert.NotNull(FindTrialNode(frm, tmNew.TrialNo));
 				}
 			});
 		}
