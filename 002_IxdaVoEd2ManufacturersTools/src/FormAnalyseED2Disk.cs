@@ -490,7 +490,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 						Process myProcess = new Process();
 						myProcess.StartInfo.FileName = "explorer.exe";
 						// A drive letter of "E:" would open "E:\" in Explorer.
-						myProcess.StartInfo.Arguments = driveName + @"\";		// Root Directory
+						myProcess.StartInfo.Arguments = driveName + System.IO.Path.DirectorySeparatorChar;		// Root Directory
 						myProcess.Start();
 					}
 					else

@@ -639,9 +639,9 @@ namespace IxdaVo.Ed2_ManufacturersTools
 					// View using windows explorer..
 					Process view = new Process();
 					view.StartInfo.FileName = @"explorer.exe";
-					// A backslash is added after the drive letter so Explorer opens the root of
-					// the drive.
-					view.StartInfo.Arguments = di.DriveLetter + "\\";
+					// A separator is added after the drive letter so Explorer opens the root of
+					// the drive ("E:\" on Windows; Mono reads a trailing backslash as an escape).
+					view.StartInfo.Arguments = di.DriveLetter + System.IO.Path.DirectorySeparatorChar;
 					view.Start();
 
 					bSuccess = true;

@@ -270,7 +270,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			// miGenDataFile
 			// 
 			this.miGenDataFile.Index = 2;
-			this.miGenDataFile.Text = "Generate Data File";
+			this.miGenDataFile.Text = "Generate ED3 Data Records";
 			this.miGenDataFile.Click += new System.EventHandler(this.miGenDataFile_Click);
 			// 
 			// menuItem3
@@ -281,7 +281,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			// miGenerateED2Disc
 			// 
 			this.miGenerateED2Disc.Index = 4;
-			this.miGenerateED2Disc.Text = "Generate ED3 Data Records";
+			this.miGenerateED2Disc.Text = "Generate Data File";
 			this.miGenerateED2Disc.Click += new System.EventHandler(this.miGenerateED2Disc_Click);
 			// 
 			// menuItem5

@@ -543,6 +543,7 @@ namespace IxdaVo.Ed2_Tools
 		private			int		nTrialDataRecordCounter	= 0;	// Trial Data Records Counter
 		private			bool	bStoreData				= false;// used to continue search through first records of all trials
 		private			double	dFileMbSize				= 0;// used to store file size in MB
+		private			bool	bOverWriteSource		= false;
 
 		//-------------------------
 		// Create class 
@@ -1101,6 +1102,15 @@ namespace IxdaVo.Ed2_Tools
 		{
 			// When false, loading builds only the trial summaries and data records are not added.
 			set {bStoreData = value; }
+		}
+
+		/// <summary>
+		/// Set by the toolkit before CreateDataFile. The source files are only read, never written.
+		/// </summary>
+		public bool OverWriteSource
+		{
+			get { return bOverWriteSource; }
+			set { bOverWriteSource = value; }
 		}
 	}
 }

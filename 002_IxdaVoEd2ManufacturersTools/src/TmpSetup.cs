@@ -1,0 +1,1 @@
+namespace IxdaVo.Ed2_ManufacturersTools { public class FormGenSetupFile : FormGenFileBase { } }

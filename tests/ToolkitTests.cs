@@ -1,0 +1,262 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using IxdaVo.Ed2_ManufacturersTools;
+using IxdaVo.Ed2_Tools;
+using Xunit;
+
+namespace Ed3Tests
+{
+	/// <summary>
+	/// The manufacturer's toolkit (002), through its windows' own buttons and menus. File dialogs,
+	/// message boxes and the login box are answered from a WinForms timer.
+	/// </summary>
+	public class ToolkitTests : IDisposable
+	{
+		private readonly string strDir;
+		private readonly Queue<string[]> answers = new Queue<string[]>();
+		private readonly List<string> answered = new List<string>();
+		private Form lastAnswered;
+		private Timer timer;
+
+		public ToolkitTests()
+		{
+			strDir = Path.Combine(Path.GetTempPath(), "ed3toolkit" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(strDir);
+			Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
+			Environment.SetEnvironmentVariable("ED3_SUPERVISOR_PASSWORD", "sesame");
+			string strRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
+			Environment.SetEnvironmentVariable("PATH", Path.Combine(strRoot, "stubs", "Viewer") + ":" + Environment.GetEnvironmentVariable("PATH"));
+		}
+
+		public void Dispose()
+		{
+			if (timer != null)
+			{
+				timer.Dispose();
+			}
+			Directory.Delete(strDir, true);
+		}
+
+		/// <summary>
+		/// Queues the answer to the next modal window of this thread: strText (when given) goes into
+		/// its file name box or text box, then the button captioned strButton is clicked. The
+		/// window's title is kept in answered.
+		/// </summary>
+		private void Answer(string strButton, string strText)
+		{
+			answers.Enqueue(new string[] { strButton, strText });
+			// A dialog object shown again (a reused file dialog) counts as a new window.
+			lastAnswered = null;
+			if (timer == null)
+			{
+				timer = new Timer();
+				timer.Interval = 100;
+				timer.Tick += new EventHandler(timer_Tick);
+			}
+			timer.Start();
+		}
+
+		private void timer_Tick(object sender, EventArgs e)
+		{
+			foreach (Form form in new ArrayList(Application.OpenForms))
+			{
+				if (form.Modal && form.Visible && !form.InvokeRequired && form != lastAnswered && answers.Count > 0)
+				{
+					string[] answer = answers.Dequeue();
+					lastAnswered = form;
+					answered.Add(form.Text);
+					foreach (Control control in All(form))
+					{
+						if (answer[1] != null && (control is TextBox || (control is ComboBox && ((ComboBox)control).DropDownStyle == ComboBoxStyle.DropDown)))
+						{
+							control.Text = answer[1];
+						}
+					}
+					foreach (Control control in All(form))
+					{
+						if (control is Button && control.Text == answer[0])
+						{
+							((Button)control).PerformClick();
+							break;
+						}
+					}
+					return;
+				}
+			}
+		}
+
+		private static IEnumerable<Control> All(Control parent)
+		{
+			foreach (Control control in parent.Controls)
+			{
+				yield return control;
+				foreach (Control child in All(control))
+				{
+					yield return child;
+				}
+			}
+		}
+
+		private static T Find<T>(Form form, string strName) where T : Control
+		{
+			return (T)form.Controls.Find(strName, true)[0];
+		}
+
+		private static void Click(Form form, string strName)
+		{
+			Find<Button>(form, strName).PerformClick();
+		}
+
+		/// <summary>
+		/// Kills the stand-in viewers started with strArgument; true when one was running.
+		/// </summary>
+		private static bool KillViewer(string strArgument)
+		{
+			bool bFound = false;
+			for (int nTry = 0; nTry < 50 && !bFound; nTry++)
+			{
+				System.Threading.Thread.Sleep(100);
+				foreach (string strProc in Directory.GetDirectories("/proc"))
+				{
+					int nPid;
+					string strCmd = "";
+					try
+					{
+						strCmd = File.ReadAllText(Path.Combine(strProc, "cmdline")).Replace('\0', ' ');
+					}
+					catch
+					{
+					}
+					if (int.TryParse(Path.GetFileName(strProc), out nPid) && strCmd.Contains("Viewer.exe") && strCmd.Contains(strArgument))
+					{
+						Process.GetProcessById(nPid).Kill();
+						bFound = true;
+					}
+				}
+			}
+			return bFound;
+		}
+
+		private string WriteCardFiles(string strFolder)
+		{
+			Directory.CreateDirectory(strFolder);
+			string strRoot = strFolder + "/";
+			CalibrationFile calFile = new CalibrationFile();
+			calFile.SerialNo = "2345";
+			calFile.FullPath = strRoot;
+			SetupFile setupFile = new SetupFile();
+			setupFile.FullPath = strRoot;
+			Assert.True(calFile.CreateCalibrationFile() && setupFile.CreateSetupFile());
+			return strRoot;
+		}
+
+		[Fact]
+		public void GenerateCalibrationFile_WritesEveryFieldAndAValidPin()
+		{
+			FormGenCalFile form = new FormGenCalFile();
+			form.Show();
+			string[] strFields = { "tbSerialNo", "1234", "tbSoftwareVersion", "VER.2.3", "tbModelType", "ED3-A", "tbDeadTime", "0042",
+				"tbStartUpMsg", " uSv/h     uSv  ", "tbDetector2Type", "02", "tbDetector6ISCF", "3456" };
+			for (int i = 0; i < strFields.Length; i += 2)
+			{
+				Find<TextBox>(form, strFields[i]).Text = strFields[i + 1];
+			}
+			Find<NumericUpDown>(form, "nudNoOfDetectors").Value = 2;
+			Find<DateTimePicker>(form, "dtpCalDate").Value = new DateTime(2024, 3, 5);
+			Find<DateTimePicker>(form, "dtpReCalDate").Value = new DateTime(2025, 3, 5);
+			Find<CheckBox>(form, "cbCalcPinCode").Checked = true;
+			string strFile = Path.Combine(strDir, "CAL.TXT");
+			Answer("Save", strFile);
+			Click(form, "btnSave");
+
+			CalibrationFile calFile = new CalibrationFile();
+			calFile.FullPath = strDir + "/";
+			Assert.True(calFile.LoadCalibrationFile());
+			Assert.Equal(new string[] { "1234", "VER.2.3", "ED3-A", "0042", " uSv/h     uSv  ", "002", "02", "3456", "20240305", "20250305", "5610" },
+				new string[] { calFile.SerialNo, calFile.SoftwareVersion, calFile.ModelType, calFile.DeadTime, calFile.StartUpMsg, calFile.NoOfDetectors,
+					calFile.Detector2Type, calFile.Detector6ISCF, calFile.CalDate, calFile.ReCalDate, calFile.PinCode });
+			Assert.True(calFile.CheckPinCode());
+
+			// View File: the notepad stand-in shows the file just written.
+			Click(form, "btnView");
+			Assert.True(KillViewer(strFile));
+			form.Dispose();
+		}
+
+		[Fact]
+		public void GenerateDataRecordsFile_RecordsReadBackWithTimesCountsAndStatuses()
+		{
+			FormDataRecordsFile form = new FormDataRecordsFile();
+			form.Show();
+			DateTime dtFirst = new DateTime(2024, 1, 2, 3, 4, 5);
+			Find<NumericUpDown>(form, "nudNumOfRecords").Value = 5;
+			Find<NumericUpDown>(form, "nudIncrementCountBy").Value = 3;
+			Find<NumericUpDown>(form, "nudSampleTime").Value = 10;
+			Find<DateTimePicker>(form, "dtpFirstRecord").Value = dtFirst;
+			Find<TextBox>(form, "tbDetector1Counts").Text = "100";
+			Find<TextBox>(form, "tbDetector2Counts").Text = "200";
+			Find<CheckedListBox>(form, "clbStatusFlags").SetItemChecked(2, true);
+			Find<NumericUpDown>(form, "nudStatusPosition").Value = 2;
+			Click(form, "btnAddStatus");
+			string strFile = Path.Combine(strDir, "DATARECORDS.TXT");
+			Answer("Save", strFile);
+			Click(form, "btnSave");
+
+			string strText = File.ReadAllText(strFile);
+			Assert.Equal(5 * 512, strText.Length);
+			DataTrial trial = new DataTrial();
+			for (int i = 0; i < 5; i++)
+			{
+				string strRecord = strText.Substring(i * 512, 512).TrimEnd();
+				Assert.True(trial.AddDataRecords(ref strRecord), strRecord);
+				DataRecord record = (DataRecord)trial.DataRecords[i];
+				Assert.Equal(dtFirst.AddSeconds(i * 10), record.SampleDateTime);
+				Assert.Equal(100 + (i * 3), record.Detector1Counts);
+				Assert.Equal(200 + (i * 3), record.Detector2Counts);
+				Assert.Equal(i >= 2, record.Status.DoseAlarmOccurred);
+			}
+			form.Dispose();
+		}
+
+		[Fact]
+		public void GenerateDataFile_HasTheSizeAskedForAndLoadsItsTrial()
+		{
+			string strRoot = WriteCardFiles(Path.Combine(strDir, "src"));
+			FormDataRecordsFile formRecords = new FormDataRecordsFile();
+			formRecords.Show();
+			Find<NumericUpDown>(formRecords, "nudNumOfRecords").Value = 7;
+			Answer("Save", strRoot + "DATARECORDS.TXT");
+			Click(formRecords, "btnSave");
+			formRecords.Dispose();
+
+			FormGenDataFile form = new FormGenDataFile();
+			form.Show();
+			Answer("Open", strRoot + "CAL.TXT");
+			Click(form, "btnAddCalFile");
+			Answer("Open", strRoot + "SETUP.TXT");
+			Click(form, "btnAddSetupFile");
+			Answer("Open", strRoot + "DATARECORDS.TXT");
+			Click(form, "AddDataRecordsFile");
+			Click(form, "btnAddTrialSeperator");
+			Find<NumericUpDown>(form, "nudFileSizeMinimum").Value = 0.2m;
+			Answer("Save", strDir + "/DATA.TXT");
+			Click(form, "btnCreateED2DataFile");
+
+			long nSize = new FileInfo(strDir + "/DATA.TXT").Length;
+			Assert.InRange(nSize, (long)(0.2 * 1048576), (long)(0.2 * 1048576) + 4096 + (4 * 512));
+			DataFile dataFile = new DataFile();
+			dataFile.FullPath = strDir + "/";
+			dataFile.StoreData = true;
+			dataFile.LoadDataFile();
+			Assert.Single(dataFile.TrialsData);
+			DataTrial trial = (DataTrial)dataFile.TrialsData[0];
+			Assert.Equal(7, trial.DataRecords.Count);
+			Assert.Equal(2345, trial.TrialDataSummary.SerialNo);
+			form.Dispose();
+		}
+	}
+}
