@@ -78,7 +78,7 @@ namespace Ed3Tests
 					}
 					foreach (Control control in All(form))
 					{
-						if (control is Button && control.Text == answer[0])
+						if (control is Button && control.Text.Replace("&", "") == answer[0])
 						{
 							((Button)control).PerformClick();
 							break;
@@ -141,6 +141,56 @@ namespace Ed3Tests
 			return bFound;
 		}
 
+		private static void Pump(Func<bool> done, int nMaxMs = 10000)
+		{
+			DateTime dtEnd = DateTime.Now.AddMilliseconds(nMaxMs);
+			while (!done() && DateTime.Now < dtEnd)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+		}
+
+		private static T OpenForm<T>() where T : Form
+		{
+			foreach (Form form in Application.OpenForms)
+			{
+				if (form is T && !form.InvokeRequired)
+				{
+					return (T)form;
+				}
+			}
+			return null;
+		}
+
+		private static MenuItem MenuItem(Form form, string strText)
+		{
+			foreach (MenuItem menu in form.Menu.MenuItems)
+			{
+				foreach (MenuItem item in menu.MenuItems)
+				{
+					if (item.Text == strText)
+					{
+						return item;
+					}
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The toolkit as Start runs it, with the login answered; the start-up tick has run.
+		/// </summary>
+		private FormMain StartToolkit(string strPassword)
+		{
+			Answer("OK", strPassword);
+			FormMain form = new FormMain();
+			form.Show();
+			Pump(() => answered.Count > 0);
+			Pump(() => false, 300);
+			return form;
+		}
+
 		private string WriteCardFiles(string strFolder)
 		{
 			Directory.CreateDirectory(strFolder);
@@ -151,6 +201,11 @@ namespace Ed3Tests
 			SetupFile setupFile = new SetupFile();
 			setupFile.FullPath = strRoot;
 			Assert.True(calFile.CreateCalibrationFile() && setupFile.CreateSetupFile());
+			DataFile dataFile = new DataFile();
+			dataFile.FullPath = strRoot;
+			dataFile.FileMbSize = 1;
+			dataFile.FileList = new ArrayList(new string[] { strRoot + "CAL.TXT", strRoot + "SETUP.TXT", "Trial Separator" });
+			dataFile.CreateDataFile();
 			return strRoot;
 		}
 
@@ -257,6 +312,101 @@ namespace Ed3Tests
 			Assert.Equal(7, trial.DataRecords.Count);
 			Assert.Equal(2345, trial.TrialDataSummary.SerialNo);
 			form.Dispose();
+		}
+	
+		[Fact]
+		public void GenerateSetupFile_WritesTheEditorsFieldsAndRefusesAnInvalidOne()
+		{
+			FormGenSetupFile form = new FormGenSetupFile();
+			form.Show();
+			Pump(() => Find<TextBox>(form, "tbSampleTime").Text.Length > 0);
+			Find<TextBox>(form, "tbSerialNo").Text = "1234";
+			Find<TextBox>(form, "tbUserText").Text = "Site 7";
+			Find<TextBox>(form, "tbSampleTime").Text = "0";
+			string strFile = Path.Combine(strDir, "SETUP.TXT");
+			Answer("OK", null);
+			Click(form, "btnSave");
+			Assert.Equal(new string[] { "Setup File Validation Errors" }, answered.ToArray());
+			Assert.False(File.Exists(strFile));
+
+			Find<TextBox>(form, "tbSampleTime").Text = "30";
+			Find<CheckBox>(form, "cbAllowStandby").Checked = false;
+			Answer("Save", strFile);
+			Click(form, "btnSave");
+			SetupFile setupFile = new SetupFile();
+			setupFile.FullPath = strDir + "/";
+			Assert.True(setupFile.LoadSetupFile());
+			Assert.Equal("Site 7", setupFile.UserText.TrimEnd());
+			Assert.Equal("0030", setupFile.SampleTime);
+			Assert.False(setupFile.AllowStandby);
+			Assert.True(setupFile.AllowBackLight);
+			form.Dispose();
+		}
+
+		[Fact]
+		public void Toolkit_ListsTheCardFoldersAndAnalysesACard()
+		{
+			string strCard = Path.Combine(strDir, "card");
+			WriteCardFiles(strCard);
+			Environment.SetEnvironmentVariable("ED3_CARD_FOLDERS", strCard);
+			FormMain formMain = StartToolkit("sesame");
+			Click(formMain, "btnAnalyseFiles");
+			FormAnalyseED2Disk form = OpenForm<FormAnalyseED2Disk>();
+			ComboBox cbDrives = Find<ComboBox>(form, "cbRemovableDrives");
+			Assert.Equal(1, cbDrives.Items.Count);
+			Assert.Equal(strCard, ((IxdaVo.Ed2_Tools.DriveInfo)cbDrives.Items[0]).DriveLetter);
+
+			Click(form, "btnAnalyseDisk");
+			Assert.Equal(3, form.MdiChildren.Length);
+			string strLog = Find<RichTextBox>(form, "rtbLog").Text;
+			Assert.Contains("Data file analysis complete...SUCCESS", strLog);
+			Assert.DoesNotContain("not found", strLog);
+
+			// A missing data file is reported in the log; the open windows are reused.
+			File.Delete(Path.Combine(strCard, "DATA.TXT"));
+			Click(form, "btnAnalyseDisk");
+			Assert.Contains("Data File not found", Find<RichTextBox>(form, "rtbLog").Text);
+			Assert.Equal(3, form.MdiChildren.Length);
+
+			// View Disk: the explorer stand-in lists the card folder.
+			Click(form, "btnViewDisk");
+			Assert.True(KillViewer(strCard + "/"));
+
+			// Refresh lists a card folder named in the setting since.
+			Directory.CreateDirectory(strCard + "2");
+			Environment.SetEnvironmentVariable("ED3_CARD_FOLDERS", strCard + ":" + strCard + "2");
+			Click(form, "btnRefreshDriveList");
+			Assert.Equal(2, cbDrives.Items.Count);
+			form.Dispose();
+			formMain.Dispose();
+		}
+
+		[Fact]
+		public void Toolkit_MenusAboutAndExitPrompt()
+		{
+			FormMain form = StartToolkit("sesame");
+			MenuItem(form, "Generate Data File").PerformClick();
+			Assert.True(OpenForm<FormGenDataFile>().Visible);
+			MenuItem(form, "Generate ED3 Data Records").PerformClick();
+			Assert.True(OpenForm<FormDataRecordsFile>().Visible);
+
+			Answer("OK", null);
+			MenuItem(form, "About").PerformClick();
+			Answer("No", null);
+			MenuItem(form, "Exit").PerformClick();
+			Assert.False(form.IsDisposed);
+			Answer("Yes", null);
+			MenuItem(form, "Exit").PerformClick();
+			Assert.True(form.IsDisposed);
+			Assert.Equal(new string[] { "Supervisor Login", "About", "Exit Warning", "Exit Warning" }, answered.ToArray());
+		}
+
+		[Fact]
+		public void Toolkit_WrongPasswordClosesWithoutThePrompt()
+		{
+			FormMain form = StartToolkit("guess");
+			Assert.True(form.IsDisposed);
+			Assert.Equal(new string[] { "Supervisor Login" }, answered.ToArray());
 		}
 	}
 }

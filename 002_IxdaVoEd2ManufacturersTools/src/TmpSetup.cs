@@ -1,1 +1,0 @@
-namespace IxdaVo.Ed2_ManufacturersTools { public class FormGenSetupFile : FormGenFileBase { } }
