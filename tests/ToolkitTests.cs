@@ -38,6 +38,7 @@ namespace Ed3Tests
 			{
 				timer.Dispose();
 			}
+			Environment.SetEnvironmentVariable("ED3_CARD_FOLDERS", null);
 			Directory.Delete(strDir, true);
 		}
 
@@ -235,6 +236,14 @@ namespace Ed3Tests
 				new string[] { calFile.SerialNo, calFile.SoftwareVersion, calFile.ModelType, calFile.DeadTime, calFile.StartUpMsg, calFile.NoOfDetectors,
 					calFile.Detector2Type, calFile.Detector6ISCF, calFile.CalDate, calFile.ReCalDate, calFile.PinCode });
 			Assert.True(calFile.CheckPinCode());
+
+			// Open reads the file back into the fields.
+			Find<TextBox>(form, "tbSerialNo").Text = "9";
+			Find<CheckBox>(form, "cbCalcPinCode").Checked = false;
+			Answer("Open", strFile);
+			Click(form, "btnOpen");
+			Assert.Equal("1234", Find<TextBox>(form, "tbSerialNo").Text);
+			Assert.True(Find<CheckBox>(form, "cbCalcPinCode").Checked);
 
 			// View File: the notepad stand-in shows the file just written.
 			Click(form, "btnView");

@@ -24,7 +24,8 @@ namespace IxdaVo.Ed2_ManufacturersTools
 		{
 			Label label = new Label();
 			label.Text = strText;
-			label.SetBounds(nX, nY, 150, 18);
+			label.AutoSize = true;
+			label.Location = new Point(nX, nY);
 			Controls.Add(label);
 			return label;
 		}
@@ -64,7 +65,6 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			AddButton("Close", "btnClose", nWidth - 92, nY, new EventHandler(btnClose_Click));
 			lblStatus = AddLabel("", 12, nY + 32);
 			lblStatus.Name = "lblStatus";
-			lblStatus.Width = nWidth - 24;
 			ClientSize = new Size(nWidth, nY + 56);
 		}
 
