@@ -1109,7 +1109,6 @@ namespace IxdaVo.Ed2_Tools
 		/// </summary>
 		public bool OverWriteSource
 		{
-			get { return bOverWriteSource; }
 			set { bOverWriteSource = value; }
 		}
 	}

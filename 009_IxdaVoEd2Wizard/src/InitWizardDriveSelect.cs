@@ -158,7 +158,7 @@ namespace IxdaVo.Ed2_Wizard
                 rootPath = GetSelectedDrive().DriveLetter;
                 Process p = new Process();
                 p.StartInfo.FileName = "explorer.exe";
-                p.StartInfo.Arguments = rootPath + @"\";
+                p.StartInfo.Arguments = rootPath + System.IO.Path.DirectorySeparatorChar;
                 p.Start();
             }
             catch
