@@ -187,8 +187,7 @@ namespace Ed3Tests
 			Answer("OK", strPassword);
 			FormMain form = new FormMain();
 			form.Show();
-			Pump(() => answered.Count > 0);
-			Pump(() => false, 300);
+			Pump(() => answered.Contains("Supervisor Login") && !lastAnswered.Visible);
 			return form;
 		}
 
@@ -362,7 +361,7 @@ namespace Ed3Tests
 			Click(formMain, "btnAnalyseFiles");
 			FormAnalyseED2Disk form = OpenForm<FormAnalyseED2Disk>();
 			ComboBox cbDrives = Find<ComboBox>(form, "cbRemovableDrives");
-			Assert.Equal(1, cbDrives.Items.Count);
+			Assert.Single(cbDrives.Items);
 			Assert.Equal(strCard, ((IxdaVo.Ed2_Tools.DriveInfo)cbDrives.Items[0]).DriveLetter);
 
 			Click(form, "btnAnalyseDisk");
@@ -414,7 +413,9 @@ namespace Ed3Tests
 		public void Toolkit_WrongPasswordClosesWithoutThePrompt()
 		{
 			FormMain form = StartToolkit("guess");
-			Assert.True(form.IsDisposed);
+			bool bClosed = form.IsDisposed;
+			form.Dispose();
+			Assert.True(bClosed);
 			Assert.Equal(new string[] { "Supervisor Login" }, answered.ToArray());
 		}
 	}
