@@ -14,6 +14,7 @@ using IxdaVo.Ed2_Utilities;
 using Mono.Data.Sqlite;
 using Xunit;
 using static Ed3Tests.SerialTests;
+using static Ed3Tests.TestSupport;
 
 namespace Ed3Tests
 {
@@ -125,10 +126,7 @@ namespace Ed3Tests
 	{
 		static ControllerTests()
 		{
-			string strDir = Path.Combine(Path.GetTempPath(), "ed3-controller-" + System.Diagnostics.Process.GetCurrentProcess().Id) + "/";
-			Directory.CreateDirectory(strDir);
-			if (Environment.GetEnvironmentVariable("ED3_WORKING_DIR") == null)
-				Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
+			TestSupport.UseDataFolder("ed3-controller");
 		}
 
 		static string SettingsFile

@@ -27,10 +27,7 @@ namespace Ed3Tests
 	{
 		static DataLayerTests()
 		{
-			string strDir = Path.Combine(Path.GetTempPath(), "ed3-datalayer-" + System.Diagnostics.Process.GetCurrentProcess().Id) + "/";
-			Directory.CreateDirectory(strDir);
-			if (Environment.GetEnvironmentVariable("ED3_WORKING_DIR") == null)
-				Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
+			TestSupport.UseDataFolder("ed3-datalayer");
 		}
 
 		// The real-time store, in the order the controller uses it (004/FormRealDataController.cs).

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using IxdaVo.ED3_SiliconLabsUsb;
 using IxdaVo.Ed2_SerialPort;
 using Xunit;
+using static Ed3Tests.TestSupport;
 
 namespace Ed3Tests
 {
@@ -65,32 +66,6 @@ namespace Ed3Tests
 			// Mono's registry of this run, where the dongle stand-in writes each dongle's PortName.
 			string strReg = Path.Combine(Path.GetTempPath(), "ed3reg-" + Process.GetCurrentProcess().Id);
 			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", strReg);
-		}
-
-		/// <summary>
-		/// Runs the body on an STA thread (the forms need one) and rethrows what it throws.
-		/// </summary>
-		internal static void RunSta(Action body)
-		{
-			Exception exc = null;
-			Thread thread = new Thread(delegate()
-			{
-				try
-				{
-					body();
-				}
-				catch (Exception e)
-				{
-					exc = e;
-				}
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			thread.Join();
-			if (exc != null)
-			{
-				throw new Exception(exc.Message, exc);
-			}
 		}
 
 		/// <summary>

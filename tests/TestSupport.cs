@@ -22,6 +22,18 @@ namespace Ed3Tests
 		}
 
 		/// <summary>
+		/// A folder of this run set as the data folder, unless one is set already: 001 and 003
+		/// keep the folder they first used for the whole process.
+		/// </summary>
+		public static void UseDataFolder(string strName)
+		{
+			string strDir = Path.Combine(Path.GetTempPath(), strName + "-" + System.Diagnostics.Process.GetCurrentProcess().Id) + "/";
+			Directory.CreateDirectory(strDir);
+			if (Environment.GetEnvironmentVariable("ED3_WORKING_DIR") == null)
+				Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
+		}
+
+		/// <summary>
 		/// Runs the body on an STA thread, as a WinForms program does, and rethrows what it throws.
 		/// </summary>
 		public static void RunSta(Action body)

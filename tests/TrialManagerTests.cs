@@ -25,10 +25,7 @@ namespace Ed3Tests
 
 		static TrialManagerTests()
 		{
-			string strDir = Path.Combine(Path.GetTempPath(), "ed3-datalayer-" + Process.GetCurrentProcess().Id) + "/";
-			Directory.CreateDirectory(strDir);
-			if (Environment.GetEnvironmentVariable("ED3_WORKING_DIR") == null)
-				Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
+			TestSupport.UseDataFolder("ed3-datalayer");
 		}
 
 		[Fact]

@@ -26,10 +26,7 @@ namespace Ed3Tests
 
 		static ViewControlsTests()
 		{
-			string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ed3-views-" + System.Diagnostics.Process.GetCurrentProcess().Id) + "/";
-			System.IO.Directory.CreateDirectory(strDir);
-			if (Environment.GetEnvironmentVariable("ED3_WORKING_DIR") == null)
-				Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
+			TestSupport.UseDataFolder("ed3-views");
 			if (Environment.GetEnvironmentVariable("ED3_SUPERVISOR_PASSWORD") == null)
 				Environment.SetEnvironmentVariable("ED3_SUPERVISOR_PASSWORD", "views-supervisor");
 		}
