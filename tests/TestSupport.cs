@@ -11,13 +11,12 @@ namespace Ed3Tests
 	public static class TestSupport
 	{
 		/// <summary>
-		/// A new empty folder, ending in a separator, set as the data folder (ED3_WORKING_DIR).
+		/// A new empty folder, ending in a separator.
 		/// </summary>
-		public static string NewWorkingDirectory()
+		public static string NewFolder()
 		{
 			string strDir = Path.Combine(Path.GetTempPath(), "ed3test-" + Guid.NewGuid().ToString("N")) + "/";
 			Directory.CreateDirectory(strDir);
-			Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strDir);
 			return strDir;
 		}
 

@@ -17,6 +17,7 @@ namespace Ed3Tests
 	public class ToolkitTests : IDisposable
 	{
 		private readonly string strDir;
+		private readonly string strOldWorkingDir = Environment.GetEnvironmentVariable("ED3_WORKING_DIR");
 		private readonly Queue<string[]> answers = new Queue<string[]>();
 		private readonly List<string> answered = new List<string>();
 		private Form lastAnswered;
@@ -39,6 +40,8 @@ namespace Ed3Tests
 				timer.Dispose();
 			}
 			Environment.SetEnvironmentVariable("ED3_CARD_FOLDERS", null);
+			// The other classes keep the data folder they set for the whole run.
+			Environment.SetEnvironmentVariable("ED3_WORKING_DIR", strOldWorkingDir);
 			Directory.Delete(strDir, true);
 		}
 

@@ -36,7 +36,7 @@ namespace Ed3Tests
 		[Fact]
 		public void CalibrationFileRoundTripsAndItsPinChecks()
 		{
-			string strDir = TestSupport.NewWorkingDirectory();
+			string strDir = TestSupport.NewFolder();
 			WriteCalibrationFile(strDir, "1234");
 
 			CalibrationFile read = new CalibrationFile();
@@ -54,7 +54,7 @@ namespace Ed3Tests
 		[Fact]
 		public void SetupFileRoundTrips()
 		{
-			string strDir = TestSupport.NewWorkingDirectory();
+			string strDir = TestSupport.NewFolder();
 			WriteSetupFile(strDir);
 
 			SetupFile read = new SetupFile();
@@ -68,7 +68,7 @@ namespace Ed3Tests
 		[Fact]
 		public void AChangedCharacterFailsTheChecksum()
 		{
-			string strDir = TestSupport.NewWorkingDirectory();
+			string strDir = TestSupport.NewFolder();
 			WriteCalibrationFile(strDir, "1234");
 			WriteSetupFile(strDir);
 			foreach (string strName in new string[] { "CAL.TXT", "SETUP.TXT" })
@@ -88,7 +88,8 @@ namespace Ed3Tests
 		[Fact]
 		public void GeneratedRecordsAndDataFileReadBackWithTheirTrials()
 		{
-			string strDir = TestSupport.NewWorkingDirectory();
+			TestSupport.UseDataFolder("ed3-datalayer");
+			string strDir = TestSupport.NewFolder();
 			WriteCalibrationFile(strDir, "0042");
 			WriteSetupFile(strDir);
 

@@ -22,7 +22,7 @@ namespace Ed3Tests
 		[Fact]
 		public void SingleInstanceRefusesASecondProcessAndAllowsOneAfterTheFirstEnds()
 		{
-			string strDir = TestSupport.NewWorkingDirectory();
+			string strDir = TestSupport.NewFolder();
 			string strExe = typeof(Program).Assembly.Location;
 
 			Process first = StartMono(strExe, "4000", strDir);
@@ -46,7 +46,7 @@ namespace Ed3Tests
 		[Fact]
 		public void CreateDirWithAclsMakesNestedFoldersWhereThePlatformHasNoAcls()
 		{
-			string strDir = TestSupport.NewWorkingDirectory();
+			string strDir = TestSupport.NewFolder();
 
 			Assert.True(ApplicationSettings.CreateDirWithAcls(strDir + "dBase\\Nested\\", "Everyone"));
 			Assert.True(Directory.Exists(Path.Combine(strDir, "dBase", "Nested")));
@@ -55,7 +55,7 @@ namespace Ed3Tests
 		[Fact]
 		public void UserConfigurationCreatesItsThreeFoldersAndReportsEach()
 		{
-			string strDir = TestSupport.NewWorkingDirectory() + "ED3/";
+			string strDir = TestSupport.NewFolder() + "ED3/";
 			string strExe = Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "Ed3UserConfiguration.exe");
 
 			Process config = StartMono(strExe, "", strDir);

@@ -23,12 +23,12 @@ namespace Ed3Tests
 		#region Cards
 
 		/// <summary>
-		/// New empty card folders in a new data folder, listed in ED3_CARD_FOLDERS.
+		/// New empty card folders in a new folder, listed in ED3_CARD_FOLDERS.
 		/// </summary>
 		private static string[] NewCards(double dCardMb, params string[] astrNames)
 		{
-			string strWork = TestSupport.NewWorkingDirectory();
-			Directory.CreateDirectory(strWork + "Temp");
+			TestSupport.UseDataFolder("ed3-datalayer");
+			string strWork = TestSupport.NewFolder();
 			string[] astrCards = new string[astrNames.Length];
 			for (int i = 0; i < astrNames.Length; i++)
 			{
