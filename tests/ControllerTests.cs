@@ -33,6 +33,7 @@ namespace Ed3Tests
 		{
 			frm = new FormRealDataController();
 			frm.Show();
+			frm.Activate();
 			OnDialog(delegate(Form f)
 			{
 				if (IsMessageBox(f, "ED3 Connect"))
@@ -117,6 +118,8 @@ namespace Ed3Tests
 		public void Dispose()
 		{
 			timerAnswer.Dispose();
+			// The port's reader would outlive the form and report each late frame in an error box.
+			Call("menuCommClose_Click");
 			frm.Dispose();
 		}
 	}

@@ -258,6 +258,7 @@ namespace Ed3Tests
 						}
 					});
 					frmAuto.Show();
+					frmAuto.Activate();
 					Find<Button>(frmAuto, "btnConnectEd3").PerformClick();
 					bool bDone = PumpUntil(() => strLog != null, 15000);
 					timer.Dispose();
@@ -326,6 +327,7 @@ namespace Ed3Tests
 				{
 					FormTestSilLabsUsb frmTest = new FormTestSilLabsUsb();
 					frmTest.Show();
+					frmTest.Activate();
 					TextBox tbLog = Find<TextBox>(frmTest, "tbLog");
 					Find<Button>(frmTest, "button1").PerformClick();
 					Assert.Equal(sim.nPort, (int)Find<NumericUpDown>(frmTest, "nudComPort").Value);

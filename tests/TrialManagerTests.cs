@@ -350,6 +350,7 @@ namespace Ed3Tests
 		{
 			TrialManagerForm frm = new TrialManagerForm(bAllowNoRecords);
 			frm.Show();
+			frm.Activate();
 			Application.DoEvents();
 			return frm;
 		}

@@ -296,6 +296,7 @@ namespace Ed3Tests
 			ctlView.Dock = DockStyle.Fill;
 			frmHost.Controls.Add(ctlView);
 			frmHost.Show();
+			frmHost.Activate();
 			Application.DoEvents();
 			return frmHost;
 		}

@@ -131,6 +131,7 @@ namespace Ed3Tests
 				timerAnswer.Start();
 				Form = new Ed2WizForm(false);
 				Form.Show();
+				Form.Activate();
 				Pump(() => bLoginAnswered && Page != null);
 				Pump(() => false, 200);
 			}
