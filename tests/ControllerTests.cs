@@ -32,8 +32,7 @@ namespace Ed3Tests
 		public Controller()
 		{
 			frm = new FormRealDataController();
-			frm.Show();
-			frm.Activate();
+			TestSupport.ShowActivated(frm);
 			OnDialog(delegate(Form f)
 			{
 				if (IsMessageBox(f, "ED3 Connect"))

@@ -257,8 +257,7 @@ namespace Ed3Tests
 							frm.Close();
 						}
 					});
-					frmAuto.Show();
-					frmAuto.Activate();
+					TestSupport.ShowActivated(frmAuto);
 					Find<Button>(frmAuto, "btnConnectEd3").PerformClick();
 					bool bDone = PumpUntil(() => strLog != null, 15000);
 					timer.Dispose();
@@ -326,8 +325,7 @@ namespace Ed3Tests
 				using (SimulatorLink sim = new SimulatorLink("--dongle --paired"))
 				{
 					FormTestSilLabsUsb frmTest = new FormTestSilLabsUsb();
-					frmTest.Show();
-					frmTest.Activate();
+					TestSupport.ShowActivated(frmTest);
 					TextBox tbLog = Find<TextBox>(frmTest, "tbLog");
 					Find<Button>(frmTest, "button1").PerformClick();
 					Assert.Equal(sim.nPort, (int)Find<NumericUpDown>(frmTest, "nudComPort").Value);

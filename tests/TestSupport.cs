@@ -33,6 +33,17 @@ namespace Ed3Tests
 		}
 
 		/// <summary>
+		/// Shows the form and activates it, as Application.Run does: under Mono, timers started
+		/// before this thread had a window (the form's own, the tests' answers) join its queue
+		/// only when a form is activated.
+		/// </summary>
+		public static void ShowActivated(System.Windows.Forms.Form form)
+		{
+			form.Show();
+			form.Activate();
+		}
+
+		/// <summary>
 		/// Runs the body on an STA thread, as a WinForms program does, and rethrows what it throws.
 		/// </summary>
 		public static void RunSta(Action body)

@@ -189,10 +189,7 @@ namespace Ed3Tests
 		{
 			Answer("OK", strPassword);
 			FormMain form = new FormMain();
-			form.Show();
-			// As Application.Run does: under Mono, timers started before this thread had a window
-			// (the start-up timer, the answers) join its queue only when a form is activated.
-			form.Activate();
+			TestSupport.ShowActivated(form);
 			Pump(() => answered.Contains("Supervisor Login") && !lastAnswered.Visible);
 			return form;
 		}

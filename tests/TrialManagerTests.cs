@@ -349,8 +349,7 @@ namespace Ed3Tests
 		private static TrialManagerForm ShowForm(bool bAllowNoRecords)
 		{
 			TrialManagerForm frm = new TrialManagerForm(bAllowNoRecords);
-			frm.Show();
-			frm.Activate();
+			TestSupport.ShowActivated(frm);
 			Application.DoEvents();
 			return frm;
 		}

@@ -295,8 +295,7 @@ namespace Ed3Tests
 			frmHost.ClientSize = ctlView.Size;
 			ctlView.Dock = DockStyle.Fill;
 			frmHost.Controls.Add(ctlView);
-			frmHost.Show();
-			frmHost.Activate();
+			TestSupport.ShowActivated(frmHost);
 			Application.DoEvents();
 			return frmHost;
 		}

@@ -130,8 +130,7 @@ namespace Ed3Tests
 				timerAnswer.Tick += AnswerDialogs;
 				timerAnswer.Start();
 				Form = new Ed2WizForm(false);
-				Form.Show();
-				Form.Activate();
+				TestSupport.ShowActivated(Form);
 				Pump(() => bLoginAnswered && Page != null);
 				Pump(() => false, 200);
 			}
