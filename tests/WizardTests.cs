@@ -354,12 +354,12 @@ namespace Ed3Tests
 		}
 
 		[Fact]
-		public void CalibrationModeKeepsTheSerialAndPin()
+		public void CalibrationModeWritesThePinDerivedFromTheSerial()
 		{
 			TestSupport.RunSta(() =>
 			{
 				string strCard = NewCards(2, "card")[0];
-				WriteCard(strCard, "1234", true, 1);
+				WriteCard(strCard, "1234", false, 1);
 
 				Wizard wiz = new Wizard(PASSWORD);
 				wiz.Analyse(0);
