@@ -393,9 +393,16 @@ namespace Ed3Tests
 		{
 			RunSta(delegate
 			{
-				using (SimulatorLink sim = new SimulatorLink("--sample 2"))
+				using (SimulatorLink sim = new SimulatorLink("--sample 1"))
 				using (Controller c = new Controller())
 				{
+					c.OnDialog(delegate(Form f)
+					{
+						if (IsMessageBox(f, "Communications Error"))
+						{
+							f.Close();
+						}
+					});
 					c.Click("menuItem2");
 					Assert.Contains(c.Get<TabPage>("tabPageDiagnostics"), c.Get<TabControl>("tabControl1").TabPages.Cast<TabPage>());
 					Assert.True(c.Get<MenuItem>("menuDiags").Visible);
@@ -406,13 +413,15 @@ namespace Ed3Tests
 					c.Command("btnDiskLogOff_Click", "Stop Disk Logging: Response confirmed");
 					c.Command("btnGetCal_Click", "*03 Download Cal Data File Received - OK");
 					c.Command("btnSetup_Click", "*04 Download Setup Data File Received - OK");
-					c.Get<NumericUpDown>("nudNewSampleRate").Value = 1;
+					c.Get<NumericUpDown>("nudNewSampleRate").Value = 3;
 					c.Command("btnSetSampleRate_Click", "*06 Upload Setup Data File Received - OK");
 					c.Command("btnSetTime_Click", "Set Time And Date: Response confirmed and validated");
 					c.Command("btnGetEd2Time_Click", "Get Time And Date: Response confirmed");
 					c.Command("btnDatabaseLoggingOn_Click", "Database Created, Logging Started");
 					c.Command("btnDatabaseLoggingOff_Click", "Database Logging Stopped");
-					c.Command("btnRtoOn_Click", "Data Rx: SR: 1,");
+					// The first frame at the new rate comes after the old watchdog period (2.5 s).
+					c.Command("btnRtoOn_Click", "Data Rx: SR: 3,");
+					Assert.True(c.Connected, "the watchdog kept the old sample rate");
 
 					bool bTimeout = c.Get<PortCtrl>("portCtrl1").TimeoutEnable;
 					c.Click("miEnableComTimeout");

@@ -1227,7 +1227,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnCmdClear.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnCmdClear.Location = new System.Drawing.Point(782, 245);
 			this.btnCmdClear.Name = "btnCmdClear";
-			this.btnCmdClear.Size = new System.Drawing.Size(56, 20);
+			this.btnCmdClear.Size = new System.Drawing.Size(56, 23);
 			this.btnCmdClear.TabIndex = 39;
 			this.btnCmdClear.Text = "Clear";
 			this.btnCmdClear.Click += new System.EventHandler(this.btnCmdClear_Click);
@@ -1334,7 +1334,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnSetTime.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnSetTime.Location = new System.Drawing.Point(28, 71);
 			this.btnSetTime.Name = "btnSetTime";
-			this.btnSetTime.Size = new System.Drawing.Size(88, 20);
+			this.btnSetTime.Size = new System.Drawing.Size(88, 23);
 			this.btnSetTime.TabIndex = 51;
 			this.btnSetTime.Text = "Set";
 			this.btnSetTime.Click += new System.EventHandler(this.btnSetTime_Click);
@@ -1371,7 +1371,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnRtoOff.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnRtoOff.Location = new System.Drawing.Point(112, 152);
 			this.btnRtoOff.Name = "btnRtoOff";
-			this.btnRtoOff.Size = new System.Drawing.Size(88, 20);
+			this.btnRtoOff.Size = new System.Drawing.Size(88, 23);
 			this.btnRtoOff.TabIndex = 64;
 			this.btnRtoOff.Text = "RTO Off";
 			this.btnRtoOff.Click += new System.EventHandler(this.btnRtoOff_Click);
@@ -1381,7 +1381,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnRtoOn.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnRtoOn.Location = new System.Drawing.Point(16, 152);
 			this.btnRtoOn.Name = "btnRtoOn";
-			this.btnRtoOn.Size = new System.Drawing.Size(88, 20);
+			this.btnRtoOn.Size = new System.Drawing.Size(88, 23);
 			this.btnRtoOn.TabIndex = 63;
 			this.btnRtoOn.Text = "RTO On";
 			this.btnRtoOn.Click += new System.EventHandler(this.btnRtoOn_Click);
@@ -1421,7 +1421,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnDiskLogOff.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDiskLogOff.Location = new System.Drawing.Point(112, 40);
 			this.btnDiskLogOff.Name = "btnDiskLogOff";
-			this.btnDiskLogOff.Size = new System.Drawing.Size(88, 20);
+			this.btnDiskLogOff.Size = new System.Drawing.Size(88, 23);
 			this.btnDiskLogOff.TabIndex = 62;
 			this.btnDiskLogOff.Text = "Disk Log Off";
 			this.btnDiskLogOff.Click += new System.EventHandler(this.btnDiskLogOff_Click);
@@ -1431,7 +1431,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnDiskLogOn.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDiskLogOn.Location = new System.Drawing.Point(16, 40);
 			this.btnDiskLogOn.Name = "btnDiskLogOn";
-			this.btnDiskLogOn.Size = new System.Drawing.Size(88, 20);
+			this.btnDiskLogOn.Size = new System.Drawing.Size(88, 23);
 			this.btnDiskLogOn.TabIndex = 61;
 			this.btnDiskLogOn.Text = "Disk Log On";
 			this.btnDiskLogOn.Click += new System.EventHandler(this.btnDiskLogOn_Click);
@@ -1457,7 +1457,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnGetCal.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnGetCal.Location = new System.Drawing.Point(16, 72);
 			this.btnGetCal.Name = "btnGetCal";
-			this.btnGetCal.Size = new System.Drawing.Size(88, 20);
+			this.btnGetCal.Size = new System.Drawing.Size(88, 23);
 			this.btnGetCal.TabIndex = 58;
 			this.btnGetCal.Text = "Get Cal";
 			this.btnGetCal.Click += new System.EventHandler(this.btnGetCal_Click);
@@ -1467,7 +1467,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnSetup.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnSetup.Location = new System.Drawing.Point(112, 72);
 			this.btnSetup.Name = "btnSetup";
-			this.btnSetup.Size = new System.Drawing.Size(88, 20);
+			this.btnSetup.Size = new System.Drawing.Size(88, 23);
 			this.btnSetup.TabIndex = 57;
 			this.btnSetup.Text = "Get Setup";
 			this.btnSetup.Click += new System.EventHandler(this.btnSetup_Click);
@@ -1511,7 +1511,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnSetSampleRate.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnSetSampleRate.Location = new System.Drawing.Point(17, 71);
 			this.btnSetSampleRate.Name = "btnSetSampleRate";
-			this.btnSetSampleRate.Size = new System.Drawing.Size(88, 20);
+			this.btnSetSampleRate.Size = new System.Drawing.Size(88, 23);
 			this.btnSetSampleRate.TabIndex = 52;
 			this.btnSetSampleRate.Text = "Set";
 			this.btnSetSampleRate.Click += new System.EventHandler(this.btnSetSampleRate_Click);
@@ -1534,7 +1534,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnGetEd2Time.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnGetEd2Time.Location = new System.Drawing.Point(16, 104);
 			this.btnGetEd2Time.Name = "btnGetEd2Time";
-			this.btnGetEd2Time.Size = new System.Drawing.Size(88, 20);
+			this.btnGetEd2Time.Size = new System.Drawing.Size(88, 23);
 			this.btnGetEd2Time.TabIndex = 56;
 			this.btnGetEd2Time.Text = "Get ED3 Time";
 			this.btnGetEd2Time.Click += new System.EventHandler(this.btnGetEd2Time_Click);
@@ -1757,7 +1757,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnDatabaseLoggingOn.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDatabaseLoggingOn.Location = new System.Drawing.Point(16, 24);
 			this.btnDatabaseLoggingOn.Name = "btnDatabaseLoggingOn";
-			this.btnDatabaseLoggingOn.Size = new System.Drawing.Size(88, 20);
+			this.btnDatabaseLoggingOn.Size = new System.Drawing.Size(88, 23);
 			this.btnDatabaseLoggingOn.TabIndex = 0;
 			this.btnDatabaseLoggingOn.Text = "Logging On";
 			this.btnDatabaseLoggingOn.Click += new System.EventHandler(this.btnDatabaseLoggingOn_Click);
@@ -1767,7 +1767,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.btnDatabaseLoggingOff.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnDatabaseLoggingOff.Location = new System.Drawing.Point(112, 24);
 			this.btnDatabaseLoggingOff.Name = "btnDatabaseLoggingOff";
-			this.btnDatabaseLoggingOff.Size = new System.Drawing.Size(88, 20);
+			this.btnDatabaseLoggingOff.Size = new System.Drawing.Size(88, 23);
 			this.btnDatabaseLoggingOff.TabIndex = 2;
 			this.btnDatabaseLoggingOff.Text = "Logging Off";
 			this.btnDatabaseLoggingOff.Click += new System.EventHandler(this.btnDatabaseLoggingOff_Click);
@@ -3739,6 +3739,8 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		private void btnRtoOn_Click(object sender, System.EventArgs e)
 		{
 			RealTimeOutput = true;
+			// The watchdog period follows the current sample rate, as when the connection is made.
+			timerBluetoothMonitor.Interval = (nSampleRate != 0) ? nSampleRate * 2500 : 10000;
 			timerBluetoothMonitor.Start();
 		}
 		private void btnRtoOff_Click(object sender, System.EventArgs e)
