@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using IxdaVo.Ed2_ManufacturersTools;
 using IxdaVo.Ed2_Tools;
@@ -20,6 +21,8 @@ namespace Ed3Tests
 		private readonly string strOldWorkingDir = Environment.GetEnvironmentVariable("ED3_WORKING_DIR");
 		private readonly Queue<string[]> answers = new Queue<string[]>();
 		private readonly List<string> answered = new List<string>();
+		// The captions in each answered window, in the same order.
+		private readonly List<string> answeredCaptions = new List<string>();
 		private Form lastAnswered;
 		private Timer timer;
 
@@ -73,6 +76,7 @@ namespace Ed3Tests
 					string[] answer = answers.Dequeue();
 					lastAnswered = form;
 					answered.Add(form.Text);
+					answeredCaptions.Add(string.Join("\n", All(form).Select(c => c.Text)));
 					foreach (Control control in All(form))
 					{
 						if (answer[1] != null && (control is TextBox || (control is ComboBox && ((ComboBox)control).DropDownStyle == ComboBoxStyle.DropDown)))
@@ -410,6 +414,7 @@ namespace Ed3Tests
 			MenuItem(form, "Exit").PerformClick();
 			Assert.True(form.IsDisposed);
 			Assert.Equal(new string[] { "Supervisor Login", "About", "Exit Warning", "Exit Warning" }, answered.ToArray());
+			Assert.Contains("Version: " + FileVersionInfo.GetVersionInfo(typeof(FormMain).Assembly.Location).FileVersion, answeredCaptions[1]);
 		}
 
 		[Fact]

@@ -287,7 +287,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 				this.btnClearActionList.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 				this.btnClearActionList.Location = new System.Drawing.Point(8, 71);
 				this.btnClearActionList.Name = "btnClearActionList";
-				this.btnClearActionList.Size = new System.Drawing.Size(40, 16);
+				this.btnClearActionList.Size = new System.Drawing.Size(40, 23);
 				this.btnClearActionList.TabIndex = 79;
 				this.btnClearActionList.Text = "Clear";
 				this.btnClearActionList.Click += new System.EventHandler(this.btnClearActionList_Click);
@@ -994,7 +994,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			{
 				// Get the help file from the root of this installation (just in case user has moved .exe)
 				HelpForm frmHelp = new HelpForm(AppDomain.CurrentDomain.BaseDirectory, 
-					Assembly.GetExecutingAssembly().GetName().Name + ".dll", "");
+					Assembly.GetExecutingAssembly().GetName().Name + ".exe", "");
 				frmHelp.ShowDialog();
 			}
 

@@ -136,7 +136,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.btnRemoveSelected.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnRemoveSelected.Location = new System.Drawing.Point(96, 284);
 			this.btnRemoveSelected.Name = "btnRemoveSelected";
-			this.btnRemoveSelected.Size = new System.Drawing.Size(104, 17);
+			this.btnRemoveSelected.Size = new System.Drawing.Size(104, 23);
 			this.btnRemoveSelected.TabIndex = 12;
 			this.btnRemoveSelected.Text = "Remove Selected";
 			this.btnRemoveSelected.Click += new System.EventHandler(this.btnRemoveSelected_Click);
@@ -147,7 +147,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.btnClearList.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnClearList.Location = new System.Drawing.Point(8, 284);
 			this.btnClearList.Name = "btnClearList";
-			this.btnClearList.Size = new System.Drawing.Size(75, 17);
+			this.btnClearList.Size = new System.Drawing.Size(75, 23);
 			this.btnClearList.TabIndex = 11;
 			this.btnClearList.Text = "Clear List";
 			this.btnClearList.Click += new System.EventHandler(this.btnClearList_Click);

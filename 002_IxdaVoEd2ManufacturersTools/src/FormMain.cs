@@ -513,7 +513,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 
 		private void miAbout_Click(object sender, System.EventArgs e)
 		{
-			HelpForm helpForm = new HelpForm(Thread.GetDomain().BaseDirectory, Assembly.GetExecutingAssembly().GetName().Name+".dll", "");
+			HelpForm helpForm = new HelpForm(Thread.GetDomain().BaseDirectory, Assembly.GetExecutingAssembly().GetName().Name+".exe", "");
 			helpForm.ShowDialog();
 		}
 
