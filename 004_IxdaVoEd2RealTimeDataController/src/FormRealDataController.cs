@@ -2913,18 +2913,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 									establishCommsForm.MiddleLabel = "ED3 Communications Established";
 									bEd2Connected = true;
 									ConfigureDisplays();
-									if(nSampleRate != 0)
-									{
-										// The watchdog period is 2500 ms per unit of sample rate,
-										// so 4 gives 10000 ms. A rate of 0 means the setup was not
-										// read, and the period falls back to 10000 ms.
-										timerBluetoothMonitor.Interval = nSampleRate * 2500;
-									}
-									else
-									{
-										timerBluetoothMonitor.Interval = 10000;
-									}
-									timerBluetoothMonitor.Start();
+									StartBluetoothMonitor();
 									EstablishCommsSequence = false;
 									// The frame that completes the connection is not parsed as
 									// data. The next frame reconfigures the displays once before
@@ -3739,9 +3728,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		private void btnRtoOn_Click(object sender, System.EventArgs e)
 		{
 			RealTimeOutput = true;
-			// The watchdog period follows the current sample rate, as when the connection is made.
-			timerBluetoothMonitor.Interval = (nSampleRate != 0) ? nSampleRate * 2500 : 10000;
-			timerBluetoothMonitor.Start();
+			StartBluetoothMonitor();
 		}
 		private void btnRtoOff_Click(object sender, System.EventArgs e)
 		{
@@ -4084,6 +4071,15 @@ namespace IxdaVo.Ed2_RealTimeDataController
 
 			}	
 	
+		}
+
+		// Starts the watchdog with a period from the current sample rate: 2500 ms per unit of
+		// sample rate, so 4 gives 10000 ms. A rate of 0 means the setup was not read, and the
+		// period falls back to 10000 ms.
+		private void StartBluetoothMonitor()
+		{
+			timerBluetoothMonitor.Interval = (nSampleRate != 0) ? nSampleRate * 2500 : 10000;
+			timerBluetoothMonitor.Start();
 		}
 
 		private void timerBluetoothMonitor_Tick(object sender, EventArgs e)

@@ -205,10 +205,12 @@ namespace IxdaVo.Ed2_Wizard
 			// they do: the buttons stay off until they have finished.
 			panelButtons.Enabled = false;
 			if (page == pageCreateFiles)
+			{
 				wizardData.NewDataFileSize = wizardData.SelectedDrive.VolumeSize;
-			// Calibration mode needs the PIN derived from the serial, which the setup page keeps.
-			if (page == pageCreateFiles && wizardData.ActionRecommended == RecomendedAction.Calibrate)
-				wizardData.FileCalibration.PinCode = wizardData.FileCalibration.CalcEd2PinCode(wizardData.FileCalibration.SerialNo);
+				// Calibration mode needs the PIN derived from the serial, which the setup page keeps.
+				if (wizardData.ActionRecommended == RecomendedAction.Calibrate)
+					wizardData.FileCalibration.PinCode = wizardData.FileCalibration.CalcEd2PinCode(wizardData.FileCalibration.SerialNo);
+			}
 			RetrievePage(page);
 			panelButtons.Enabled = true;
 			btnBack.Enabled = (stkPrevious.Count > 0);
