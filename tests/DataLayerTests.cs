@@ -97,7 +97,7 @@ namespace Ed3Tests
 			Assert.Equal(0, RealTimeDatabaseAccess.GetRealTimeConfigFileReference("CAL 4711 " + nTrialNo, ConfigType.CAL));
 			Assert.True(RealTimeConfigReference("CAL 4711 " + nTrialNo, ConfigType.CAL) > 0);
 
-			AnswerDialogs(() => new RealTimeDataBaseCreation().ReInitialiseAllDatabases(), DialogResult.Yes, lstDialogs);
+			Assert.True(AnswerDialogs(() => new RealTimeDataBaseCreation().ReInitialiseAllDatabases(), DialogResult.Yes, lstDialogs));
 			Assert.Equal(new[] { "Confirm File Deletion" }, lstDialogs);
 			Assert.Equal(new[] { strManager.Replace('\\', '/') }, Directory.GetFiles(strDir.Replace('\\', '/')));
 			Assert.Equal(0, RealTimeDatabaseAccess.GetRealTimeTrialManagerReference(tdSummary));
@@ -151,7 +151,7 @@ namespace Ed3Tests
 					Assert.Equal(3L, rdr.GetInt64(2));
 				}
 
-				AnswerDialogs(() => new DataBaseCreation().ReInitialiseAllDatabases(), DialogResult.Yes, lstDialogs);
+				Assert.True(AnswerDialogs(() => new DataBaseCreation().ReInitialiseAllDatabases(), DialogResult.Yes, lstDialogs));
 				Assert.Equal(new[] { "Confirm File Deletion" }, lstDialogs);
 				Assert.Equal(new[] { strManager.Replace('\\', '/') }, Directory.GetFiles(strDir.Replace('\\', '/')));
 				Assert.Equal(0, DatabaseAccess.GetTrialManagerReference(tdSummary));
@@ -181,19 +181,26 @@ namespace Ed3Tests
 			Assert.Empty(lstDialogs);
 
 			// A trial file that already exists is not created again; the current trial is then
-			// "Undefined", which does not exist and cannot be opened.
+			// "Undefined", which does not exist and cannot be opened, while the trial named on
+			// opening takes the rows.
 			string strTrial = "Ed3RealTimeTrialData_Twice";
 			Assert.True(RealTimeDatabaseAccess.CreateRealTimeTrialDataDatabase(strTrial));
 			Assert.False(AnswerDialogs(() => RealTimeDatabaseAccess.CreateRealTimeTrialDataDatabase(strTrial), DialogResult.OK, lstDialogs));
 			Assert.Equal("Undefined", RealTimeDatabaseAccess.CurrentRealTimeTrialName);
-			Assert.False(AnswerDialogs(() => RealTimeDatabaseAccess.OpenRealTimeTrialDataTable(strTrial), DialogResult.OK, lstDialogs));
+			Assert.True(AnswerDialogs(() => RealTimeDatabaseAccess.OpenRealTimeTrialDataTable(strTrial), DialogResult.OK, lstDialogs));
+			Assert.True(RealTimeDatabaseAccess.InsertIntoRealTimeTrialDataTable(NewRecord(DateTime.Now, 1), true));
+			Assert.True(RealTimeDatabaseAccess.CloseRealTimeTrialDataTable());
+			Assert.Equal(1, RealTimeDatabaseAccess.GetTrialRecordCount(strTrial));
+			Assert.False(AnswerDialogs(() => RealTimeDatabaseAccess.OpenRealTimeTrialDataTable("Undefined"), DialogResult.OK, lstDialogs));
 			Assert.False(AnswerDialogs(() => RealTimeDatabaseAccess.InsertIntoRealTimeTrialDataTable(NewRecord(DateTime.Now, 1), false), DialogResult.OK, lstDialogs));
 
 			// The card store: rows kept on a connection that was never opened fail.
 			Assert.True(DatabaseAccess.CreateTrialDataDatabase("Ed3TrialData_Closed"));
 			Assert.False(AnswerDialogs(() => DatabaseAccess.InsertIntoTrialDataTable(NewRecord(DateTime.Now, 1), true), DialogResult.OK, lstDialogs));
 			Assert.False(AnswerDialogs(() => DatabaseAccess.CreateTrialDataDatabase("Ed3TrialData_Closed"), DialogResult.OK, lstDialogs));
-			Assert.False(AnswerDialogs(() => DatabaseAccess.OpenTrialDataTable("Ed3TrialData_Closed"), DialogResult.OK, lstDialogs));
+			Assert.True(AnswerDialogs(() => DatabaseAccess.OpenTrialDataTable("Ed3TrialData_Closed"), DialogResult.OK, lstDialogs));
+			Assert.True(DatabaseAccess.CloseTrialDataTable());
+			Assert.False(AnswerDialogs(() => DatabaseAccess.OpenTrialDataTable("Undefined"), DialogResult.OK, lstDialogs));
 
 			Assert.Equal(6, lstDialogs.Count);
 			Assert.All(lstDialogs, s => Assert.Contains("Database Error", s));

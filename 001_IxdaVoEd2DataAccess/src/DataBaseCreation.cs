@@ -356,10 +356,10 @@ namespace IxdaVo.Ed2_DataAccess
                     MessageBoxIcon.Question)==DialogResult.Yes) 
                 {
 					// Delete all the files and subdirectories in Database directory
-                    EraseDatabaseDiskFiles(strPath);
+                    bRet = EraseDatabaseDiskFiles(strPath);
                     // The manager file is gone by now, so this rebuilds a fresh database with both
                     // tables.
-                    CheckForEd2DataBases();
+                    bRet = CheckForEd2DataBases() && bRet;
                 }
 			}
 			catch (Exception err) {

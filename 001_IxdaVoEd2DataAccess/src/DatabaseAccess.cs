@@ -280,9 +280,8 @@ namespace IxdaVo.Ed2_DataAccess
 		
 		
 		/// <summary>
-		/// strDbaseName is not used. The connection goes to the file last set by
-		/// CreateTrialDataDatabase. On success the connection is left open until
-		/// CloseTrialDataTable is called.
+		/// The connection goes to the file strDbaseName names. On success the connection is left
+		/// open until CloseTrialDataTable is called.
 		/// </summary>
 		public static bool OpenTrialDataTable (string strDbaseName)
 		{
@@ -295,7 +294,7 @@ namespace IxdaVo.Ed2_DataAccess
 				bSuccess = false;
 				
 				//Once we have created the database all we need to do is open a connection to it
-				cnEd2dBaseRun.ConnectionString = DataBaseConnection.ConnectionString (strTrialDatabaseName);
+				cnEd2dBaseRun.ConnectionString = DataBaseConnection.ConnectionString (strDbaseName);
 				try
 				{
 					cnEd2dBaseRun.Open ();
@@ -304,7 +303,7 @@ namespace IxdaVo.Ed2_DataAccess
 				catch (Exception Ex)
 				{
 					//Display message
-					strErrorMessage = "A database error has occurred opening the Trial Data table: " + strTrialDatabaseName + "\nReason:" + Ex.Message;
+					strErrorMessage = "A database error has occurred opening the Trial Data table: " + strDbaseName + "\nReason:" + Ex.Message;
 					
 					DialogResult dlgResult = MessageBox.Show (strErrorMessage, "ED3 Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					bSuccess = false;
@@ -434,7 +433,7 @@ namespace IxdaVo.Ed2_DataAccess
 					{
 						nConfigFileRef = (Int32) crCommand.ExecuteScalar ();
 					}
-					catch
+					catch (NullReferenceException)
 					{
 						nConfigFileRef = 0;
 					}
@@ -529,9 +528,9 @@ namespace IxdaVo.Ed2_DataAccess
 					strManagerFileName = DataBaseConnection.Ed2ManagerName ();
 					cnEd2dBaseManager.ConnectionString = DataBaseConnection.ConnectionString (strManagerFileName);
 				}
-				catch 
+				catch (Exception crException)
 				{
-					MessageBox.Show ("Database Access:\n\n", "Exception");
+					MessageBox.Show ("Database Access:\n\n" + crException.Message, "Exception");
 				}
 			}
 		}

@@ -164,6 +164,8 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 				if (CreateRealTimeConfigFilesTable() == false)
 					bOk = false;
 			}
+			else
+				bOk = false;
 
 			return bOk;
 		}
@@ -415,10 +417,10 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					MessageBoxIcon.Question) == DialogResult.Yes)
 				{
 					// Delete all subdirectories and disk files in WDCT
-					EraseDatabaseDiskFiles(strDir);
+					bOk = EraseDatabaseDiskFiles(strDir);
 
 					// Recreate all databases
-					CheckForEd2RealTimeDataBases();
+					bOk = CheckForEd2RealTimeDataBases() && bOk;
 				}
 			}
 			catch (Exception exException)

@@ -51,9 +51,9 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 
 					cnEd2dBaseManager.ConnectionString = RealTimeDataBaseConnection.RealTimeConnectionString(strRealTimeManagerFileName);
 				}
-				catch
+				catch (Exception myException)
 				{
-					MessageBox.Show("RealTimeDatabaseAccess:Constructor\n\n", "Exception");
+					MessageBox.Show("RealTimeDatabaseAccess:Constructor\n\n" + myException.Message, "Exception");
 				}
 			}
 		}
@@ -523,9 +523,9 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 			{
 				bool bOperationSuccessful = false;
 
-				// The connection is built from the stored current trial name, as set by
-				// CreateRealTimeTrialDataDatabase or CurrentRealTimeTrialName.
-				cnEd2dBaseRun.ConnectionString = RealTimeDataBaseConnection.RealTimeConnectionString(strRealTimeTrialDatabaseName);
+				// The connection is built from the given trial name, whatever the stored current
+				// trial name is.
+				cnEd2dBaseRun.ConnectionString = RealTimeDataBaseConnection.RealTimeConnectionString(strDbaseName);
 				try
 				{
 					// The connection is left open on success. It stays open until
@@ -536,7 +536,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 				}
 				catch (Exception myException)
 				{
-					string strErrMsg = "A database error has occurred opening the Real Time Trial Data table: " + strRealTimeTrialDatabaseName + "\nReason:" + myException.Message;
+					string strErrMsg = "A database error has occurred opening the Real Time Trial Data table: " + strDbaseName + "\nReason:" + myException.Message;
 					MessageBox.Show(strErrMsg, "ED3 Real Time Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					bOperationSuccessful = false;
 				}
@@ -680,7 +680,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						// result is 0. If there are duplicates, the first row returned is used.
 						nCount = (int)cmdText.ExecuteScalar();
 					}
-					catch
+					catch (NullReferenceException)
 					{
 						nCount = 0;
 					}
