@@ -284,6 +284,47 @@ namespace Ed3Tests
 		}
 
 		[Fact]
+		public void Capture_DoesNotStart_WhenTheTrialCannotBeStored()
+		{
+			RunSta(delegate
+			{
+				// An ED3 whose calibration has no serial number, then a store without its
+				// configuration table: each is reported, and the capture stays off.
+				foreach (string[] arrCase in new string[][] { new[] { "0000", "Database Logging" }, new[] { "1234", "ED3 Real Time Database Error" } })
+				{
+					using (SimulatorLink sim = new SimulatorLink("--serial " + arrCase[0]))
+					using (Controller c = new Controller())
+					{
+						bool bBox = false;
+						c.OnDialog(delegate(Form f)
+						{
+							if (IsMessageBox(f, arrCase[1]))
+							{
+								bBox = true;
+								f.Close();
+							}
+						});
+						c.Connect();
+						if (arrCase[0] == "1234")
+						{
+							using (SqliteConnection cn = OpenManager())
+							using (SqliteCommand cmd = new SqliteCommand("DROP TABLE RealTimeConfigFiles", cn))
+							{
+								cmd.ExecuteNonQuery();
+							}
+						}
+						c.Call("btnStartCapture_Click");
+						Assert.True(bBox, arrCase[0] + ": no " + arrCase[1]);
+						Assert.Equal("Recording Off", c.Get<StatusBarPanel>("sbpRecodingStatus").Text);
+						Assert.True(c.Get<Button>("btnStartCapture").Enabled);
+						Assert.True(c.Get<CheckBox>("cbPreviewData").Enabled);
+					}
+				}
+				Assert.True(new RealTimeDataBaseCreation().CheckForEd2RealTimeDataBases());
+			});
+		}
+
+		[Fact]
 		public void ChangeSetup_WritesTheNewSetup_AndTheReconnectReadsItBack()
 		{
 			RunSta(delegate

@@ -469,7 +469,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		// Create new database files when a start capture command is issued
 		private bool StartNewTrialDatabase( DateTime dtStart)
 		{
-			bool bOk;
+			bool bOk = true;
 
 			// Parameters for the trial
 			if( calFile.SerialNo == "0000" )
@@ -540,7 +540,6 @@ namespace IxdaVo.Ed2_RealTimeDataController
 						if(RealTimeDatabaseAccess.CreateRealTimeTrialDataDatabase(strDataFileName))
 						{
 							//Built OK
-							bOk = true;
 							tdSummary.DataFileRef=strDataFileName;
 							if(bOk)
 							{
@@ -2207,11 +2206,11 @@ namespace IxdaVo.Ed2_RealTimeDataController
 					// which are the most recent, once the text passes 20000.
 					if(rtbCmd.Text.Length > 20000)
 					{
-						// Cut has no effect on a read-only box, hence the temporary change. Cut
-						// also puts the removed text on the clipboard.
+						// The old part is removed while the box is writable, without touching the
+						// clipboard.
 						rtbCmd.ReadOnly = false;
 						rtbCmd.Select(10000, rtbCmd.Text.Length - 10000);
-						rtbCmd.Cut();
+						rtbCmd.SelectedText = "";
 						rtbCmd.ReadOnly = true;
 					}
 					string strFormat = DateTime.Now.ToLongTimeString() + ": ";
@@ -3268,7 +3267,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 						{
 							eState = State.Idle;
 							throw new ApplicationException("Request Command not implemented or unknown: " +
-								eState.ToString());
+								eNewState.ToString());
 						}
 				}                
 			}
@@ -3458,10 +3457,10 @@ namespace IxdaVo.Ed2_RealTimeDataController
 
 					default :
 						{
-							eState = State.Idle;
 							WriteToLogInvoker(
 								"Timeout: Request state not implemented or unknown: " + eState.ToString() +
 								": " + strErrorMsg, CommType.All);
+							eState = State.Idle;
 							break;
 						}
 
@@ -3618,9 +3617,9 @@ namespace IxdaVo.Ed2_RealTimeDataController
 					}
 					default :
 					{
-						eState = State.Idle;
 						WriteToLogInvoker(
 							"Error: Request state not implemented or unknown: " + eState.ToString() + ": " + strErrorMsg, CommType.All);
+						eState = State.Idle;
 						break;
 					}
 				}
@@ -3651,7 +3650,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			{
 				// Data received - restart the connection monitor
 				timerBluetoothMonitor.Stop();
-				if(bEd2Connected)
+				if(bEd2Connected && RealTimeOutput)
 				{
 					timerBluetoothMonitor.Start();
 				}
@@ -3911,7 +3910,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		{
 			get
 			{
-				return cbLoggingOn.Checked;
+				return cbDatabaseLoggingOn.Checked;
 			}
 			set
 			{
@@ -3970,6 +3969,12 @@ namespace IxdaVo.Ed2_RealTimeDataController
                     // DatabaseLogging resets dtCaptureStart, so only records from this second on
                     // are stored. Preview is switched off first.
                     DatabaseLogging = true;
+                    if (!DatabaseLogging)
+                    {
+                        // No trial database to store into, so the capture does not start.
+                        cbPreviewData.Enabled = true;
+                        return;
+                    }
                     btnStartCapture.Enabled = false;
                     btnEstablishComms.Enabled = false;
                     btnSetNewSampleRate.Enabled = false;
@@ -3986,7 +3991,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			}
 			catch(Exception except)
 			{
-				DiskLogging = false;
+				DatabaseLogging = false;
 				MessageBox.Show(except.Message, "Start Capture");
 			}
 		}
@@ -4156,7 +4161,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 
 		private void miManualComms_Click(object sender, System.EventArgs e)
 		{
-			if(miAutoComms.Checked)
+			if(sender == miManualComms)
 			{
 				miAutoComms.Checked = false;
 				miManualComms.Checked = true;
