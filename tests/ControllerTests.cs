@@ -2,6 +2,7 @@
 // and menu items against the ED3 and dongle simulator (SimulatorLink, in SerialTests.cs).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -329,6 +330,8 @@ namespace Ed3Tests
 		{
 			RunSta(delegate
 			{
+				// A locale that writes a decimal comma: the alarm levels keep their decimal point.
+				System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 				using (SimulatorLink sim = new SimulatorLink("--sample 1"))
 				using (Controller c = new Controller())
 				{
@@ -342,8 +345,11 @@ namespace Ed3Tests
 					});
 					Control setup = c.Get<Control>("modifySetupControl");
 					setup.Controls.Find("tbSampleTime", true)[0].Text = "3";
+					setup.Controls.Find("tbTotalDoseAlarmLevel", true)[0].Text = "123.4";
 					c.Call("btnSetNewSampleRate_Click");
 					Assert.True(c.Until(() => c.Text("tbSampleRate") == "3" && c.Connected, 10000), "no reconnect with the new setup");
+					Assert.Equal("123.4", setup.Controls.Find("tbTotalDoseAlarmLevel", true)[0].Text);
+					Assert.Equal("100.0", setup.Controls.Find("tbTotalDoseRateAlarmLevel", true)[0].Text);
 					ListView lvData = (ListView)c.Get<Control>("viewControl1").Controls.Find("lvData", true)[0];
 					Assert.True(c.Until(() => lvData.Items.Count > 0), "no frame after the change");
 					Assert.Equal("3", lvData.Items[0].SubItems[1].Text);

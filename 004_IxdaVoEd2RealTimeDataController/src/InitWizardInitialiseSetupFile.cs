@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 
@@ -119,8 +120,8 @@ namespace IxdaVo.Ed2_RealTimeDataController
                         // becomes "12.3" and is stored as "123". No leading zeros are added here,
                         // although EnableControl reads the value back assuming the point belongs
                         // after the sixth character.
-                        setupFile.TotalDoseAlarmLevel = double.Parse(tbTotalDoseAlarmLevel.Text).ToString("F1").Replace(".", "");
-                        setupFile.TotalDoseRateAlarmLevel = double.Parse(tbTotalDoseRateAlarmLevel.Text).ToString("F1").Replace(".", "");
+                        setupFile.TotalDoseAlarmLevel = double.Parse(tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture).ToString("F1", CultureInfo.InvariantCulture).Replace(".", "");
+                        setupFile.TotalDoseRateAlarmLevel = double.Parse(tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture).ToString("F1", CultureInfo.InvariantCulture).Replace(".", "");
                     }
                     catch
                     {
@@ -1027,9 +1028,9 @@ namespace IxdaVo.Ed2_RealTimeDataController
 
                 try
                 {
-                    // The double.Parse calls use the current culture, so the accepted decimal
-                    // separator depends on the machine's locale.
-                    if ((double.Parse(this.tbTotalDoseAlarmLevel.Text) < 0) || (double.Parse(this.tbTotalDoseAlarmLevel.Text) > 999999.9))
+                    // The levels are read with a decimal point, as EnableControl shows them,
+                    // whatever the machine's locale.
+                    if ((double.Parse(this.tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture) < 0) || (double.Parse(this.tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture) > 999999.9))
                     {
                         strValidationErrors = strValidationErrors + "\nTotal Dose Alarm Level must be between 0 and 999999.9";
                         bValid = false;
@@ -1043,7 +1044,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 
                 try
                 {
-                    if ((double.Parse(this.tbTotalDoseRateAlarmLevel.Text) < 0) || (double.Parse(this.tbTotalDoseRateAlarmLevel.Text) > 99999.9))
+                    if ((double.Parse(this.tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture) < 0) || (double.Parse(this.tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture) > 99999.9))
                     {
                         strValidationErrors = strValidationErrors + "\nTotal Dose Rate Alarm Level must be between 0 and 99999.9";
                         bValid = false;
@@ -1131,7 +1132,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
             }
             else
             {
-                this.gbAlarms.Enabled = true;
+                this.gbAlarms.Enabled = false;
 
             }
         }
