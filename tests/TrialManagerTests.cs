@@ -112,6 +112,16 @@ namespace Ed3Tests
 					ListView lvData = Find<ListView>(frm, "lvData");
 					Assert.Equal(12, lvData.Items.Count);
 					Assert.Equal("1000", lvData.Items[5].SubItems[2].Text);
+
+					// A trial longer than a page whose file has gone: the next page shows the
+					// placeholder, not the rows of the page before.
+					Select(frm, FindTrialNode(frm, tmStored.TrialNo).Parent);
+					((TrialDataSummary)FindTrialNode(frm, tmStored.TrialNo).Tag).NoOfDataRecords = 9000;
+					Select(frm, FindTrialNode(frm, tmStored.TrialNo));
+					File.Delete(DataFile(tmStored));
+					Find<TabControl>(frm, "tcViews").SelectedIndex = 3;
+					AnswerDialogs(() => Find<Button>(frm, "btnNext").PerformClick(), (f) => f.DialogResult = DialogResult.OK);
+					Assert.Equal("No Data Found", ((ListViewItem)Assert.Single(lvData.Items)).Text);
 				}
 			});
 		}
@@ -250,6 +260,16 @@ namespace Ed3Tests
 					});
 					Assert.Equal(new[] { "Report Generator", "Session Data Range Validation Error" }, lstCaptions);
 					Assert.False(File.Exists(strFile));
+
+					// A trial of more than a million records opens with its whole row range.
+					((TrialDataSummary)FindTrialNode(frm, tmStored.TrialNo).Tag).NoOfDataRecords = 1000001;
+					decimal dEndRow = 0;
+					AnswerDialogs(() => MenuItem(frm, 1).PerformClick(), (f) =>
+					{
+						dEndRow = Find<NumericUpDown>(f, "nudEndRow").Value;
+						Find<Button>(f, "btnCancel").PerformClick();
+					});
+					Assert.Equal(1000001, dEndRow);
 				}
 			});
 		}

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using IxdaVo.Ed2_DataAccess;
@@ -113,6 +115,11 @@ namespace Ed3Tests
 			TextualDataView view = new TextualDataView();
 			using (Form frmHost = Host(view))
 			{
+				// With no trial shown the button opens nothing.
+				List<string> lstSeen = new List<string>();
+				AnswerDialogs(() => Click(view, "btnEditEnabledRows"), lstSeen, DialogResult.No, "", null);
+				Assert.Empty(lstSeen);
+
 				view.DoserateUnits("uSv/h");
 				view.EnableView(tm, ds, true);
 				Assert.Equal("20.000 uSv/h", Find(view, "tbMaxDoserateP1").Text);
@@ -120,8 +127,14 @@ namespace Ed3Tests
 				Assert.Equal("9.000 uSv/h", Find(view, "tbMaxDoserateP2").Text);
 				Assert.Equal((12.0 / 360).ToString("F3") + " uSv", Find(view, "tbTotalDoseP2").Text);
 				Assert.Equal("1 Rows Disabled", Find(view, "tbNoDisabled").Text);
+
+				// Sorted by P1 count the disabled record 2 is the last row: it is the one greyed,
+				// in its text and Enabled cells.
+				frmHost.ClientSize = new Size(1200, 300);
+				DataGrid grid = (DataGrid)Find(view, "dataGrid1");
+				((DataView)((CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember]).List).Sort = "[P1 Count] ASC";
+				Assert.Equal(new[] { false, true, true }, new[] { Greyed(grid, 1, 3), Greyed(grid, 2, 3), Greyed(grid, 2, 10) });
 				string strPassword = Environment.GetEnvironmentVariable("ED3_SUPERVISOR_PASSWORD");
-				List<string> lstSeen = new List<string>();
 
 				if (!IxdaVo.Ed2_Utilities.Security.CheckCookie(true))
 				{
@@ -144,6 +157,30 @@ namespace Ed3Tests
 				// Enable All, then Cancel: the store keeps its flags.
 				AnswerDialogs(() => Click(view, "btnEditEnabledRows"), lstSeen, DialogResult.Yes, strPassword, "btnEnableAll");
 				Assert.Equal(3, new TrialDataSet(tm, true).RetrieveData());
+				Assert.Equal("3 Rows Disabled", Find(view, "tbNoDisabled").Text);
+			}
+		}
+
+		[Fact]
+		public void TextualDataEditViewFlagsSelectedRowChangesAndIdlesAfterReset()
+		{
+			TrialDataSummary tm = StoreRealTimeTrial();
+			TextualDataEditView view = new TextualDataEditView();
+			using (Form frmHost = Host(view))
+			{
+				view.EnableView(tm, true);
+				view.LoadData();
+				((DataGrid)Find(view, "dataGrid1")).Select(1);
+				Click(view, "btnDisableSelected");
+				Assert.Equal("1 Rows Disabled", Find(view, "tbNoDisabled").Text);
+				Assert.True(view.DataModified);
+
+				// After a reset the buttons do nothing until the next load.
+				view.ResetView();
+				Click(view, "btnEnableNone");
+				view.EnableView(tm, true);
+				view.LoadData();
+				Click(view, "btnEnableNone");
 				Assert.Equal("3 Rows Disabled", Find(view, "tbNoDisabled").Text);
 			}
 		}
@@ -195,6 +232,14 @@ namespace Ed3Tests
 				// The marker goes to the first enabled record that is not earlier than the time.
 				view.TickDt(dtStart.AddSeconds(15));
 				Assert.Equal(2, chart.ConstantLines[0].Value);
+
+				// Dose rates near zero (sensitivities of 100) leave the user dose rates large:
+				// the Y axis scales to them.
+				tm.P1Sensitivity = tm.P2Sensitivity = 100;
+				ds.RetrieveData();
+				Click(view, "btnCPS");
+				Click(view, "btnDose");
+				Assert.True(chart.AxisY.AutoScale);
 			}
 			AssertNoValuesMessage(new RealTimeGraphicalDataView(), v => ((RealTimeGraphicalDataView)v).EnableView(tm, DisableAllRecords(tm)));
 		}
@@ -213,6 +258,19 @@ namespace Ed3Tests
 			using (Form frmHost = Host(view))
 				AnswerDialogs(() => fnEnable(view), lstSeen, DialogResult.OK, null, null);
 			Assert.Equal(new[] { "ED3 Graph Generator" }, lstSeen);
+		}
+
+		/// <summary>
+		/// Whether the grid paints the cell with the grey background of a disabled row.
+		/// </summary>
+		private static bool Greyed(DataGrid grid, int nRow, int nColumn)
+		{
+			Rectangle rcCell = grid.GetCellBounds(nRow, nColumn);
+			using (Bitmap bmp = new Bitmap(grid.Width, grid.Height))
+			{
+				grid.DrawToBitmap(bmp, new Rectangle(0, 0, grid.Width, grid.Height));
+				return bmp.GetPixel(rcCell.Left + 3, rcCell.Top + 3).ToArgb() == Color.Gainsboro.ToArgb();
+			}
 		}
 
 		private static object[] Column(Chart chart, int nColumn)

@@ -57,7 +57,8 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
                 summaryDataView2.EnableData(tmDataIn);
 
                 nudStartRow.Value = 1;
-                // Assigning a record count above the control's maximum of 1000000 throws.
+                // A record count above the designer's maximum of 1000000 raises both maxima to it.
+                nudStartRow.Maximum = nudEndRow.Maximum = Math.Max(nudEndRow.Maximum, tmData.NoOfDataRecords);
                 nudEndRow.Value = tmData.NoOfDataRecords;
 
                 dtpStartDate.Value = tmData.FirstRecordDateTime.Date;

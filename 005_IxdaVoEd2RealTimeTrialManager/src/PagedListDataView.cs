@@ -410,16 +410,15 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
       nTotalDetrEntries = tmData.NoOfDataRecords;
 
       panelListControl.Enabled = true;
+      lvData.BeginUpdate();
+      lvData.Clear();
+      lvData.Columns.Add("Row",36, System.Windows.Forms.HorizontalAlignment.Center);
+      lvData.Columns.Add("Time & Date",125, System.Windows.Forms.HorizontalAlignment.Center);
+      lvData.Columns.Add("Counts",76, System.Windows.Forms.HorizontalAlignment.Right);
+      lvData.Columns.Add("cps",76, System.Windows.Forms.HorizontalAlignment.Right);
+      lvData.Columns.Add("Doserate (uSv/h)",96, System.Windows.Forms.HorizontalAlignment.Right);
       if(tmdBase.GetPagedDetectorRunDetails(rdPage, detrL))
       {
-       lvData.BeginUpdate();
-       lvData.Clear();
-       lvData.Columns.Add("Row",36, System.Windows.Forms.HorizontalAlignment.Center);
-       lvData.Columns.Add("Time & Date",125, System.Windows.Forms.HorizontalAlignment.Center);
-       lvData.Columns.Add("Counts",76, System.Windows.Forms.HorizontalAlignment.Right);
-       lvData.Columns.Add("cps",76, System.Windows.Forms.HorizontalAlignment.Right);
-       lvData.Columns.Add("Doserate (uSv/h)",96, System.Windows.Forms.HorizontalAlignment.Right);
-
        foreach(Ed2_Tools.DataRecord detr in detrL)
        {
         System.Windows.Forms.ListViewItem lv = new System.Windows.Forms.ListViewItem(detr.RecordNo.ToString());

@@ -30,10 +30,10 @@ namespace IxdaVo.Ed2_ViewControls
 				{
 					DataRowView dr = (DataRowView)source.Current;
 
-					// Reads column 6 of the underlying table as the row's enable flag, so that
-					// column must hold a bool. rowNum indexes the table's Rows, not the view, so
-					// the shading matches the grid only while the two orders agree.
-					bool bChecked = (bool)dr.DataView.Table.Rows[rowNum][6];
+					// Reads column 6 of the grid's row in the view as the row's enable flag, so
+					// that column must hold a bool. rowNum indexes the view, so a sorted grid
+					// shades the rows it shows.
+					bool bChecked = (bool)dr.DataView[rowNum][6];
 
 					if (rowNum == source.Position)
 					{

@@ -37,9 +37,9 @@ namespace IxdaVo.Ed2_ViewControls
 				{
 					DataRowView dr = (DataRowView)source.Current;
 
-					// Column 6 of the underlying table is the enable flag and must hold a bool.
-					// rowNum indexes the table's Rows, not the view.
-					bool bChecked = (bool)dr.DataView.Table.Rows[rowNum][6];
+					// Column 6 of the grid's row in the view is the enable flag and must hold a
+					// bool. rowNum indexes the view, as the grid does.
+					bool bChecked = (bool)dr.DataView[rowNum][6];
 
 					//
 					// if row the row is selected, highlight the colour to RoyalBlue

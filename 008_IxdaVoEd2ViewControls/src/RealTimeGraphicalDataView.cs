@@ -477,7 +477,7 @@ namespace IxdaVo.Ed2_ViewControls
 									// exception.
 									line1data.Add( dataTrial.P1_CPS/dUserCf1);
 									line2data.Add( dataTrial.P2_CPS/dUserCf2);
-									if(dataTrial.P1_Doserate > 0.99 || dataTrial.P2_Doserate > 0.99 )
+									if(dataTrial.P1_CPS/dUserCf1 > 0.99 || dataTrial.P2_CPS/dUserCf2 > 0.99 )
 										bNoValues = false;
 									break;
 							}

@@ -347,12 +347,12 @@ namespace IxdaVo.Ed2_ViewControls
         ***********************************************************/
         public void ResetView()
         {
-            // The loaded data set is kept, but the view is unbound and the summary boxes are
-            // cleared.
+            // The loaded data set is kept, but the view is unbound, its buttons are disabled
+            // until the next load and the summary boxes are cleared.
             currentTmData = null;
             dataGrid1.DataSource = null;
             dataGrid1.Enabled = false;
-            panelButtons.Enabled = true;
+            panelButtons.Enabled = false;
             
             tbTotalDoseP1.Text = "";
             tbMaxDoserateP1.Text = "";
@@ -619,8 +619,8 @@ namespace IxdaVo.Ed2_ViewControls
                 }
             }
             
-            bDataModified = true;
             ReDrawDataGrid();
+            bDataModified = true;
             this.Cursor = Cursors.Default;
         }
 

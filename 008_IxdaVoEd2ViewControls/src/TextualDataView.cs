@@ -747,9 +747,11 @@ namespace IxdaVo.Ed2_ViewControls
 
         private void btnEditEnabledRows_Click(object sender, System.EventArgs e)
         {
-            // A supervisor session is checked first. Otherwise the user is offered a login, and
-            // the editor opens only if they answer Yes and then authenticate. Any other outcome
-            // leaves the data untouched.
+            // With no trial shown there is nothing to edit. Otherwise a supervisor session is
+            // checked first, else the user is offered a login, and the editor opens only if they
+            // answer Yes and then authenticate. Any other outcome leaves the data untouched.
+            if (currentTrialDataSet == null)
+                return;
             if (Ed2_Utilities.Security.CheckCookie(true))
                 EditEnabledDataRows();
             else
