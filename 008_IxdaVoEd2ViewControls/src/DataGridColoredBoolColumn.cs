@@ -37,15 +37,15 @@ namespace IxdaVo.Ed2_ViewControls
 
 					if (rowNum == source.Position)
 					{
-						backBrush = new SolidBrush(Color.RoyalBlue);
+						backBrush = Brushes.RoyalBlue;
 
 						if (false == bChecked)
 						{
-							foreBrush = new SolidBrush(Color.Gray);
+							foreBrush = Brushes.Gray;
 						}
 						else
 						{
-							foreBrush = new SolidBrush(Color.White);
+							foreBrush = Brushes.White;
 						}
 					}
 					else
@@ -53,8 +53,8 @@ namespace IxdaVo.Ed2_ViewControls
 						// Enabled rows that are not selected keep the brushes the grid passed in.
 						if (false == bChecked)
 						{
-							backBrush = new SolidBrush(Color.Gainsboro);
-							foreBrush = new SolidBrush(Color.Gray);
+							backBrush = Brushes.Gainsboro;
+							foreBrush = Brushes.Gray;
 			
 						}
 					}

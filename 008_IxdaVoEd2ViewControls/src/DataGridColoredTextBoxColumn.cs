@@ -46,15 +46,15 @@ namespace IxdaVo.Ed2_ViewControls
 					//
 					if (rowNum == source.Position)
 					{
-						backBrush = new SolidBrush(Color.RoyalBlue);
+						backBrush = Brushes.RoyalBlue;
 
 						if (false == bChecked)
 						{
-							foreBrush = new SolidBrush(Color.Gray);
+							foreBrush = Brushes.Gray;
 						}
 						else
 						{
-							foreBrush = new SolidBrush(Color.White);
+							foreBrush = Brushes.White;
 						}
 					}
 					else
@@ -63,8 +63,8 @@ namespace IxdaVo.Ed2_ViewControls
 						// grid's default brushes.
 						if (false == bChecked)
 						{
-							backBrush = new SolidBrush(Color.Gainsboro);
-							foreBrush = new SolidBrush(Color.Gray);
+							backBrush = Brushes.Gainsboro;
+							foreBrush = Brushes.Gray;
 						}
 					}
 				}

@@ -553,13 +553,13 @@ namespace IxdaVo.Ed2_ViewControls
 			// set user factor
 			try
 			{
-				// If parsing fails, only the text box is reset. The factor keeps its previous
-				// value, which starts at 1.
+				// If parsing fails, the text box and the factor are reset to 1.
 				dUserCf1 = double.Parse(tbUserCf1.Text);
 			}
 			catch
 			{
 				tbUserCf1.Text = "1.000";
+				dUserCf1 = 1d;
 			}
 			try
 			{
@@ -568,6 +568,7 @@ namespace IxdaVo.Ed2_ViewControls
 			catch
 			{
 				tbUserCf2.Text = "1.000";
+				dUserCf2 = 1d;
 			}
 			SetGraphType = RtGraphType.UserDose;
 		}
