@@ -181,11 +181,17 @@ namespace IxdaVo.Ed2_ViewControls
 			cmdUpdateData.Parameters.AddWithValue("@RecordNo", rdr.Record_No);
 		
 
-			// Returns 1 if any row matched and 0 otherwise. A database error goes to the caller.
-			if (cmdUpdateData.ExecuteNonQuery() > 0)
-			{		
-				nRows = nRows + 1;
+			// Returns 1 if any row matched and 0 otherwise. Any database error is swallowed and
+			// also gives 0.
+			try
+			{
+				if (cmdUpdateData.ExecuteNonQuery() > 0)
+				{		
+					nRows = nRows + 1;
+				}
 			}
+			catch
+			{}
 
 			return nRows;
 		}
@@ -207,10 +213,15 @@ namespace IxdaVo.Ed2_ViewControls
 			cmdUpdateData.Parameters.AddWithValue("@RecordNo", rdr.Record_No);
 		
 
-			if (cmdUpdateData.ExecuteNonQuery() > 0)
-			{		
-				nRows = nRows + 1;
+			try
+			{
+				if (cmdUpdateData.ExecuteNonQuery() > 0)
+				{		
+					nRows = nRows + 1;
+				}
 			}
+			catch
+			{}
 
 			return nRows;
 		}
