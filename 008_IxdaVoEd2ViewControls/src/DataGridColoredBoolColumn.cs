@@ -30,22 +30,22 @@ namespace IxdaVo.Ed2_ViewControls
 				{
 					DataRowView dr = (DataRowView)source.Current;
 
-					// Reads column 6 of the underlying table as the row's enable flag, so that
-					// column must hold a bool. rowNum indexes the table's Rows, not the view, so
-					// the shading matches the grid only while the two orders agree.
-					bool bChecked = (bool)dr.DataView.Table.Rows[rowNum][6];
+					// Reads column 6 of the grid's row in the view as the row's enable flag, so
+					// that column must hold a bool. rowNum indexes the view, so a sorted grid
+					// shades the rows it shows.
+					bool bChecked = (bool)dr.DataView[rowNum][6];
 
 					if (rowNum == source.Position)
 					{
-						backBrush = new SolidBrush(Color.RoyalBlue);
+						backBrush = Brushes.RoyalBlue;
 
 						if (false == bChecked)
 						{
-							foreBrush = new SolidBrush(Color.Gray);
+							foreBrush = Brushes.Gray;
 						}
 						else
 						{
-							foreBrush = new SolidBrush(Color.White);
+							foreBrush = Brushes.White;
 						}
 					}
 					else
@@ -53,8 +53,8 @@ namespace IxdaVo.Ed2_ViewControls
 						// Enabled rows that are not selected keep the brushes the grid passed in.
 						if (false == bChecked)
 						{
-							backBrush = new SolidBrush(Color.Gainsboro);
-							foreBrush = new SolidBrush(Color.Gray);
+							backBrush = Brushes.Gainsboro;
+							foreBrush = Brushes.Gray;
 			
 						}
 					}
