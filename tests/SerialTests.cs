@@ -318,6 +318,105 @@ namespace Ed3Tests
 		}
 
 		[Fact]
+		public void FormPairConnection_DropsWhatAStreamingEd3Sends_UntilTheDiscardWaitEnds()
+		{
+			RunSta(delegate
+			{
+				using (SimulatorLink sim = new SimulatorLink("--paired"))
+				using (PortCtrl port = new PortCtrl())
+				{
+					// The ED3 is left streaming through its paired dongle.
+					List<PortEventArgs> lst = Collect(port);
+					port.PortNo = (short)sim.nPort;
+					Assert.True(port.OpenPort());
+					port.OutputToPort("#10:00BE\r");
+					Assert.True(WaitFor(lst, a => a.msgType == MsgType.Cmd && a.strResponse.StartsWith("*10,"), 3000), "no data frame");
+					port.ClosePort();
+					Thread.Sleep(300);
+
+					FormPairConnection frmPair = new FormPairConnection();
+					TextBox tbLog = Find<TextBox>(frmPair, "tbLog");
+					TestSupport.ShowActivated(frmPair);
+					Find<Button>(frmPair, "btnPairEd3").PerformClick();
+					bool bSent = PumpUntil(() => tbLog.Text.Contains("Tx:"), 8000);
+					string strLog = tbLog.Text;
+					frmPair.Close();
+					frmPair.Dispose();
+					Assert.True(bSent, "nothing sent");
+					Assert.Contains("Discarding data (4)...*10,", strLog);
+					// Newest first: the first command comes after the end of the wait.
+					Assert.InRange(strLog.LastIndexOf("Tx:"), 0, strLog.IndexOf("Discarding data complete"));
+				}
+			});
+		}
+
+		[Fact]
+		public void FormPairConnection_ReportsAnEd3ThatNeverAnswers_AndCanPairAgain()
+		{
+			RunSta(delegate
+			{
+				using (SimulatorLink sim = new SimulatorLink("--dongle --silent"))
+				{
+					FormPairConnection frmPair = new FormPairConnection();
+					Button btnPair = Find<Button>(frmPair, "btnPairEd3");
+					string strLog = null;
+					System.Windows.Forms.Timer timer = Answer(delegate(Form frm)
+					{
+						if (frm is FormDevices)
+						{
+							Find<Button>(frm, "btnOK").PerformClick();
+						}
+						else if (IsMessageBox(frm, "ED3 Discovery"))
+						{
+							strLog = Find<TextBox>(frmPair, "tbLog").Text;
+							frm.Close();
+						}
+					});
+					TestSupport.ShowActivated(frmPair);
+					btnPair.PerformClick();
+					bool bDone = PumpUntil(() => strLog != null, 30000);
+					timer.Dispose();
+					frmPair.Dispose();
+					Assert.True(bDone, "no result box");
+					Assert.Contains("AutoConnect Enabled 00ED30001234", strLog);
+					Assert.Contains("No response from ED3 dongle", strLog);
+					Assert.True(btnPair.Enabled, "Pair ED3 stays disabled");
+				}
+			});
+		}
+
+		[Fact]
+		public void FormPairConnection_WithNoDongleOrNoPort_StartsNothing_AndCanBeTriedAgain()
+		{
+			RunSta(delegate
+			{
+				FormPairConnection frmPair = new FormPairConnection();
+				Button btnPair = Find<Button>(frmPair, "btnPairEd3");
+				TextBox tbLog = Find<TextBox>(frmPair, "tbLog");
+				TestSupport.ShowActivated(frmPair);
+				try
+				{
+					Environment.SetEnvironmentVariable("ED3_DONGLES", null);
+					btnPair.PerformClick();
+					Assert.True(btnPair.Enabled, "no dongle: Pair ED3 stays disabled");
+
+					// A dongle whose port cannot be opened: there is no COM39 link.
+					Environment.SetEnvironmentVariable("ED3_DONGLES", "39");
+					btnPair.PerformClick();
+					PumpUntil(() => tbLog.Text.Contains("Data not sent"), 4000);
+					Assert.True(btnPair.Enabled);
+					Assert.StartsWith("Error: ", Find<Label>(frmPair, "lblMsg").Text);
+					Assert.DoesNotContain("Data not sent", tbLog.Text);
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("ED3_DONGLES", null);
+					frmPair.Dispose();
+				}
+			});
+		}
+
+		[Fact]
 		public void FormTestSilLabsUsb_FindsTheDongle_AndShowsItsReplies()
 		{
 			RunSta(delegate

@@ -267,6 +267,11 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 IncrementProgressBar();
                
                 OpenSerialPort();
+                // A port that did not open has been reported, and the sequence is not started.
+                if (serialPort1.IsOpen == false)
+                {
+                    return;
+                }
                 WriteToLog("Checking for no data comms (discarding data)");
                 nDiscardTimerCount = 0;
                 // eState must be set after OpenSerialPort, because that call resets it to Off.
@@ -304,6 +309,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             catch (Exception ex)
             {
                 WriteToLog("Error: " + ex.Message);
+                WriteToStatusMsg("Error: " + ex.Message);
                 btnPairEd3.Enabled = true;
             }
         }
@@ -441,8 +447,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         if (eState == RunState.SequenceEstablishConnection)
                         {
                             // The same three-send limit applies when the reply times out. After
-                            // the limit RequestData(None) sends nothing, and the run stays in the
-                            // connection phase without a timeout armed.
+                            // the limit the run ends and the failure is shown.
                             if (nEstablshCommandCount < 3)
                             {
                                 nEstablshCommandCount++;
@@ -453,6 +458,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 nEstablshCommandCount = 0;
                                 WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                                 RequestData(SiLabsMessageType.None);
+                                DisplayNotConnected();
                             }
                         }
                         break;
@@ -991,7 +997,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         
         /// <summary>
         /// This runs on the UI thread. A reply to the last send is decoded against
-        /// eLastMessageSent, and any other line goes to the monitor and discard branch, which then
+        /// eLastMessageSent, and any other line goes to the monitor and discard branch. Either then
         /// advances the sequence.
         /// </summary>
         private void ProcessCmd(string strCmd)
@@ -1025,8 +1031,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             else if(strCmd.StartsWith("-> ErrNoAtPrefix"))
                             {
                                 WriteToLog("Message Rx, starts with '-> ErrNoAtPrefix', ED3 not connected, going to try AT Reset: " + strCmd);
-                                // eState is left unchanged, so in the connection phase the next
-                                // line sends the reset with a fresh retry count.
+                                // eState is left unchanged, so in the connection phase the reset
+                                // goes out next with a fresh retry count.
                                 eLastMessageSent = SiLabsMessageType.ResetKcDevice;
                                 nEstablshCommandCount = 0;
                             }
@@ -1104,7 +1110,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     // "ErrNoAtPrefix" and "[CommandMode]" both mean the dongle is
                                     // taking AT commands, so either one moves pairing on to
                                     // disabling auto-connect. Any other reply leaves CmdMode
-                                    // recorded, so the next line resends it.
+                                    // recorded, so it is sent again.
                                     eLastMessageSent = SiLabsMessageType.DisableAutoConnect;
                                 }
                                 else
@@ -1203,8 +1209,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 else
                                 {
                                     // The acknowledgement moves the run from the pairing phase to
-                                    // the connection phase. The presence probe is only recorded
-                                    // here and goes out when the next line arrives.
+                                    // the connection phase. The GoToNextState call below sends
+                                    // the presence probe.
                                     eLastMessageSent = SiLabsMessageType.Establish_Ed3_Presence;
                                     eState = RunState.SequenceEstablishConnection;
                                 }
@@ -1431,9 +1437,12 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 {
                     WriteToLog("Discarding data (4)..." + strCmd);
                 }
-                // Every line that reaches this branch, even one only logged as discarded, ends in
-                // GoToNextState. This is the only place ProcessCmd advances the sequence, so after
-                // a decoded reply the next command goes out only when a further line arrives.
+            }
+            // Every line, a decoded reply or one only logged as discarded, ends in GoToNextState,
+            // which sends the command now recorded. While the discard wait after the port opens
+            // runs, lines are only dropped, and its last tick starts the sequence.
+            if (timerDiscardData.Enabled == false)
+            {
                 GoToNextState();
             }
         }
@@ -1497,6 +1506,11 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             btnPairEd3.Enabled = false;
             SetProgressToMinimum();
             EstablishEd3Pairing();
+            // Without a chosen dongle nothing was started, so pairing can be tried again.
+            if (nComPort == 0)
+            {
+                btnPairEd3.Enabled = true;
+            }
         }
 
 

@@ -11,7 +11,8 @@
 //   --paired           a dongle already paired with the ED3 and in bypass mode
 //                      (with --dongle: paired, but in command mode until AT Reset)
 //   --address <12>     the ED3's Bluetooth address (00ED30001234)
-//   --silent           never answer anything          --bad-checksum   ED3 replies carry a wrong checksum
+//   --silent           the ED3 never answers (a dongle in front of it still does)
+//   --bad-checksum     ED3 replies carry a wrong checksum
 //   --stall-after <n>  stop the data frames after n frames, still answering commands
 //   --drop-after <n>   after n frames send "-> ConnectionDown" and stop
 using System;
@@ -79,7 +80,7 @@ namespace Ed3Simulator
 				{
 					if (c == '\r')
 					{
-						if (sbLine.Length > 0 && !bSilent)
+						if (sbLine.Length > 0)
 						{
 							Receive(sbLine.ToString());
 						}
@@ -138,7 +139,7 @@ namespace Ed3Simulator
 		// An ED3 reply: text ending in ':' plus its checksum.
 		static void Reply(string strText)
 		{
-			if (!bBypass)
+			if (!bBypass || bSilent)
 			{
 				return;
 			}
@@ -171,7 +172,6 @@ namespace Ed3Simulator
 					StopFrames();
 					bBypass = false;
 					Send("-> [CommandMode]");
-					Later(450, "-> Ok");
 				}
 				else
 				{
@@ -280,7 +280,6 @@ namespace Ed3Simulator
 			if (!strLine.StartsWith("AT"))
 			{
 				Send("-> ErrNoAtPrefix");
-				Later(450, "-> Ok");
 				return;
 			}
 			string strCmd = strLine.Substring(2).Trim();
@@ -333,13 +332,11 @@ namespace Ed3Simulator
 				strAutoConnect = "";
 				bConnected = false;
 				Send("-> AutoConnect Disabled");
-				Later(450, "-> Ok");
 			}
 			else if (strCmd.StartsWith("AutoConnect e ") && strCmd.Split(' ').Length == 5 && strCmd.Split(' ')[2].Length == 12)
 			{
 				strAutoConnect = strCmd.Split(' ')[2];
 				Send("-> AutoConnect Enabled " + strAutoConnect);
-				Later(450, "-> Ok");
 			}
 			else if (strCmd == "Verbose e" || strCmd == "Verbose d")
 			{
