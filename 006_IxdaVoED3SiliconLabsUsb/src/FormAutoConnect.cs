@@ -264,6 +264,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 // OpenSerialPort stops the timers and sets Off. The sequence state must therefore
                 // be set after it, not before.
                 OpenSerialPort();
+                // A port that did not open has been logged, and the sequence is not started.
+                if (!serialPort1.IsOpen)
+                    return;
                 WriteToLog("Checking for no data comms (discarding data)");
                 nDiscardTimerCount = 0;
                 eState = RunState.SequenceEstablishConnection;
@@ -436,6 +439,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             nEstablshCommandCount = 0;
                             WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                             RequestData(SiLabsMessageType.None);
+                            DisplayNotConnected();
                         }
                     }
                     break;
@@ -1267,11 +1271,13 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     // Discard data, connect to ED3 may be in progress.
                 }
             }
-            // Runs after every line, including discarded ones. In a sequence state it pauses and
-            // then re-sends whatever command eLastMessageSent now names. Setting that field in the
-            // switch above is therefore how a reply picks the next command: ErrNoAtPrefix sets
+            // Runs after every line, including discarded ones, except while the discard wait after
+            // the port opens runs: its last tick starts the sequence. In a sequence state it pauses
+            // and then re-sends whatever command eLastMessageSent now names. Setting that field in
+            // the switch above is therefore how a reply picks the next command: ErrNoAtPrefix sets
             // ResetKcDevice, so "AT Reset" goes out next.
-            GoToNextState();
+            if (!timerDiscardData.Enabled)
+                GoToNextState();
         }
 
 

@@ -405,6 +405,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 nEstablshCommandCount = 0;
                                 WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                                 RequestData(SiLabsMessageType.None);
+                                eState = RunState.Off;
                             }
                         }
                         break;
@@ -879,7 +880,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// even an unsolicited one. While bDiscardData is false, the line is the first reply to the
         /// last send and is matched against eLastMessageSent; bDiscardData is then set back to
         /// true. Later lines go to the monitor branches below. Every path ends in GoToNextState,
-        /// which may send the next command.
+        /// which may send the next command, except during the discard wait after the port opens.
         /// </summary>
         private void ProcessCmd(string strCmd)
         {
@@ -1310,7 +1311,12 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 // not expecting this data
                 WriteToLog("Discarding data (4)..." + strCmd);
             }
-            GoToNextState();
+            // The discard wait after the port opens only drops lines; its last tick starts the
+            // sequence.
+            if (!timerDiscardData.Enabled)
+            {
+                GoToNextState();
+            }
         }
         /// <summary>
         /// Entries whose decoded Address is empty are dropped. The first entry is selected again
@@ -1465,6 +1471,11 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             bDiscardData = true;
             WriteToLog("Starting ED3 Establish Connection sequence....");
             OpenSerialPort();
+            // A port that did not open has been logged, and the sequence is not started.
+            if (serialPort1.IsOpen == false)
+            {
+                return;
+            }
             WriteToLog("Checking for no data comms (discarding data)");
             // establish bi-directional comms by discarding incoming data
             nDiscardTimerCount = 0;
@@ -1486,6 +1497,11 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             bDiscardData = true;
             WriteToLog("Starting ED3 Pairing sequence....");
             OpenSerialPort();
+            // A port that did not open has been logged, and the sequence is not started.
+            if (serialPort1.IsOpen == false)
+            {
+                return;
+            }
             WriteToLog("Checking for no data comms (discarding data)");
             // establish bi-directional comms by discarding incoming data
             nDiscardTimerCount = 0;
@@ -1540,8 +1556,18 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 WriteToLog("Port Closed");
                 eState = RunState.Off;
                 eLastMessageSent = SiLabsMessageType.None;
-                // close it
-                serialPort1.Close();
+                // Closed on another thread: a DataReceived handler blocked in Invoke waits on the
+                // UI thread, so Close on the UI thread could wait on that handler for ever.
+                new Thread(delegate()
+                {
+                    try
+                    {
+                        serialPort1.Close();
+                    }
+                    catch
+                    {
+                    }
+                }).Start();
             }
         }
         /// <summary>
