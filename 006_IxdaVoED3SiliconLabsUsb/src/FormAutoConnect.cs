@@ -112,6 +112,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         WriteToStatusMsg("Using bluetooth COM Port: " + Dlg.ComPort().ToString());
                         nComPort = Dlg.ComPort();
                     }
+                    Dlg.Dispose();
                 }
                 else 
                 {
@@ -226,6 +227,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             // GetValue returns null when PortName is absent. The Replace below then throws, and
             // the caller's catch skips the device.
             string strPortValue= (string)devKey.GetValue("PortName");
+            devKey.Close();
+            enumKey.Close();
+            curSet.Close();
             // "COM12" becomes "12" and parses to 12. A non-numeric remainder gives -1, and the
             // caller then skips the device.
             strPortValue = strPortValue.Replace("COM", "");

@@ -130,6 +130,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     WriteToStatusMsg("Using bluetooth COM Port: " + frmConnections.ComPort().ToString());
                     nComPort = frmConnections.ComPort();
                 }
+                frmConnections.Dispose();
             }
             else
             {
@@ -229,6 +230,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             string strComPort = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
             RegistryKey comPortKey = enums.OpenSubKey(strComPort);
             string strPortName = (string)comPortKey.GetValue("PortName");
+            comPortKey.Close();
+            enums.Close();
+            sys.Close();
             // Example: a PortName of "COM12" becomes "12", which parses to 12. A value that is not
             // numeric gives -1, and the device is left out.
             strPortName = strPortName.Replace("COM", "");
@@ -1386,6 +1390,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     eLastMessageSent = SiLabsMessageType.None;
                                     eState = RunState.Off;
                                 }
+                                myFormDevices.Dispose();
                             }
                             else
                             {

@@ -125,6 +125,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 {
                     nudComPort.Value = frm.ComPort();
                 }
+                frm.Dispose();
             }
             else
             {
@@ -220,6 +221,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             string strPath = vid_pid + "\\\\" + serial + "\\\\Device Parameters\\\\";
             RegistryKey keyDevice = keyUsb.OpenSubKey(strPath);
             string strPortName = (string)keyDevice.GetValue("PortName");
+            keyDevice.Close();
+            keyUsb.Close();
+            keySystem.Close();
             strPortName = strPortName.Replace("COM", "");
             try
             {
@@ -1262,6 +1266,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 eLastMessageSent = SiLabsMessageType.None;
                                 eState = RunState.Off;
                             }
+                            frmdev.Dispose();
                         }
                         else
                         {

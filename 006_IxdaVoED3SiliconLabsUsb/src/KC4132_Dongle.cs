@@ -44,6 +44,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 {
                     nComPort = frm.ComPort();
                 }
+                frm.Dispose();
 
             }
             else
@@ -147,6 +148,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             string strinf = vid_pid+"\\\\" +serial+ "\\\\Device Parameters\\\\"; ;
             RegistryKey rk3 = rk2.OpenSubKey(strinf);
             string PortName = (string)rk3.GetValue("PortName");
+            rk3.Close();
+            rk2.Close();
+            rk1.Close();
             // "COM7" becomes "7"; a name that is not numeric after this falls to -1.
             PortName = PortName.Replace("COM", "");
             try

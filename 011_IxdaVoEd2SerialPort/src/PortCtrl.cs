@@ -53,8 +53,10 @@ namespace IxdaVo.Ed2_SerialPort
         /// </summary>
         public virtual void OnPortMsg(PortEventArgs e)
 		{
-			if( portMsgHandler != null)
-				portMsgHandler(this, e);
+			// Read once: a handler removed on another thread cannot make it null after the test.
+			PortEventHandler handler = portMsgHandler;
+			if( handler != null)
+				handler(this, e);
 		}
 
         public void SendPortMsg(string strMsg, MsgType type)
@@ -108,6 +110,7 @@ namespace IxdaVo.Ed2_SerialPort
             this.timerTimeout.Interval = 1000;
             this.timerTimeout.SynchronizingObject = this;
             this.timerTimeout.Elapsed += new System.Timers.ElapsedEventHandler(this.timerTimeout_Elapsed);
+            this.components.Add(this.timerTimeout);
             // 
             // serialPort
             // 
@@ -487,11 +490,11 @@ namespace IxdaVo.Ed2_SerialPort
                                 i = strCmdBuf.IndexOf('\r');
                                 if (i < 0) // no \r found
                                 {
-                                    // A partial line restarts the reply timer even when timeouts
-                                    // are disabled, so a Timeout can still fire after unterminated
-                                    // input.
+                                    // A partial line restarts the reply timer, when timeouts are
+                                    // enabled.
                                     timerTimeout.Stop(); // reset timeout timer
-                                    timerTimeout.Start();
+                                    if (bEnableTimeout)
+                                        timerTimeout.Start();
                                 }
                                 else  // got a \r
                                 {
