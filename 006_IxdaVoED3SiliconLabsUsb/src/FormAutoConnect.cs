@@ -112,6 +112,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         WriteToStatusMsg("Using bluetooth COM Port: " + Dlg.ComPort().ToString());
                         nComPort = Dlg.ComPort();
                     }
+                    Dlg.Dispose();
                 }
                 else 
                 {
@@ -226,6 +227,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             // GetValue returns null when PortName is absent. The Replace below then throws, and
             // the caller's catch skips the device.
             string strPortValue= (string)devKey.GetValue("PortName");
+            devKey.Close();
+            enumKey.Close();
+            curSet.Close();
             // "COM12" becomes "12" and parses to 12. A non-numeric remainder gives -1, and the
             // caller then skips the device.
             strPortValue = strPortValue.Replace("COM", "");
@@ -264,6 +268,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 // OpenSerialPort stops the timers and sets Off. The sequence state must therefore
                 // be set after it, not before.
                 OpenSerialPort();
+                // A port that did not open has been logged, and the sequence is not started.
+                if (!serialPort1.IsOpen)
+                    return;
                 WriteToLog("Checking for no data comms (discarding data)");
                 nDiscardTimerCount = 0;
                 eState = RunState.SequenceEstablishConnection;
@@ -436,6 +443,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             nEstablshCommandCount = 0;
                             WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                             RequestData(SiLabsMessageType.None);
+                            DisplayNotConnected();
                         }
                     }
                     break;
@@ -1267,11 +1275,13 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     // Discard data, connect to ED3 may be in progress.
                 }
             }
-            // Runs after every line, including discarded ones. In a sequence state it pauses and
-            // then re-sends whatever command eLastMessageSent now names. Setting that field in the
-            // switch above is therefore how a reply picks the next command: ErrNoAtPrefix sets
+            // Runs after every line, including discarded ones, except while the discard wait after
+            // the port opens runs: its last tick starts the sequence. In a sequence state it pauses
+            // and then re-sends whatever command eLastMessageSent now names. Setting that field in
+            // the switch above is therefore how a reply picks the next command: ErrNoAtPrefix sets
             // ResetKcDevice, so "AT Reset" goes out next.
-            GoToNextState();
+            if (!timerDiscardData.Enabled)
+                GoToNextState();
         }
 
 
