@@ -141,6 +141,22 @@ namespace Ed3Tests
 				Assert.Equal(new DateTime(2026, 3, 4, 10, 0, 40), trial.TrialDataSummary.LastRecordDateTime);
 				Assert.Equal(5, trial.DataRecords.Count);
 			}
+
+			// A file that ends on its last record, read by a reader whose last load stopped at an
+			// unrecognised record: the trial holds each of its records once.
+			File.WriteAllText(strDir + "NOTES.TXT", "Bench notes");
+			data.FileMbSize = 0;
+			data.FileList = new ArrayList(new string[] { strDir + "CAL.TXT", strDir + "SETUP.TXT", strDir + "RECORDS.TXT", strDir + "NOTES.TXT" });
+			data.CreateDataFile();
+			read.LoadDataFile();
+			Assert.Empty(read.TrialsData);
+			data.FileList = new ArrayList(new string[] { strDir + "CAL.TXT", strDir + "SETUP.TXT", strDir + "RECORDS.TXT" });
+			data.CreateDataFile();
+			Assert.True(bDataCreated);
+			Assert.Equal(7 * 512, new FileInfo(strCard + "DATA.TXT").Length);
+			read.LoadDataFile();
+			Assert.Single(read.TrialsData);
+			Assert.Equal(5, ((DataTrial)read.TrialsData[0]).DataRecords.Count);
 		}
 	}
 }

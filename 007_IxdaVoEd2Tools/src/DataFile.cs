@@ -615,7 +615,9 @@ namespace IxdaVo.Ed2_Tools
 		{
 			bool	bResult = false;
 			int		nTotalBytesWritten = 0;
-			// Forwards progress raised by the base class through eventFileProgress.
+			// Forwards progress raised by the base class through eventFileProgress, attached
+			// once however often the file is created.
+			eventBaseFileProgress -= new DataFileEventHandler(dataFile_eventFileProgress);
 			eventBaseFileProgress += new DataFileEventHandler(dataFile_eventFileProgress);
 
 
@@ -654,8 +656,8 @@ namespace IxdaVo.Ed2_Tools
 				// Update the Byte size variable with bytes left to write to the last block
 				this.FileByteSize = (dFileByteSize - nTotalBytesWritten);  
 
-				bResult = true;
-				if (WriteFileFillerBytes())
+				bResult = WriteFileFillerBytes();
+				if (bResult)
 				{
 					// Send file copying event
 					SendFileCopyingEvent();
@@ -797,6 +799,10 @@ namespace IxdaVo.Ed2_Tools
 				// Initialise variables
 
 				alTrialsData.Clear();
+				// A trial left unfinished by an earlier load (stopped at an unrecognised record)
+				// must not run into this load's first trial.
+				dataTrial.Clear();
+				strLastDataRecord = "";
 
 				// The counter is incremented before each trial is stored, so the first trial is
 				// numbered 1.

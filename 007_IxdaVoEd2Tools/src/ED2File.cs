@@ -531,9 +531,12 @@ namespace IxdaVo.Ed2_Tools
                 {
                     int nLoaded = srReadFile.Read(charBuffer, 0, charBuffer.Length);
                     // StreamReader.Read returns 0 at end of stream. The buffer may be only partly
-                    // filled before that, and the count is not returned to the caller.
+                    // filled before that; the part not read is set to spaces, so it reads as a
+                    // blank record and not as the previous block's data.
                     if (nLoaded == -1 || nLoaded == 0)
                         bEof = true;
+                    for (int i = nLoaded; i < charBuffer.Length; i++)
+                        charBuffer[i] = ' ';
 
                     bStatus = true;
                 }

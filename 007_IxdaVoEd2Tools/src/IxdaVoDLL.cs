@@ -98,8 +98,8 @@ namespace IxdaVo.Ed2_Tools
 		}
 
         /// <summary>
-        /// The body is written without the length and checksum header that WriteCalFileString adds.
-        /// Any failure, including an exception, gives false.
+        /// CreateFile puts the length and checksum header in front of the body, so the file holds
+        /// what WriteCalFileString returns. Any failure, including an exception, gives false.
         /// </summary>
         public bool CreateCalibrationFile()
         {
@@ -580,8 +580,8 @@ namespace IxdaVo.Ed2_Tools
 		}
 
         /// <summary>
-        /// The body is written without the length and checksum header that WriteSetupFileString
-        /// adds. Any failure gives false.
+        /// CreateFile puts the length and checksum header in front of the body, so the file holds
+        /// what WriteSetupFileString returns. Any failure gives false.
         /// </summary>
         public bool CreateSetupFile()
         {
