@@ -336,20 +336,39 @@ namespace Ed3Tests
 			{
 				string strCard = NewCards(2, "card")[0];
 				WriteCard(strCard, "1234", true, 1);
+				// The alarm levels read and write the same where the decimal separator is a comma.
+				Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 
 				Wizard wiz = new Wizard(PASSWORD);
 				wiz.Analyse(0);
 				wiz.Choose("rbModifySettingsOnly");
 				Assert.False(wiz.Find<TextBox>("tbSerialNo").ReadOnly);
 				wiz.Find<TextBox>("tbTotalDoseAlarmLevel").Text = "12.5";
+				wiz.Find<CheckBox>("cbEnableAlarms").Checked = false;
+				Assert.False(wiz.Find<GroupBox>("gbAlarms").Enabled);
+				wiz.AnswerButton = "OK";
 				wiz.Click("btnNext");
+				Assert.Empty(wiz.Messages);
 				wiz.Finish();
 
 				Assert.Equal("0000125", ReadSetup(strCard).TotalDoseAlarmLevel);
+				Assert.Equal("0999999", ReadSetup(strCard).TotalDoseRateAlarmLevel);
 				CalibrationFile cal = ReadCal(strCard);
 				Assert.Equal("1234", cal.SerialNo);
 				Assert.Equal("0000", cal.PinCode);
 				AssertEmptyDataFile(strCard, 1048576);
+
+				// A card taken out before the files are written: the page reports the failure.
+				wiz = new Wizard(PASSWORD);
+				wiz.Analyse(0);
+				wiz.Choose("rbModifySettingsOnly");
+				Directory.Delete(strCard, true);
+				wiz.AnswerButton = "OK";
+				wiz.Click("btnNext");
+				Assert.Equal(new[] { "ED3 File Error", "ED3 File Error" }, wiz.Messages.ToArray());
+				Assert.DoesNotContain("SUCCESS", wiz.Find<TextBox>("tbActions").Text);
+				Assert.NotEqual("ED3 Data Generation Complete - Click Next to Finish", wiz.Find<Label>("lblMsg").Text);
+				wiz.Finish();
 			});
 		}
 
@@ -471,6 +490,16 @@ namespace Ed3Tests
 					wiz.Find<ComboBox>("cbRemovableDrives").Text);
 				wiz.Click("btnNext");
 				Assert.IsType<InitWizardDriveSelect>(wiz.Page);
+				// A drive scan that fails (a card size that is not a number) leaves the page
+				// usable: Refresh lists the card once the setting is right.
+				wiz.AnswerButton = "OK";
+				Environment.SetEnvironmentVariable("ED3_CARD_SIZE_MB", "1 MB");
+				wiz.Click("btnRefreshDriveList");
+				Assert.Single(wiz.Messages);
+				Environment.SetEnvironmentVariable("ED3_CARD_SIZE_MB", "1");
+				wiz.Click("btnRefreshDriveList");
+				Assert.Equal("Removable Disk (" + Environment.GetEnvironmentVariable("ED3_CARD_FOLDERS") + ") small 1MB",
+					wiz.Find<ComboBox>("cbRemovableDrives").Text);
 				wiz.Click("btnCancel");
 				Assert.True(wiz.Form.IsDisposed);
 

@@ -25,6 +25,7 @@ namespace IxdaVo.Ed2_Wizard
         private System.Windows.Forms.Label      label2;
         private Thread                          thrdCreateDataFile;
         private bool                            bNoDataFile;
+        private bool                            bDataFileCreated;
 
         public InitWizardCreateFiles(InitWizardData wizData)
         {
@@ -66,16 +67,14 @@ namespace IxdaVo.Ed2_Wizard
                 // The timer only animates the bar; its ticks are handled while GenerateDataFile
                 // pumps messages.
                 timerStartup.Start();
-                GenerateDataFile();
-                bRet = true;
+                bRet = GenerateDataFile();
             }
             else if(wizardData.ActionRecommended == RecomendedAction.InitSetupAndCal ||
             wizardData.ActionRecommended == RecomendedAction.Calibrate || wizardData.ActionRecommended == RecomendedAction.Resetdose)
             {
-                GenerateSetupFile();
-                GenerateCalibrationFile();
-                bRet = true;
-                // Reuses the completion routine to stop the timer and log SUCCESS; bNoDataFile
+                bRet = GenerateSetupFile();
+                bRet &= GenerateCalibrationFile();
+                // Reuses the completion routine to stop the timer and log the result; bNoDataFile
                 // suppresses the data-file line, since no data file is made here.
                 bNoDataFile = true;
                 DataFileCreationComplete(bRet);
@@ -87,10 +86,9 @@ namespace IxdaVo.Ed2_Wizard
                 if(EraseDiskFiles())
                 {
                     timerStartup.Start();
-                    GenerateSetupFile();
-                    GenerateCalibrationFile();
-                    GenerateDataFile();
-                    bRet = true;
+                    bRet = GenerateSetupFile();
+                    bRet &= GenerateCalibrationFile();
+                    bRet &= GenerateDataFile();
                 }
                 else
                 {
@@ -113,8 +111,7 @@ namespace IxdaVo.Ed2_Wizard
                 lblMsg.Text = "ED3 Data Generation Complete - Click Next to Finish";
                 tbActions.Text += "\r\nED3 Data Generation Complete.";
             }
-            // Only bRet is recorded; a FAILED setup or calibration line in the log does not change
-            // it.
+            // A setup, calibration or data file that failed has made bRet false.
             wizardData.InitialisationSuccess = bRet;
             return bRet;
         }
@@ -241,6 +238,9 @@ namespace IxdaVo.Ed2_Wizard
         /// </summary>
         private void timer1_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            // A tick queued before the file work stopped the timer must not start it again.
+            if(!timerStartup.Enabled)
+                return;
             timerStartup.Stop();
             if(progressBar1.Value >= progressBar1.Maximum)
             {
@@ -256,9 +256,9 @@ namespace IxdaVo.Ed2_Wizard
         /// <summary>
         /// The file is built on a worker thread, but this method waits for it. Pumping messages
         /// every 25 ms lets the worker's Invoke calls and the timer ticks run; without it, Invoke
-        /// would block for good.
+        /// would block for good. Returns the result that the created event reported.
         /// </summary>
-        private void GenerateDataFile()
+        private bool GenerateDataFile()
         {
             tbActions.Text += "Generating empty data file....\r\n";
             lblBytesWritten.Visible = false;
@@ -277,6 +277,7 @@ namespace IxdaVo.Ed2_Wizard
                 Thread.Sleep(25);
                 Application.DoEvents();
             }
+            return bDataFileCreated;
         }
 
         private void dataFile_eventFileCreated(object obj, System.EventArgs e)
@@ -297,6 +298,7 @@ namespace IxdaVo.Ed2_Wizard
         /// </summary>
         private void DataFileCreationComplete(bool bSuccess)
         {
+            bDataFileCreated = bSuccess;
             lblBytesWritten.Visible = false;
             lblMsg.Visible = true;
             if(!bNoDataFile){
@@ -352,13 +354,14 @@ namespace IxdaVo.Ed2_Wizard
         }
 
         /// <summary>
-        /// Writes to the drive root; the result is only logged, never returned.
+        /// Writes to the drive root; the result is logged and returned.
         /// </summary>
-        private void GenerateSetupFile()
+        private bool GenerateSetupFile()
         {
             tbActions.Text += "Generating setup file...";
             wizardData.FileSetup.FullPath = wizardData.SelectedDrive.DriveLetter + @"\";
-            if(wizardData.FileSetup.CreateSetupFile())
+            bool bRet = wizardData.FileSetup.CreateSetupFile();
+            if(bRet)
             {
                 tbActions.Text += "SUCCESS\r\n";
             }
@@ -366,13 +369,15 @@ namespace IxdaVo.Ed2_Wizard
             {
                 tbActions.Text += "FAILED\r\n";
             }
+            return bRet;
         }
 
-        private void GenerateCalibrationFile()
+        private bool GenerateCalibrationFile()
         {
             tbActions.Text += "Generating calibration file...";
             wizardData.FileCalibration.FullPath = wizardData.SelectedDrive.DriveLetter + @"\";
-            if(wizardData.FileCalibration.CreateCalibrationFile())
+            bool bRet = wizardData.FileCalibration.CreateCalibrationFile();
+            if(bRet)
             {
                 tbActions.Text += "SUCCESS\r\n";
             }
@@ -380,6 +385,7 @@ namespace IxdaVo.Ed2_Wizard
             {
                 tbActions.Text += "FAILED\r\n";
             }
+            return bRet;
         }
 
 

@@ -160,6 +160,7 @@ namespace IxdaVo.Ed2_Wizard
                 p.StartInfo.FileName = "explorer.exe";
                 p.StartInfo.Arguments = rootPath + System.IO.Path.DirectorySeparatorChar;
                 p.Start();
+                p.Dispose();
             }
             catch
             {
@@ -205,14 +206,17 @@ namespace IxdaVo.Ed2_Wizard
 
                 alDrives = DriveUtilities.GetRemovableDrives();
                 ShowAvailableRemovableDrives();
-
-                gbSelectDisk.Enabled = true;
-                lblPleaseWait.Visible = false;
-                Cursor = Cursors.Default;
             }
             catch ( Exception e )
             {
                 MessageBox.Show("RefreshRemovableDriveList Exception " + e.Message);
+            }
+            finally
+            {
+                // A failed scan leaves the page usable, so the user can refresh again.
+                gbSelectDisk.Enabled = true;
+                lblPleaseWait.Visible = false;
+                Cursor = Cursors.Default;
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Forms;
 using IxdaVo;
 
@@ -127,23 +128,24 @@ namespace IxdaVo.Ed2_Wizard
 						// Alarm levels are stored as digit strings with the decimal point removed,
 						// as fixed point. In SI mode 999999.9 becomes "9999999" (tenths). In US
 						// mode 99999.99 becomes "9999999" (hundredths). At the upper limit of each
-						// range both give seven digits.
+						// range both give seven digits. The boxes show a point in every locale, so
+						// the levels are read and written in the invariant culture.
 						if(wizardData.FileSetup.UkTimeFormat==true)
 						{
 							wizardData.FileSetup.TotalDoseAlarmLevel =double.Parse(
-								tbTotalDoseAlarmLevel.Text).ToString("F1").Replace(".","");
+								tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture).ToString("F1", CultureInfo.InvariantCulture).Replace(".","");
 
 							wizardData.FileSetup.TotalDoseRateAlarmLevel  = double.Parse(
-								tbTotalDoseRateAlarmLevel.Text).ToString("F1").Replace(".","");
+								tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture).ToString("F1", CultureInfo.InvariantCulture).Replace(".","");
 						
 						}
 						else
 						{
 							wizardData.FileSetup.TotalDoseAlarmLevel =double.Parse(
-								tbTotalDoseAlarmLevel.Text).ToString("F2").Replace(".","");
+								tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture).ToString("F2", CultureInfo.InvariantCulture).Replace(".","");
 						
 							wizardData.FileSetup.TotalDoseRateAlarmLevel = double.Parse(
-								tbTotalDoseRateAlarmLevel.Text).ToString("F2").Replace(".","");
+								tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture).ToString("F2", CultureInfo.InvariantCulture).Replace(".","");
 						}
 					}
 					catch
@@ -1109,7 +1111,7 @@ namespace IxdaVo.Ed2_Wizard
 				{
 					try
 					{
-						if(double.Parse(tbTotalDoseAlarmLevel.Text)<0 || double.Parse(tbTotalDoseAlarmLevel.Text)>99999.99)
+						if(double.Parse(tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture)<0 || double.Parse(tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture)>99999.99)
 						{
 							strValidationErrors+="\nTotal Dose Alarm Level must be between 0 and 99999.99";
 							bRet=false;
@@ -1125,7 +1127,7 @@ namespace IxdaVo.Ed2_Wizard
 				{
 					try
 					{
-						if(double.Parse(tbTotalDoseAlarmLevel.Text)<0 || double.Parse(tbTotalDoseAlarmLevel.Text)>999999.9)
+						if(double.Parse(tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture)<0 || double.Parse(tbTotalDoseAlarmLevel.Text, CultureInfo.InvariantCulture)>999999.9)
 						{
 							strValidationErrors+="\nTotal Dose Alarm Level must be between 0 and 999999.9";
 							bRet=false;
@@ -1144,7 +1146,7 @@ namespace IxdaVo.Ed2_Wizard
 				{
 					try
 					{
-						if(double.Parse(tbTotalDoseRateAlarmLevel.Text)<0 || double.Parse(tbTotalDoseRateAlarmLevel.Text)>9999.99)
+						if(double.Parse(tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture)<0 || double.Parse(tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture)>9999.99)
 						{
 							strValidationErrors+="\nTotal Dose Rate Alarm Level must be between 0 and 9999.99";
 							bRet=false;
@@ -1160,7 +1162,7 @@ namespace IxdaVo.Ed2_Wizard
 				{
 					try
 					{
-						if(double.Parse(tbTotalDoseRateAlarmLevel.Text)<0 || double.Parse(tbTotalDoseRateAlarmLevel.Text)>99999.9)
+						if(double.Parse(tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture)<0 || double.Parse(tbTotalDoseRateAlarmLevel.Text, CultureInfo.InvariantCulture)>99999.9)
 						{
 							strValidationErrors+="\nTotal Dose Rate Alarm Level must be between 0 and 99999.9";
 							bRet=false;
@@ -1257,7 +1259,7 @@ namespace IxdaVo.Ed2_Wizard
 			}
 			else
 			{
-				gbAlarms.Enabled=true;
+				gbAlarms.Enabled=false;
 			}
 		}
 
@@ -1296,6 +1298,9 @@ namespace IxdaVo.Ed2_Wizard
 		private void cbUkDateFormat_CheckedChanged(object sender, System.EventArgs e)
 		{
 			SetUkUsOptions();
+			// In counts mode the captions stay Counts and CPS.
+			if(!rbSv.Checked)
+				rbSv_CheckedChanged(sender, e);
 		}
 
 		private void groupBox1_Enter(object sender, System.EventArgs e)

@@ -399,6 +399,7 @@ namespace IxdaVo.Ed2_Wizard
 			// 
 			// InitWizardResetdose
 			// 
+			this.Controls.Add(this.gbCalPin);
 			this.Controls.Add(this.btnLoadSavedCal);
 			this.Controls.Add(this.gbNextAction);
 			this.Controls.Add(this.label9);
