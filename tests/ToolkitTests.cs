@@ -313,8 +313,24 @@ namespace Ed3Tests
 			Click(form, "AddDataRecordsFile");
 			Click(form, "btnAddTrialSeperator");
 			Find<NumericUpDown>(form, "nudFileSizeMinimum").Value = 0.2m;
+			// Create File is off while the busy window shows, and on again after.
+			List<bool> createEnabled = new List<bool>();
+			Timer watch = new Timer();
+			watch.Interval = 10;
+			watch.Tick += delegate
+			{
+				if (OpenForm<FormCreatingDataFile>() != null)
+				{
+					createEnabled.Add(Find<Button>(form, "btnCreateED2DataFile").Enabled);
+				}
+			};
+			watch.Start();
 			Answer("Save", strDir + "/DATA.TXT");
 			Click(form, "btnCreateED2DataFile");
+			watch.Dispose();
+			Assert.NotEmpty(createEnabled);
+			Assert.DoesNotContain(true, createEnabled);
+			Assert.True(Find<Button>(form, "btnCreateED2DataFile").Enabled);
 
 			long nSize = new FileInfo(strDir + "/DATA.TXT").Length;
 			Assert.InRange(nSize, (long)(0.2 * 1048576), (long)(0.2 * 1048576) + 4096 + (4 * 512));
@@ -371,7 +387,19 @@ namespace Ed3Tests
 			Assert.Single(cbDrives.Items);
 			Assert.Equal(strCard, ((IxdaVo.Ed2_Tools.DriveInfo)cbDrives.Items[0]).DriveLetter);
 
+			// The analysis buttons are off while the data file loads.
+			List<bool> analyseEnabled = new List<bool>();
+			RichTextBox rtbLog = Find<RichTextBox>(form, "rtbLog");
+			rtbLog.TextChanged += delegate
+			{
+				if (rtbLog.Text.EndsWith("record read:\n"))
+				{
+					analyseEnabled.Add(Find<Button>(form, "btnAnalyseDisk").Enabled || Find<Button>(form, "btnAnalyseDataFile").Enabled);
+				}
+			};
 			Click(form, "btnAnalyseDisk");
+			Assert.NotEmpty(analyseEnabled);
+			Assert.DoesNotContain(true, analyseEnabled);
 			Assert.Equal(3, form.MdiChildren.Length);
 			string strLog = Find<RichTextBox>(form, "rtbLog").Text;
 			Assert.Contains("Data file analysis complete...SUCCESS", strLog);

@@ -492,6 +492,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 						// A drive letter of "E:" would open "E:\" in Explorer.
 						myProcess.StartInfo.Arguments = driveName + System.IO.Path.DirectorySeparatorChar;		// Root Directory
 						myProcess.Start();
+						myProcess.Dispose();
 					}
 					else
 					{
@@ -673,6 +674,10 @@ namespace IxdaVo.Ed2_ManufacturersTools
 				// the first message.
 				myThread.Start();
 
+				// The analysis buttons are off until the load ends: a second analysis would replace
+				// dataFile while this one is still loading it.
+				btnAnalyseDisk.Enabled = false;
+				btnAnalyseDataFile.Enabled = false;
 				// While  this thread is running just wait and do nothing
 				while (myThread.IsAlive)
 				{
@@ -681,6 +686,8 @@ namespace IxdaVo.Ed2_ManufacturersTools
 					Thread.Sleep(25);
 					Application.DoEvents();
 				}
+				btnAnalyseDisk.Enabled = true;
+				btnAnalyseDataFile.Enabled = true;
 			}
 
 			private void dataFile_eventFileComplete(Object obj, System.EventArgs e)
@@ -778,13 +785,12 @@ namespace IxdaVo.Ed2_ManufacturersTools
 					// clearing it.
 					if(rtbLog.TextLength > 512000)
 					{
-						// Cut does not remove text while the box is read-only, so ReadOnly is
-						// lifted only around the cut. Cut also places the removed text on the
-						// clipboard.
+						// ReadOnly is lifted only around the trim. The selection is replaced with
+						// nothing rather than cut, so the clipboard is left alone.
 						rtbLog.ReadOnly = false;
 						// Move text to trim it and make it smaller
 						rtbLog.Select (0, 256000);
-						rtbLog.Cut();
+						rtbLog.SelectedText = "";
 						rtbLog.ReadOnly = true;
 					}
 

@@ -144,11 +144,14 @@ namespace IxdaVo.Ed2_ManufacturersTools
 				fileThread.Start();
 
 				// The progress form updates through Invoke, so this thread keeps pumping messages.
+				// Create is off meanwhile: a second run would change the file being written.
+				((Control)sender).Enabled = false;
 				while (fileThread.IsAlive)
 				{
 					Thread.Sleep(25);
 					Application.DoEvents();
 				}
+				((Control)sender).Enabled = true;
 				lblStatus.Text = "Created " + drFile.FullFileName;
 			}
 		}

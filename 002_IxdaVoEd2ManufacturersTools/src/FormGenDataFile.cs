@@ -284,7 +284,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			// 
 			// openFileDialog1
 			// 
-			this.openFileDialog1.DefaultExt = "*.txt";
+			this.openFileDialog1.DefaultExt = "txt";
 			this.openFileDialog1.Title = "Select File";
 			// 
 			// btnFormat
@@ -474,12 +474,15 @@ namespace IxdaVo.Ed2_ManufacturersTools
 
 			// The progress form updates through synchronous Invoke, so this thread must keep
 			// pumping messages. A blocking Join here would leave the worker waiting forever. Other
-			// handlers on this form can also run inside this loop.
+			// handlers on this form can also run inside this loop, so Create File is off until the
+			// worker ends: a second run would change the DataFile this one is writing.
+			btnCreateED2DataFile.Enabled = false;
 			while (fileThread.IsAlive)
 			{
 				Thread.Sleep(25);
 				Application.DoEvents();
 			}
+			btnCreateED2DataFile.Enabled = true;
 		}
 
 		#endregion
@@ -643,6 +646,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 					// the drive ("E:\" on Windows; Mono reads a trailing backslash as an escape).
 					view.StartInfo.Arguments = di.DriveLetter + System.IO.Path.DirectorySeparatorChar;
 					view.Start();
+					view.Dispose();
 
 					bSuccess = true;
 				}
