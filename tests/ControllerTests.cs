@@ -1,4 +1,4 @@
-// Tests of the real-time data controller (004): its form, shown, driven through its own handlers
+// Tests of the real-time data controller: its form, shown, driven through its own handlers
 // and menu items against the ED3 and dongle simulator (SimulatorLink, in SerialTests.cs).
 using System;
 using System.Collections.Generic;

@@ -13,9 +13,9 @@ using Xunit;
 namespace Ed3Tests
 {
 	/// <summary>
-	/// 001 and 003 fix their database folders once per process (static constructors), and
-	/// ReInitialiseAllDatabases erases them: every test class that uses 001 or 003 joins this
-	/// collection, so they never run at the same time.
+	/// The card and real-time stores fix their database folders once per process (static
+	/// constructors), and ReInitialiseAllDatabases erases them: every test class that uses either
+	/// store joins this collection, so they never run at the same time.
 	/// </summary>
 	[CollectionDefinition("Ed3 data folder")]
 	public class Ed3DataFolderCollection
@@ -30,7 +30,7 @@ namespace Ed3Tests
 			TestSupport.UseDataFolder("ed3-datalayer");
 		}
 
-		// The real-time store, in the order the controller uses it (004/FormRealDataController.cs).
+		// The real-time store, in the order the controller uses it (IxdaVo.Ed2_RealTimeDataController/FormRealDataController.cs).
 		[Fact]
 		public void RealTimeTrialIsStoredFromStartToEnd()
 		{

@@ -1,4 +1,4 @@
-// Tests of the serial layer (011) and the USB dongle part (006) against the ED3 and dongle
+// Tests of the serial layer (IxdaVo.Ed2_SerialPort) and the USB dongle part (IxdaVo.ED3_SiliconLabsUsb) against the ED3 and dongle
 // simulator (stubs/Ed3Simulator), reached through a pseudo-terminal that socat links as COM<n> in
 // the current folder. tests/run.sh gives the runner the pty library (LD_PRELOAD).
 using System;

@@ -21,8 +21,8 @@ namespace Ed3Tests
 		}
 
 		/// <summary>
-		/// A folder of this run set as the data folder, unless one is set already: 001 and 003
-		/// keep the folder they first used for the whole process.
+		/// A folder of this run set as the data folder, unless one is set already: the card and
+		/// real-time stores keep the folder they first used for the whole process.
 		/// </summary>
 		public static void UseDataFolder(string strName)
 		{

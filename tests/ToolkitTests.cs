@@ -12,7 +12,7 @@ using Xunit;
 namespace Ed3Tests
 {
 	/// <summary>
-	/// The manufacturer's toolkit (002), through its windows' own buttons and menus. File dialogs,
+	/// The manufacturer's toolkit, through its windows' own buttons and menus. File dialogs,
 	/// message boxes and the login box are answered from a WinForms timer.
 	/// </summary>
 	public class ToolkitTests : IDisposable

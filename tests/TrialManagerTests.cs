@@ -16,7 +16,7 @@ namespace Ed3Tests
 {
 	/// <summary>
 	/// The trial manager's jobs, through TrialManagerForm's own handlers, on trials stored
-	/// through 003's own calls as the controller stores them.
+	/// through the real-time store's own calls as the controller stores them.
 	/// </summary>
 	[Collection("Ed3 data folder")]
 	public class TrialManagerTests

@@ -16,7 +16,7 @@ using Xunit;
 namespace Ed3Tests
 {
 	/// <summary>
-	/// The view controls (008) on trials stored through 003's (and 001's) own calls.
+	/// The view controls on trials stored through the real-time (and card) stores' own calls.
 	/// </summary>
 	[Collection("Ed3 data folder")]
 	public class ViewControlsTests
@@ -307,7 +307,7 @@ namespace Ed3Tests
 		}
 
 		/// <summary>
-		/// Stores a three-record trial the way the controller does (004/FormRealDataController.cs).
+		/// Stores a three-record trial the way the controller does (IxdaVo.Ed2_RealTimeDataController/FormRealDataController.cs).
 		/// </summary>
 		private static TrialDataSummary StoreRealTimeTrial()
 		{

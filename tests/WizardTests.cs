@@ -12,9 +12,9 @@ using Xunit;
 namespace Ed3Tests
 {
 	/// <summary>
-	/// The card wizard (009) driven through its window as a host opens it: the login, then the
-	/// pages as the frame joins them, on card folders (ED3_CARD_FOLDERS) written with 007's own
-	/// file classes. Message boxes and the login box are answered from a WinForms timer.
+	/// The card wizard driven through its window as a host opens it: the login, then the
+	/// pages as the frame joins them, on card folders (ED3_CARD_FOLDERS) written with the tools
+	/// library's own file classes. Message boxes and the login box are answered from a WinForms timer.
 	/// </summary>
 	public class WizardTests
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the outside chart control (not this project's code, and not to be had here): the
-// types, enums and members that the view controls (008) touch, nothing more. Settings that the
+// types, enums and members that the view controls (IxdaVo.Ed2_ViewControls) touch, nothing more. Settings that the
 // views set and never need drawn are plain properties. The drawing is in Chart.cs.
 using System;
 using System.Collections;
