@@ -204,7 +204,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -232,18 +232,18 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					// matches no row gives false without a message box.
 					if (cmdText.ExecuteNonQuery() > 0)
 					{
-						bOperationSucessful = true;
+						bOperationSuccessful = true;
 					}
 					else
 					{
-						bOperationSucessful = false;
+						bOperationSuccessful = false;
 					}
 				}
 				catch (Exception myException)
 				{
 					string strErrMsg = "A database error has occurred updating a record in the Real Time Trial Managers table:\n" + myException.Message + "\nSQL:" + cmdText.CommandText;
 					MessageBox.Show(strErrMsg, "ED3 Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -253,7 +253,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -329,7 +329,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					// Success is reported whether or not the insert produced a row. The new
 					// TrialNo is not returned here and has to be looked up with
 					// GetRealTimeTrialManagerReference.
-					bOperationSucessful = true;
+					bOperationSuccessful = true;
 				}
 				catch (Exception myException)
 				{
@@ -339,7 +339,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ ", Trial Start Date: " + tdSummary.FirstRecordDateTime.ToString("G");
 
 					MessageBox.Show(strErrMsg, "ED3 Real Time Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -349,7 +349,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 		/// <summary>
@@ -362,7 +362,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				//  Update the record count 
 				tdSummary.NoOfDataRecords = GetTrialRecordCount(tdSummary.DataFileRef);
@@ -388,11 +388,11 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					// one row changed.
 					if (nRecords == 1)
 					{
-						bOperationSucessful = true;
+						bOperationSuccessful = true;
 					}
 					else
 					{
-						bOperationSucessful = false;
+						bOperationSuccessful = false;
 					}
 				}
 				catch (Exception myException)
@@ -402,7 +402,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ "Serial No:" + tdSummary.SerialNo.ToString()
 						+ ", Trial Start Date: " + tdSummary.FirstRecordDateTime.ToString("G");
 					MessageBox.Show(strErrMsg, "ED3 Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -412,7 +412,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 
@@ -582,7 +582,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -613,14 +613,14 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						cnEd2dBaseRun.Open();
 					}
 					cmdText.ExecuteNonQuery();
-					bOperationSucessful = true;
+					bOperationSuccessful = true;
 				}
 				catch (Exception myException)
 				{
 					string strErrMsg = "A database error has occurred inserting a record into the Real Time Trial Data table:\n"
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					MessageBox.Show(strErrMsg, "ED3 Real Time Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -634,7 +634,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 
@@ -717,7 +717,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -751,14 +751,14 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cnEd2dBaseManager.Open();
 					cmdText.ExecuteNonQuery();
 
-					bOperationSucessful = true;
+					bOperationSuccessful = true;
 				}
 				catch (Exception myException)
 				{
 					string strErrMsg = "A database error has occurred inserting a record into the Real Time Config Files table:\n"
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					MessageBox.Show(strErrMsg, "ED3 Real Time Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -768,7 +768,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 
 		}
