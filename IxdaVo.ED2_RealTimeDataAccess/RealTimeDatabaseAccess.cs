@@ -132,7 +132,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				int nCount = 0;
+				int nTrialManagerNo = 0;
 				OleDbCommand cmdText = null;
 				cmdText = new OleDbCommand();
 				// Access date literals between # marks are read in US month/day order. Formatting
@@ -161,11 +161,11 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						// ExecuteScalar returns null when no row matches, and the cast then
 						// throws. That case, and any other query failure, gives 0 with no message
 						// box. Only a failure to open the connection is shown to the user.
-						nCount = (int)cmdText.ExecuteScalar();
+						nTrialManagerNo = (int)cmdText.ExecuteScalar();
 					}
 					catch
 					{
-						nCount = 0;
+						nTrialManagerNo = 0;
 					}
 				}
 				catch (Exception myException)
@@ -174,7 +174,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					System.Windows.Forms.MessageBox.Show(strErrMsg, "ED3 Real TIme Database Error",
 						System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-					nCount = 0;
+					nTrialManagerNo = 0;
 				}
 
 				finally
@@ -186,7 +186,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return nCount;
+				return nTrialManagerNo;
 			}
 		}
 
@@ -650,7 +650,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				int nCount = 0;
+				int nConfigFileRef = 0;
 				OleDbCommand cmdText = null;
 				cmdText = new OleDbCommand();
 
@@ -678,11 +678,11 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					{
 						// With no match, ExecuteScalar returns null, the cast throws, and the
 						// result is 0. If there are duplicates, the first row returned is used.
-						nCount = (int)cmdText.ExecuteScalar();
+						nConfigFileRef = (int)cmdText.ExecuteScalar();
 					}
 					catch (NullReferenceException)
 					{
-						nCount = 0;
+						nConfigFileRef = 0;
 					}
 				}
 				catch (Exception myException)
@@ -691,7 +691,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					System.Windows.Forms.MessageBox.Show(strErrMsg, "ED3 Real Time Database Error",
 						System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-					nCount = 0;
+					nConfigFileRef = 0;
 				}
 
 				finally
@@ -703,7 +703,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return nCount;
+				return nConfigFileRef;
 			}
 
 		}
