@@ -132,7 +132,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				int nCount = 0;
+				int nTrialManagerNo = 0;
 				OleDbCommand cmdText = null;
 				cmdText = new OleDbCommand();
 				// Access date literals between # marks are read in US month/day order. Formatting
@@ -161,11 +161,11 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						// ExecuteScalar returns null when no row matches, and the cast then
 						// throws. That case, and any other query failure, gives 0 with no message
 						// box. Only a failure to open the connection is shown to the user.
-						nCount = (int)cmdText.ExecuteScalar();
+						nTrialManagerNo = (int)cmdText.ExecuteScalar();
 					}
 					catch
 					{
-						nCount = 0;
+						nTrialManagerNo = 0;
 					}
 				}
 				catch (Exception myException)
@@ -174,7 +174,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					System.Windows.Forms.MessageBox.Show(strErrMsg, "ED3 Real TIme Database Error",
 						System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-					nCount = 0;
+					nTrialManagerNo = 0;
 				}
 
 				finally
@@ -186,7 +186,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return nCount;
+				return nTrialManagerNo;
 			}
 		}
 
@@ -204,7 +204,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -232,18 +232,18 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					// matches no row gives false without a message box.
 					if (cmdText.ExecuteNonQuery() > 0)
 					{
-						bOperationSucessful = true;
+						bOperationSuccessful = true;
 					}
 					else
 					{
-						bOperationSucessful = false;
+						bOperationSuccessful = false;
 					}
 				}
 				catch (Exception myException)
 				{
 					string strErrMsg = "A database error has occurred updating a record in the Real Time Trial Managers table:\n" + myException.Message + "\nSQL:" + cmdText.CommandText;
 					MessageBox.Show(strErrMsg, "ED3 Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -253,7 +253,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -329,7 +329,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					// Success is reported whether or not the insert produced a row. The new
 					// TrialNo is not returned here and has to be looked up with
 					// GetRealTimeTrialManagerReference.
-					bOperationSucessful = true;
+					bOperationSuccessful = true;
 				}
 				catch (Exception myException)
 				{
@@ -339,7 +339,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ ", Trial Start Date: " + tdSummary.FirstRecordDateTime.ToString("G");
 
 					MessageBox.Show(strErrMsg, "ED3 Real Time Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -349,7 +349,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 		/// <summary>
@@ -362,7 +362,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				//  Update the record count 
 				tdSummary.NoOfDataRecords = GetTrialRecordCount(tdSummary.DataFileRef);
@@ -388,11 +388,11 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					// one row changed.
 					if (nRecords == 1)
 					{
-						bOperationSucessful = true;
+						bOperationSuccessful = true;
 					}
 					else
 					{
-						bOperationSucessful = false;
+						bOperationSuccessful = false;
 					}
 				}
 				catch (Exception myException)
@@ -402,7 +402,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ "Serial No:" + tdSummary.SerialNo.ToString()
 						+ ", Trial Start Date: " + tdSummary.FirstRecordDateTime.ToString("G");
 					MessageBox.Show(strErrMsg, "ED3 Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -412,7 +412,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 
@@ -582,7 +582,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -613,14 +613,14 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						cnEd2dBaseRun.Open();
 					}
 					cmdText.ExecuteNonQuery();
-					bOperationSucessful = true;
+					bOperationSuccessful = true;
 				}
 				catch (Exception myException)
 				{
 					string strErrMsg = "A database error has occurred inserting a record into the Real Time Trial Data table:\n"
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					MessageBox.Show(strErrMsg, "ED3 Real Time Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -634,7 +634,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 		}
 
@@ -650,7 +650,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				int nCount = 0;
+				int nConfigFileRef = 0;
 				OleDbCommand cmdText = null;
 				cmdText = new OleDbCommand();
 
@@ -678,11 +678,11 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					{
 						// With no match, ExecuteScalar returns null, the cast throws, and the
 						// result is 0. If there are duplicates, the first row returned is used.
-						nCount = (int)cmdText.ExecuteScalar();
+						nConfigFileRef = (int)cmdText.ExecuteScalar();
 					}
 					catch (NullReferenceException)
 					{
-						nCount = 0;
+						nConfigFileRef = 0;
 					}
 				}
 				catch (Exception myException)
@@ -691,7 +691,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					System.Windows.Forms.MessageBox.Show(strErrMsg, "ED3 Real Time Database Error",
 						System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-					nCount = 0;
+					nConfigFileRef = 0;
 				}
 
 				finally
@@ -703,7 +703,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return nCount;
+				return nConfigFileRef;
 			}
 
 		}
@@ -717,7 +717,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 		{
 			lock (syncLock)
 			{
-				bool bOperationSucessful = false;
+				bool bOperationSuccessful = false;
 
 				OleDbCommand cmdText = new OleDbCommand();
 
@@ -751,14 +751,14 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cnEd2dBaseManager.Open();
 					cmdText.ExecuteNonQuery();
 
-					bOperationSucessful = true;
+					bOperationSuccessful = true;
 				}
 				catch (Exception myException)
 				{
 					string strErrMsg = "A database error has occurred inserting a record into the Real Time Config Files table:\n"
 						+ myException.Message + "\nSQL:" + cmdText.CommandText;
 					MessageBox.Show(strErrMsg, "ED3 Real Time Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					bOperationSucessful = false;
+					bOperationSuccessful = false;
 				}
 
 				finally
@@ -768,7 +768,7 @@ namespace IxdaVo.ED2_RealTimeDataAccess
 					cmdText.Dispose();
 				}
 
-				return (bOperationSucessful);
+				return (bOperationSuccessful);
 			}
 
 		}
