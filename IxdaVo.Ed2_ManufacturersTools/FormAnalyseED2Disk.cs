@@ -409,7 +409,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 				this.Menu = this.mainMenu1;
 				this.Name = "FormAnalyseED2Disk";
 				this.Text = "ED3 Disk Analyser";
-				this.Closing += new System.ComponentModel.CancelEventHandler(this.FormAnalyseED2DDisk_Closing);
+				this.Closing += new System.ComponentModel.CancelEventHandler(this.FormAnalyseED2Disk_Closing);
 				this.groupBox3.ResumeLayout(false);
 				this.groupBox4.ResumeLayout(false);
 				this.groupBox5.ResumeLayout(false);
@@ -423,7 +423,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			}
 			#endregion
 
-			private void FormAnalyseED2DDisk_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+			private void FormAnalyseED2Disk_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 			{
 				// Can't actually close this Window, so hide it instead
 				e.Cancel = true;
