@@ -23,7 +23,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 		private Button AddDataRecordsFile;
 		private Button btnAddSetupFile;
 		private Button btnAddCalFile;
-		private Button btnAddTrialSeperator;
+		private Button btnAddTrialSeparator;
 		private NumericUpDown nudFileSizeMinimum;
 		private Button btnCreateED2DataFile;
 		private Button btnViewDataFile;
@@ -79,7 +79,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.groupBox4 = new System.Windows.Forms.GroupBox();
 			this.btnRemoveSelected = new System.Windows.Forms.Button();
 			this.btnClearList = new System.Windows.Forms.Button();
-			this.btnAddTrialSeperator = new System.Windows.Forms.Button();
+			this.btnAddTrialSeparator = new System.Windows.Forms.Button();
 			this.label2 = new System.Windows.Forms.Label();
 			this.label1 = new System.Windows.Forms.Label();
 			this.nudFileSizeMinimum = new System.Windows.Forms.NumericUpDown();
@@ -115,7 +115,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			// 
 			this.groupBox4.Controls.Add(this.btnRemoveSelected);
 			this.groupBox4.Controls.Add(this.btnClearList);
-			this.groupBox4.Controls.Add(this.btnAddTrialSeperator);
+			this.groupBox4.Controls.Add(this.btnAddTrialSeparator);
 			this.groupBox4.Controls.Add(this.label2);
 			this.groupBox4.Controls.Add(this.label1);
 			this.groupBox4.Controls.Add(this.nudFileSizeMinimum);
@@ -152,16 +152,16 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.btnClearList.Text = "Clear List";
 			this.btnClearList.Click += new System.EventHandler(this.btnClearList_Click);
 			// 
-			// btnAddTrialSeperator
+			// btnAddTrialSeparator
 			// 
-			this.btnAddTrialSeperator.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.btnAddTrialSeperator.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.btnAddTrialSeperator.Location = new System.Drawing.Point(384, 120);
-			this.btnAddTrialSeperator.Name = "btnAddTrialSeperator";
-			this.btnAddTrialSeperator.Size = new System.Drawing.Size(136, 23);
-			this.btnAddTrialSeperator.TabIndex = 10;
-			this.btnAddTrialSeperator.Text = "Add Trial Separator";
-			this.btnAddTrialSeperator.Click += new System.EventHandler(this.btnAddTrialSeperator_Click);
+			this.btnAddTrialSeparator.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnAddTrialSeparator.FlatStyle = System.Windows.Forms.FlatStyle.System;
+			this.btnAddTrialSeparator.Location = new System.Drawing.Point(384, 120);
+			this.btnAddTrialSeparator.Name = "btnAddTrialSeparator";
+			this.btnAddTrialSeparator.Size = new System.Drawing.Size(136, 23);
+			this.btnAddTrialSeparator.TabIndex = 10;
+			this.btnAddTrialSeparator.Text = "Add Trial Separator";
+			this.btnAddTrialSeparator.Click += new System.EventHandler(this.btnAddTrialSeparator_Click);
 			// 
 			// label2
 			// 
@@ -427,7 +427,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 
 		#region Add Trial Separator
 
-		private void btnAddTrialSeperator_Click(object sender, EventArgs e)
+		private void btnAddTrialSeparator_Click(object sender, EventArgs e)
 		{
 			// The separator goes into FileList as this literal text, next to the file paths.
 			string file = "Trial Separator";

@@ -311,7 +311,7 @@ namespace Ed3Tests
 			Click(form, "btnAddSetupFile");
 			Answer("Open", strRoot + "DATARECORDS.TXT");
 			Click(form, "AddDataRecordsFile");
-			Click(form, "btnAddTrialSeperator");
+			Click(form, "btnAddTrialSeparator");
 			Find<NumericUpDown>(form, "nudFileSizeMinimum").Value = 0.2m;
 			// Create File is off while the busy window shows, and on again after.
 			List<bool> createEnabled = new List<bool>();
