@@ -30,7 +30,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 		private System.Windows.Forms.MenuItem menuHelp;
 		private System.Windows.Forms.MenuItem miGenCalFile;
 		private System.Windows.Forms.MenuItem miGenSetupFile;
-		private System.Windows.Forms.MenuItem miGenDataFile;
+		private System.Windows.Forms.MenuItem miGenDataRecordsFile;
 		private System.Windows.Forms.MenuItem menuItem2;
 		private System.Windows.Forms.GroupBox groupBox2;
 		private System.Windows.Forms.Button btnIRCommsManager;
@@ -119,7 +119,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.menuItem1 = new System.Windows.Forms.MenuItem();
 			this.miGenCalFile = new System.Windows.Forms.MenuItem();
 			this.miGenSetupFile = new System.Windows.Forms.MenuItem();
-			this.miGenDataFile = new System.Windows.Forms.MenuItem();
+			this.miGenDataRecordsFile = new System.Windows.Forms.MenuItem();
 			this.menuItem3 = new System.Windows.Forms.MenuItem();
 			this.miGenerateED2Disc = new System.Windows.Forms.MenuItem();
 			this.menuItem5 = new System.Windows.Forms.MenuItem();
@@ -169,7 +169,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.btnGenDataRecordsFile.Size = new System.Drawing.Size(152, 23);
 			this.btnGenDataRecordsFile.TabIndex = 2;
 			this.btnGenDataRecordsFile.Text = "Generate DataRecords File";
-			this.btnGenDataRecordsFile.Click += new System.EventHandler(this.btnGenDataFile_Click);
+			this.btnGenDataRecordsFile.Click += new System.EventHandler(this.btnGenDataRecordsFile_Click);
 			// 
 			// groupBox1
 			// 
@@ -246,7 +246,7 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.miGenCalFile,
             this.miGenSetupFile,
-            this.miGenDataFile,
+            this.miGenDataRecordsFile,
             this.menuItem3,
             this.miGenerateED2Disc,
             this.menuItem5,
@@ -267,11 +267,11 @@ namespace IxdaVo.Ed2_ManufacturersTools
 			this.miGenSetupFile.Text = "Generate Setup File";
 			this.miGenSetupFile.Click += new System.EventHandler(this.miGenSetupFile_Click);
 			// 
-			// miGenDataFile
+			// miGenDataRecordsFile
 			// 
-			this.miGenDataFile.Index = 2;
-			this.miGenDataFile.Text = "Generate ED3 Data Records";
-			this.miGenDataFile.Click += new System.EventHandler(this.miGenDataFile_Click);
+			this.miGenDataRecordsFile.Index = 2;
+			this.miGenDataRecordsFile.Text = "Generate ED3 Data Records";
+			this.miGenDataRecordsFile.Click += new System.EventHandler(this.miGenDataRecordsFile_Click);
 			// 
 			// menuItem3
 			// 
@@ -441,19 +441,19 @@ namespace IxdaVo.Ed2_ManufacturersTools
 
 
 
-		private void btnGenDataFile_Click(object sender, System.EventArgs e)
+		private void btnGenDataRecordsFile_Click(object sender, System.EventArgs e)
 		{
-			OpenGenDataFile();
+			OpenGenDataRecordsFile();
 		}
 
-		private void miGenDataFile_Click(object sender, System.EventArgs e)
+		private void miGenDataRecordsFile_Click(object sender, System.EventArgs e)
 		{
-			OpenGenDataFile();
+			OpenGenDataRecordsFile();
 		}
 		/// <summary>
 		/// This opens the data records form. The data file form is opened by OpenED2FileCreator.
 		/// </summary>
-		private void OpenGenDataFile()
+		private void OpenGenDataRecordsFile()
 		{
 			formDataRecordsSetup.Show();
 			formDataRecordsSetup.BringToFront();
