@@ -232,7 +232,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
   private void btnNext_Click(object sender, System.EventArgs e)
   {
    // Nothing here stops the start moving past the last record; Next is only reachable while
-   // DetemineButtonAvailability leaves it enabled.
+   // DetermineButtonAvailability leaves it enabled.
    nCurrentPageStart += 8640;
    ReDisplayDetectorData();
   }
@@ -294,7 +294,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
     tmData = null;
    return tmData;
   }
-  private void DetemineButtonAvailability()
+  private void DetermineButtonAvailability()
   {
    // not gonna need Begin or Previous if nDetrEntries <= 8640 (not paging
    if (nTotalDetrEntries <= 8640)
@@ -441,7 +441,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager {
       lvData.EndUpdate();
       // Buttons are set before the page label; both read nCurrentPageStart and nTotalDetrEntries
       // set above.
-      DetemineButtonAvailability();
+      DetermineButtonAvailability();
       CalcPagePosition();
      }
     }
