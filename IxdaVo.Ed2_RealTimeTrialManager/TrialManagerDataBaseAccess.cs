@@ -47,7 +47,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
         {
             bool blSuccess = true;
             // the trial manager entry needs to be deleted first
-            if (DeleteTrialManagerEntryByName(tmData.TrialNo))
+            if (DeleteTrialManagerEntryByNumber(tmData.TrialNo))
             {
                 // then the run database tables can be deleted
                 if (!DeleteRunTimeTablesByName(tmData.DataFileRef))
@@ -72,7 +72,7 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
         /// </summary>
         /// <param name="nTrialRef">Trial number of the entry</param>
         /// <returns>true if exactly one entry was deleted</returns>
-        private bool DeleteTrialManagerEntryByName(int nTrialRef)
+        private bool DeleteTrialManagerEntryByNumber(int nTrialRef)
         {
             bool blDeleteSuccess = false;
             cnSRMSdBase.ConnectionString = ED2_RealTimeDataAccess.RealTimeDataBaseConnection.RealTimeConnectionString(strManagerFileName);
