@@ -175,8 +175,8 @@ namespace IxdaVo.Ed2_RealTimeTrialManager
                     // As the controller works it out: 256 / ISCF, rounded to 3 decimals.
                     try
                     {
-                        tmData.P1Sensitivity = double.Parse(((double)256 / double.Parse(tmData.CalFileInfo.Detector1ISCF)).ToString("F3"));
-                        tmData.P2Sensitivity = double.Parse(((double)256 / double.Parse(tmData.CalFileInfo.Detector2ISCF)).ToString("F3"));
+                        tmData.P1Sensitivity = double.Parse((256 / double.Parse(tmData.CalFileInfo.Detector1ISCF)).ToString("F3"));
+                        tmData.P2Sensitivity = double.Parse((256 / double.Parse(tmData.CalFileInfo.Detector2ISCF)).ToString("F3"));
                     }
                     catch
                     {
