@@ -534,7 +534,7 @@ namespace IxdaVo.Ed2_Tools
 		private			double	dFileByteSize;
 
 		// Data Storage
-		private			ArrayList alContnetFilesList;		// Store trial files list
+		private			ArrayList alContentFilesList;		// Store trial files list
 		private			ArrayList alTrialsData;				// Store selected trials
 		private			DataTrial dataTrial				= new DataTrial();
 		private			int		nBlankRecordsCounted	= 0;	// blank records flag for processing end of data
@@ -550,7 +550,7 @@ namespace IxdaVo.Ed2_Tools
 		public DataFile()
 		{
 			FileMbSize		= 1; // default file size = 1Mb
-			alContnetFilesList = new ArrayList();
+			alContentFilesList = new ArrayList();
 			alTrialsData	= new ArrayList();
 		}
 
@@ -575,7 +575,7 @@ namespace IxdaVo.Ed2_Tools
 					// Create a temporary file to compile the data file in.
 					if (CreateTempFile(strTempFilePrefix))
 					{
-						if (GenerateDataFileContnets())
+						if (GenerateDataFileContents())
 						{
 							bSaveResult = true;
 						}
@@ -611,7 +611,7 @@ namespace IxdaVo.Ed2_Tools
 		//-------------------------
 		// Write file contents
 
-		private bool GenerateDataFileContnets()
+		private bool GenerateDataFileContents()
 		{
 			bool	bResult = false;
 			int		nTotalBytesWritten = 0;
@@ -624,7 +624,7 @@ namespace IxdaVo.Ed2_Tools
 			try
 			{
 				// Step through the file list
-				foreach (string strFilePath in alContnetFilesList)
+				foreach (string strFilePath in alContentFilesList)
 				{
 					string strfile = "";
 
@@ -874,7 +874,7 @@ namespace IxdaVo.Ed2_Tools
 		//-------------------------
 		// Parse file contents and store them into the Data Structure
 		// function return the read result (true = sucess, false = error)
-		private bool ParseDataFile(string strFileContnets, ref bool bDataEnd)
+		private bool ParseDataFile(string strFileContents, ref bool bDataEnd)
 		{
 			bool	bResult        = false;		// Return value of this functions
 
@@ -889,9 +889,9 @@ namespace IxdaVo.Ed2_Tools
 
 				// Strings of 3 characters or fewer are skipped but still count as a successful
 				// parse.
-				if (strFileContnets.Length > 3)
+				if (strFileContents.Length > 3)
 				{
-					string	strRecordIdentifier = strFileContnets.Substring(0, 3); // Get the first field - record type (3 chars only)
+					string	strRecordIdentifier = strFileContents.Substring(0, 3); // Get the first field - record type (3 chars only)
 					string	strMessage		= "";	
 
 					switch (strRecordIdentifier)
@@ -903,12 +903,12 @@ namespace IxdaVo.Ed2_Tools
 							// The fields read here reach index 46, so only records longer than 50
 							// characters are read. Anything that fails to parse falls back to 0 or
 							// "Unknown".
-							if (strFileContnets.Length > 50)
+							if (strFileContents.Length > 50)
 							{
 								// Get the first line of the file
 								try
 								{
-									dataTrial.TrialDataSummary.SerialNo = int.Parse(strFileContnets.Substring(7, 4));
+									dataTrial.TrialDataSummary.SerialNo = int.Parse(strFileContents.Substring(7, 4));
 								}
 								catch
 								{
@@ -916,7 +916,7 @@ namespace IxdaVo.Ed2_Tools
 								}
 								try
 								{
-									dataTrial.TrialDataSummary.NoOfDetectors = int.Parse(strFileContnets.Substring(43, 3)); 
+									dataTrial.TrialDataSummary.NoOfDetectors = int.Parse(strFileContents.Substring(43, 3)); 
 								}
 								catch
 								{
@@ -924,7 +924,7 @@ namespace IxdaVo.Ed2_Tools
 								}
 								try
 								{
-									dataTrial.TrialDataSummary.ModelType = strFileContnets.Substring(18, 5);
+									dataTrial.TrialDataSummary.ModelType = strFileContents.Substring(18, 5);
 								}
 								catch
 								{
@@ -932,7 +932,7 @@ namespace IxdaVo.Ed2_Tools
 								}
 							}
 							// Get the calibration record
-							dataTrial.AddCalRecords(strFileContnets.TrimEnd(' '));
+							dataTrial.AddCalRecords(strFileContents.TrimEnd(' '));
 							break;
 
 						case "120":	// Setup Record
@@ -942,7 +942,7 @@ namespace IxdaVo.Ed2_Tools
 							this.nBlankRecordsCounted = 0;
 
 							// Get the setup record
-							dataTrial.AddSetupRecords(strFileContnets.TrimEnd(' '));
+							dataTrial.AddSetupRecords(strFileContents.TrimEnd(' '));
 							break;
 
 						case "048":	// Data Record
@@ -953,25 +953,25 @@ namespace IxdaVo.Ed2_Tools
 							// Only the first data record of each trial supplies the sample rate,
 							// the start time and the standby flag. A sample rate that fails to
 							// parse defaults to 10.
-							if (nTrialDataRecordCounter == 1 && strFileContnets.Length > 30)
+							if (nTrialDataRecordCounter == 1 && strFileContents.Length > 30)
 							{
 								// Get the first record of the Trial - used for informing the trial header				
 								// Store the GetFirstRecordInfo info in the data structure
 								try
 								{
-									dataTrial.TrialDataSummary.SampleRate = int.Parse(strFileContnets.Substring(7, 4));
+									dataTrial.TrialDataSummary.SampleRate = int.Parse(strFileContents.Substring(7, 4));
 								}
 								catch
 								{
 									dataTrial.TrialDataSummary.SampleRate = 10;
 								}
 
-								dataTrial.TrialDataSummary.FirstRecordDateTime = StringUtilities.ConvertDateTimeFromEd2Format(strFileContnets.Substring(11, 14));
-								dataTrial.TrialDataSummary.FirstRecordFollowingStandby = StringUtilities.ConvertFlagValueToBool(strFileContnets.Substring(25, 1));
+								dataTrial.TrialDataSummary.FirstRecordDateTime = StringUtilities.ConvertDateTimeFromEd2Format(strFileContents.Substring(11, 14));
+								dataTrial.TrialDataSummary.FirstRecordFollowingStandby = StringUtilities.ConvertFlagValueToBool(strFileContents.Substring(25, 1));
 							}
 
 							// Process actual record if required.
-							strLastDataRecord = strFileContnets.TrimEnd(' ');
+							strLastDataRecord = strFileContents.TrimEnd(' ');
 
 							// set parameters from the records
 							if (bStoreData)
@@ -1037,7 +1037,7 @@ namespace IxdaVo.Ed2_Tools
 							// An unknown record type ends loading, but the parse still returns
 							// true.
 							bDataEnd = true;
-							strMessage = "Unrecognised record: " + strFileContnets.Substring(0, 100).Replace("\\",
+							strMessage = "Unrecognised record: " + strFileContents.Substring(0, 100).Replace("\\",
 								"").Replace("\r", " ").Replace("\n", " ") + "\n- Stopped Processing\n";
 							break;
 					}
@@ -1086,7 +1086,7 @@ namespace IxdaVo.Ed2_Tools
 		public ArrayList	FileList
 		{
 			// Each entry is a file path to copy in, or the literal "Trial Separator".
-			set { this.alContnetFilesList = value; }
+			set { this.alContentFilesList = value; }
 		}
 
 		public ArrayList TrialsData

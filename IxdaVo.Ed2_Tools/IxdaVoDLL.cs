@@ -207,11 +207,11 @@ namespace IxdaVo.Ed2_Tools
         public bool LoadCalibrationFile()
         {
             bool bResult = false;
-            string strFileContnets = "";
+            string strFileContents = "";
             
-            if(LoadFile(strFilePathAndName,ref strFileContnets))
+            if(LoadFile(strFilePathAndName,ref strFileContents))
             {
-                bResult = ParseCalFile(strFileContnets);                
+                bResult = ParseCalFile(strFileContents);                
             }
 
             return bResult;
@@ -223,7 +223,7 @@ namespace IxdaVo.Ed2_Tools
         /// match or the checksum differs. Any exception, such as a non-numeric length, also gives
         /// false.
         /// </summary>
-        public bool ParseCalFile(string strFileContnets)
+        public bool ParseCalFile(string strFileContents)
         {
             bool bResult = false;
 
@@ -231,54 +231,54 @@ namespace IxdaVo.Ed2_Tools
             {
                 // At least one body character must follow the 7-character header before the length
                 // prefix is parsed.
-                if (strFileContnets.Length > (3 + 4))
+                if (strFileContents.Length > (3 + 4))
                 {
-                    int iLen = int.Parse(strFileContnets.Substring(0, 3));
-                    string strChkSum = strFileContnets.Substring(3, 4);
+                    int iLen = int.Parse(strFileContents.Substring(0, 3));
+                    string strChkSum = strFileContents.Substring(3, 4);
 
                     // The length prefix must match the real body length exactly. For a calibration
                     // body this is "095", so the whole string is 102 characters.
-                    if ((iLen + (3 + 4)) == strFileContnets.Length)
+                    if ((iLen + (3 + 4)) == strFileContents.Length)
                     {
                         // The checksum covers only the body, never the length prefix or the
                         // checksum itself, the same as in WriteCalFileString.
-                        if (strChkSum == StringUtilities.CalcCheckSumString(strFileContnets.Substring(3 + 4, iLen)))
+                        if (strChkSum == StringUtilities.CalcCheckSumString(strFileContents.Substring(3 + 4, iLen)))
                         {
 
                             // Offsets are running sums of the field widths in WriteFileString,
                             // starting at 7 to skip the header.
-                            strSerialNo = strFileContnets.Substring(3 + 4, 4);
-                            strSoftwareVersion = strFileContnets.Substring(3 + 4 + 4, 7);
-                            strModelType = strFileContnets.Substring(3 + 4 + 4 + 7, 5);
-                            strDeadTime = strFileContnets.Substring(3 + 4 + 4 + 7 + 5, 4);
+                            strSerialNo = strFileContents.Substring(3 + 4, 4);
+                            strSoftwareVersion = strFileContents.Substring(3 + 4 + 4, 7);
+                            strModelType = strFileContents.Substring(3 + 4 + 4 + 7, 5);
+                            strDeadTime = strFileContents.Substring(3 + 4 + 4 + 7 + 5, 4);
 
-                            strStartUpMsg = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4, 16);
+                            strStartUpMsg = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4, 16);
 
-                            strNoOfDetectors = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16, 3);
-                            strPinCode = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3, 4);
+                            strNoOfDetectors = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16, 3);
+                            strPinCode = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3, 4);
 
-                            strDetector1Type = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4, 2);
-                            strDetector1ISCF = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2, 4);
+                            strDetector1Type = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4, 2);
+                            strDetector1ISCF = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2, 4);
                             
-                            strDetector2Type = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4, 2);
-                            strDetector2ISCF = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2, 4);
+                            strDetector2Type = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4, 2);
+                            strDetector2ISCF = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2, 4);
 
-                            strDetector3Type = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4, 2);
-                            strDetector3ISCF = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2, 4);
+                            strDetector3Type = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4, 2);
+                            strDetector3ISCF = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2, 4);
 
-                            strDetector4Type = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 2);
-                            strDetector4ISCF = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2, 4);
+                            strDetector4Type = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 2);
+                            strDetector4ISCF = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2, 4);
 
-                            strDetector5Type = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 2);
-                            strDetector5ISCF = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2, 4);
+                            strDetector5Type = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 2);
+                            strDetector5ISCF = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2, 4);
 
-                            strDetector6Type = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 2);
-                            strDetector6ISCF = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2, 4);
+                            strDetector6Type = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 2);
+                            strDetector6ISCF = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2, 4);
 
-                            strCalDate = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 8);
+                            strCalDate = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4, 8);
                             // 86 + 8 = 94, so the re-calibration date takes the last 8 characters,
                             // 94 to 101, of the 102-character string.
-                            strReCalDate = strFileContnets.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 8, 8);
+                            strReCalDate = strFileContents.Substring(3 + 4 + 4 + 7 + 5 + 4 + 16 + 3 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 2 + 4 + 8, 8);
 
                             bResult = true;
              
@@ -686,11 +686,11 @@ namespace IxdaVo.Ed2_Tools
         public bool LoadSetupFile()
         {
             bool bResult = false;
-            string strFileContnets = "";
+            string strFileContents = "";
             
-            if(LoadFile(strFilePathAndName,ref strFileContnets))
+            if(LoadFile(strFilePathAndName,ref strFileContents))
             {
-                bResult = ParseSetupFile(strFileContnets);                
+                bResult = ParseSetupFile(strFileContents);                
             }
 
             return bResult;
@@ -701,49 +701,49 @@ namespace IxdaVo.Ed2_Tools
         /// the 7-character header plus the 120-character body. On any mismatch or exception it
         /// returns false, and the fields keep their previous values.
         /// </summary>
-        public bool ParseSetupFile(string strFileContnets)
+        public bool ParseSetupFile(string strFileContents)
         {
             bool bResult = false;
 
             try
             {
-                if (strFileContnets.Length > (3 + 4))
+                if (strFileContents.Length > (3 + 4))
                 {
-                    int iLen = int.Parse(strFileContnets.Substring(0, 3));
-                    string strChkSum = strFileContnets.Substring(3, 4);
+                    int iLen = int.Parse(strFileContents.Substring(0, 3));
+                    string strChkSum = strFileContents.Substring(3, 4);
 
-                    if ((iLen + (3 + 4)) == strFileContnets.Length)
+                    if ((iLen + (3 + 4)) == strFileContents.Length)
                     {
-                        if (strChkSum == StringUtilities.CalcCheckSumString(strFileContnets.Substring(3 + 4, iLen)))
+                        if (strChkSum == StringUtilities.CalcCheckSumString(strFileContents.Substring(3 + 4, iLen)))
                         {
                             // Absolute offsets are used here, starting at 7 after the header. The
                             // last flag sits at 126, the final character of a 127-character
                             // string.
-                            strUserText = strFileContnets.Substring(7, 64);
-                            strSampleTime = strFileContnets.Substring(71, 4);
-                            strTotalDoseAlarmLevel = strFileContnets.Substring(75, 7);
-                            strTotalDoseRateAlarmLevel = strFileContnets.Substring(82, 7);
-                            strIndividualDoseAlarmLevel = strFileContnets.Substring(89, 7);
-                            strIndividualDoseRateAlarmLevel = strFileContnets.Substring(96, 7);
-                            strLCDBlankingTime = strFileContnets.Substring(103, 2);
-                            strBackLightBlankingTime = strFileContnets.Substring(105, 2);
-                            strDiskLoggingOn = strFileContnets.Substring(107, 2);
-                            strAlarmSoundLength = strFileContnets.Substring(109, 2);
-                            strDateTimeTimeout = strFileContnets.Substring(111, 2);
-                            strAllowChirp = strFileContnets.Substring(113, 1);
-                            strAllowBackLight = strFileContnets.Substring(114, 1);
-                            strAllowPushButtons = strFileContnets.Substring(115, 1);
-                            strBluetoothOn = strFileContnets.Substring(116, 1);
-                            strAllowStandby = strFileContnets.Substring(117, 1);
-                            strAllowPushButtonSetTime = strFileContnets.Substring(118, 1);
-                            strAllowLCDBlanking = strFileContnets.Substring(119, 1);
-                            strClearDose = strFileContnets.Substring(120, 1);
-                            strEnableAlarms = strFileContnets.Substring(121, 1);
-                            strAllowCalDisplay = strFileContnets.Substring(122, 1);
-                            strButtonBeep = strFileContnets.Substring(123, 1);
-                            strUkTimeFormat = strFileContnets.Substring(124, 1);
-                            strResetDoseOnInsert = strFileContnets.Substring(125, 1);
-                            strDisplaySv = strFileContnets.Substring(126, 1);
+                            strUserText = strFileContents.Substring(7, 64);
+                            strSampleTime = strFileContents.Substring(71, 4);
+                            strTotalDoseAlarmLevel = strFileContents.Substring(75, 7);
+                            strTotalDoseRateAlarmLevel = strFileContents.Substring(82, 7);
+                            strIndividualDoseAlarmLevel = strFileContents.Substring(89, 7);
+                            strIndividualDoseRateAlarmLevel = strFileContents.Substring(96, 7);
+                            strLCDBlankingTime = strFileContents.Substring(103, 2);
+                            strBackLightBlankingTime = strFileContents.Substring(105, 2);
+                            strDiskLoggingOn = strFileContents.Substring(107, 2);
+                            strAlarmSoundLength = strFileContents.Substring(109, 2);
+                            strDateTimeTimeout = strFileContents.Substring(111, 2);
+                            strAllowChirp = strFileContents.Substring(113, 1);
+                            strAllowBackLight = strFileContents.Substring(114, 1);
+                            strAllowPushButtons = strFileContents.Substring(115, 1);
+                            strBluetoothOn = strFileContents.Substring(116, 1);
+                            strAllowStandby = strFileContents.Substring(117, 1);
+                            strAllowPushButtonSetTime = strFileContents.Substring(118, 1);
+                            strAllowLCDBlanking = strFileContents.Substring(119, 1);
+                            strClearDose = strFileContents.Substring(120, 1);
+                            strEnableAlarms = strFileContents.Substring(121, 1);
+                            strAllowCalDisplay = strFileContents.Substring(122, 1);
+                            strButtonBeep = strFileContents.Substring(123, 1);
+                            strUkTimeFormat = strFileContents.Substring(124, 1);
+                            strResetDoseOnInsert = strFileContents.Substring(125, 1);
+                            strDisplaySv = strFileContents.Substring(126, 1);
 
                             bResult = true;
                         }
