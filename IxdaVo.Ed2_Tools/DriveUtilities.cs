@@ -138,13 +138,13 @@ namespace IxdaVo.Ed2_Tools
                 {
                     // 65 is 'A'.
                     char drv = (char)(i + 65);
-                    StringBuilder sbName		= new StringBuilder ( 256 );
+                    StringBuilder sbFileSystemName	= new StringBuilder ( 256 );
                     uint serialNo				= 0;
                     uint maxFnLen				= 0;
                     uint flags					= 0;
                     uint type					= GetDriveType ( drv + ":\\" );
                     ulong available,total,free;
-                    StringBuilder TypeName		= new StringBuilder(256);
+                    StringBuilder sbVolumeName	= new StringBuilder(256);
                     bool fntype_ret				= false;
                     DriveInfo driveInfo;
 
@@ -159,18 +159,15 @@ namespace IxdaVo.Ed2_Tools
                             continue;
                         case REMOVABLE:
                             available = total = free = 0;
-                            TypeName = new StringBuilder(256);
-                            // The volume name goes into TypeName and the file system name into
-                            // sbName. The argument names in the declaration are in the other
-                            // order.
-                            fntype_ret = GetVolumeInformation ( drv + ":\\" , TypeName , (uint)TypeName.Capacity-1 , out serialNo , out maxFnLen , out flags , sbName , (uint)(sbName.Capacity-1) );
+                            sbVolumeName = new StringBuilder(256);
+                            fntype_ret = GetVolumeInformation ( drv + ":\\" , sbVolumeName , (uint)sbVolumeName.Capacity-1 , out serialNo , out maxFnLen , out flags , sbFileSystemName , (uint)(sbFileSystemName.Capacity-1) );
                             if ( fntype_ret )
                             {
                                 // Size is read only when volume information succeeds, so an empty
                                 // removable slot gives total 0 and shows as "No Disk".
                                 GetDiskFreeSpaceEx ( drv + ":\\" , out available , out total , out free );
                             }
-                            driveInfo = new DriveInfo ( drv , TypeName.ToString() , total );
+                            driveInfo = new DriveInfo ( drv , sbVolumeName.ToString() , total );
                             alDriveInfo.Add ( driveInfo );
                             break;
                     }
