@@ -731,7 +731,7 @@ namespace IxdaVo.Ed2_Tools
 			bool	bResult = false;	// access to file data
 			bool	bEof = false;		// end of the file bool
 			bool	bFileEmpty = false;	// indicates that there is no data in the file
-			char[]	cData	= new char[512];	// Data Buffer
+			char[]	cData	= new char[RecordSize];	// Data Buffer
 
 			try
 			{
@@ -792,7 +792,7 @@ namespace IxdaVo.Ed2_Tools
 			bool	bResult = false;	// access to file data
 			bool	bEof = false;		// end of the file bool
 			bool	bBlankRecord = false;	// blank record flag
-			char[]	cData	= new char[512];
+			char[]	cData	= new char[RecordSize];
 
 			try
 			{
