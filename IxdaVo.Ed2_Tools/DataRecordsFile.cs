@@ -168,7 +168,7 @@ namespace IxdaVo.Ed2_Tools
 
         /// <summary>
         /// Displays the .txt file containing the file path and name set by user using 
-        /// SelectdataRecordsFile()
+        /// SelectDataRecordsFile()
         /// </summary>
         /// <returns>True if successful</returns>
         public bool ViewDataRecordsFile(bool bShowFileSelection)

@@ -24,7 +24,7 @@ namespace IxdaVo.Ed2_Tools
         [DllImport ( "kernel32.dll" , CharSet = CharSet.Auto )]
         private static extern int GetDiskFreeSpaceEx ( string vol , out ulong available , out ulong total , out ulong free );
 
-        // Constants for Format Function: replicannts from shlobj.h
+        // Constants for Format Function: replicated from shlobj.h
         private const UInt32 SHFMT_ID_DEFAULT = 0xFFFF;
 
         private const UInt32 SHFMT_OPT_QUICKFORMAT = 0x0000;

@@ -22,7 +22,7 @@ namespace IxdaVo.Ed2_Tools
         /// Method used to ensure a string is the correct length or trimmed
         /// </summary>
         /// <param name="strMsg">String to check</param>
-        /// <param name="nMaxLength">Fron Right - Pad or Truncate to this length</param>
+        /// <param name="nMaxLength">From Right - Pad or Truncate to this length</param>
         /// <returns>String of the requested length</returns>
         static public string CheckStringFormatPadRight(string strMsg, int nMaxLength )
         {
