@@ -174,15 +174,15 @@ namespace IxdaVo.Ed2_Wizard
 			{
 				switch (wizardData.ActionRecommended)
 				{
-					case RecomendedAction.InitCard:
-					case RecomendedAction.InitSetupAndCal:
-					case RecomendedAction.Calibrate:
+					case RecommendedAction.InitCard:
+					case RecommendedAction.InitSetupAndCal:
+					case RecommendedAction.Calibrate:
 						return pageSetup;
-					case RecomendedAction.Resetdose:
+					case RecommendedAction.Resetdose:
 						return pageResetdose;
-					case RecomendedAction.AnalyseCard:
+					case RecommendedAction.AnalyseCard:
 						return pageUpload;
-					case RecomendedAction.CancelInit:
+					case RecommendedAction.CancelInit:
 						return null;
 					default:
 						return pageCreateFiles;
@@ -208,7 +208,7 @@ namespace IxdaVo.Ed2_Wizard
 			{
 				wizardData.NewDataFileSize = wizardData.SelectedDrive.VolumeSize;
 				// Calibration mode needs the PIN derived from the serial, which the setup page keeps.
-				if (wizardData.ActionRecommended == RecomendedAction.Calibrate)
+				if (wizardData.ActionRecommended == RecommendedAction.Calibrate)
 					wizardData.FileCalibration.PinCode = wizardData.FileCalibration.CalcEd2PinCode(wizardData.FileCalibration.SerialNo);
 			}
 			RetrievePage(page);

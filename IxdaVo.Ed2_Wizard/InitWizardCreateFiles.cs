@@ -62,15 +62,15 @@ namespace IxdaVo.Ed2_Wizard
             progressBar1.Value = 0;
             // Repaints the cleared controls before the blocking file work starts.
             Application.DoEvents();
-            if(wizardData.ActionRecommended == RecomendedAction.InitDataFile)
+            if(wizardData.ActionRecommended == RecommendedAction.InitDataFile)
             {
                 // The timer only animates the bar; its ticks are handled while GenerateDataFile
                 // pumps messages.
                 timerStartup.Start();
                 bRet = GenerateDataFile();
             }
-            else if(wizardData.ActionRecommended == RecomendedAction.InitSetupAndCal ||
-            wizardData.ActionRecommended == RecomendedAction.Calibrate || wizardData.ActionRecommended == RecomendedAction.Resetdose)
+            else if(wizardData.ActionRecommended == RecommendedAction.InitSetupAndCal ||
+            wizardData.ActionRecommended == RecommendedAction.Calibrate || wizardData.ActionRecommended == RecommendedAction.Resetdose)
             {
                 bRet = GenerateSetupFile();
                 bRet &= GenerateCalibrationFile();
@@ -80,7 +80,7 @@ namespace IxdaVo.Ed2_Wizard
                 DataFileCreationComplete(bRet);
                 bNoDataFile = false;
             }
-            else if(wizardData.ActionRecommended == RecomendedAction.InitCard)
+            else if(wizardData.ActionRecommended == RecommendedAction.InitCard)
             {
                 // Files are written only after the erase succeeds.
                 if(EraseDiskFiles())

@@ -11,7 +11,7 @@ namespace IxdaVo.Ed2_Wizard
     }
 
     // **** recommended actions ******************************
-    public enum RecomendedAction
+    public enum RecommendedAction
     {
         InitCard        = 0,
         AnalyseCard     = 1,
@@ -31,7 +31,7 @@ namespace IxdaVo.Ed2_Wizard
     {
         private IxdaVo.Ed2_Tools.DriveInfo  selectedDrive;
         private CardAnalysis                cardAnalysisData;
-        private RecomendedAction            eActionRecommended;
+        private RecommendedAction            eActionRecommended;
         private SetupFile                   fileSetup;
         private CalibrationFile             fileCalibration;
         private bool                        bShowDiagnostics;
@@ -53,7 +53,7 @@ namespace IxdaVo.Ed2_Wizard
         public void ClearAllButDriveInfo()
         {
             cardAnalysisData.Clear();
-            eActionRecommended = RecomendedAction.None;
+            eActionRecommended = RecommendedAction.None;
             fileSetup = new SetupFile();
             fileCalibration = new CalibrationFile();
             bInitialisationSuccess = false;
@@ -73,7 +73,7 @@ namespace IxdaVo.Ed2_Wizard
             get { return cardAnalysisData; }
         }
 
-        public RecomendedAction ActionRecommended
+        public RecommendedAction ActionRecommended
         {
             get { return eActionRecommended; }
             set { eActionRecommended = value; }

@@ -179,7 +179,7 @@ namespace IxdaVo.Ed2_Wizard
 
 					wizardData.FileSetup.DateTimeTimeout= tbDateTimeTimeout.Text;
                     // Outside a calibration run the PIN code is reset to "0000" on every store.
-                    if (wizardData.ActionRecommended != RecomendedAction.Calibrate)
+                    if (wizardData.ActionRecommended != RecommendedAction.Calibrate)
                     {
                         wizardData.FileCalibration.PinCode = "0000";
                     }
@@ -212,7 +212,7 @@ namespace IxdaVo.Ed2_Wizard
 			{
                 // During calibration the serial number comes from the calibration data and cannot
                 // be edited here.
-                if (wizardData.ActionRecommended == RecomendedAction.Calibrate)
+                if (wizardData.ActionRecommended == RecommendedAction.Calibrate)
                 {
                     tbSerialNo.ReadOnly = true;
                 }

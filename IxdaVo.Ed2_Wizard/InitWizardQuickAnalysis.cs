@@ -67,31 +67,31 @@ namespace IxdaVo.Ed2_Wizard
 			// its previous value, which is None after an analysis.
 			if (rbInitCard.Checked)
 			{
-				wizardData.ActionRecommended = RecomendedAction.InitCard;
+				wizardData.ActionRecommended = RecommendedAction.InitCard;
 			}
 			else if(rbCreateNewDataFile.Checked)
 			{
-				wizardData.ActionRecommended = RecomendedAction.InitDataFile;
+				wizardData.ActionRecommended = RecommendedAction.InitDataFile;
 			}
 			else if(rbCancelInitialisation.Checked)
 			{
-				wizardData.ActionRecommended = RecomendedAction.CancelInit;
+				wizardData.ActionRecommended = RecommendedAction.CancelInit;
 			}
 			else if(rbAnalyseFile.Checked)
 			{
-				wizardData.ActionRecommended = RecomendedAction.AnalyseCard;
+				wizardData.ActionRecommended = RecommendedAction.AnalyseCard;
 			}
 			else if(rbModifySettingsOnly.Checked)
 			{
-				wizardData.ActionRecommended = RecomendedAction.InitSetupAndCal;
+				wizardData.ActionRecommended = RecommendedAction.InitSetupAndCal;
 			}
 			else if(rbCalibrationMode.Checked)
 			{
-				wizardData.ActionRecommended = RecomendedAction.Calibrate;
+				wizardData.ActionRecommended = RecommendedAction.Calibrate;
 			}
 			else if(rbResetdose.Checked)
 			{
-				wizardData.ActionRecommended = RecomendedAction.Resetdose;
+				wizardData.ActionRecommended = RecommendedAction.Resetdose;
 			}
 
 			bSuccess = true;
@@ -655,7 +655,7 @@ namespace IxdaVo.Ed2_Wizard
 			rbInitCard.Checked = false;
 			rbCreateNewDataFile.Checked = false;
 			
-			wizardData.ActionRecommended = RecomendedAction.None;
+			wizardData.ActionRecommended = RecommendedAction.None;
 
 			ClearActionLog();
 
