@@ -50,13 +50,11 @@ namespace IxdaVo.Ed2_Utilities
 				System.IO.DirectoryInfo dInfo = new System.IO.DirectoryInfo(strSitePath);
 				System.Security.AccessControl.DirectorySecurity dSecurity = dInfo.GetAccessControl();
 
-				string strAddUser = strUserName;
-
-				dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(strAddUser, System.Security.AccessControl.FileSystemRights.FullControl,
+				dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(strUserName, System.Security.AccessControl.FileSystemRights.FullControl,
 					System.Security.AccessControl.InheritanceFlags.ContainerInherit,
 					System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow));
 
-				dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(strAddUser, System.Security.AccessControl.FileSystemRights.FullControl,
+				dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(strUserName, System.Security.AccessControl.FileSystemRights.FullControl,
 					System.Security.AccessControl.InheritanceFlags.ObjectInherit,
 					System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow));
 
