@@ -117,9 +117,9 @@ namespace IxdaVo.Ed2_SerialPort
             this.serialPort.BaudRate = 115200;
             this.serialPort.DtrEnable = true;
             this.serialPort.RtsEnable = true;
-            this.serialPort.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.serialPort1_DataReceived);
-            this.serialPort.PinChanged += new System.IO.Ports.SerialPinChangedEventHandler(this.serialPort1_PinChanged);
-            this.serialPort.ErrorReceived += new System.IO.Ports.SerialErrorReceivedEventHandler(this.serialPort1_ErrorReceived);
+            this.serialPort.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.serialPort_DataReceived);
+            this.serialPort.PinChanged += new System.IO.Ports.SerialPinChangedEventHandler(this.serialPort_PinChanged);
+            this.serialPort.ErrorReceived += new System.IO.Ports.SerialErrorReceivedEventHandler(this.serialPort_ErrorReceived);
             // 
             // PortCtrl
             // 
@@ -454,7 +454,7 @@ namespace IxdaVo.Ed2_SerialPort
             }
         }
 
-        private void serialPort1_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs ea)
+        private void serialPort_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs ea)
         {
             string strBuf;
             int i = -1;
@@ -549,7 +549,7 @@ namespace IxdaVo.Ed2_SerialPort
         /// <summary>
         /// Capture errors reported from the Serial Comms object. 
         /// </summary>
-        private void serialPort1_ErrorReceived(object sender, SerialErrorReceivedEventArgs e)
+        private void serialPort_ErrorReceived(object sender, SerialErrorReceivedEventArgs e)
         {
             string str = "";
             MsgType type = MsgType.None;
@@ -595,7 +595,7 @@ namespace IxdaVo.Ed2_SerialPort
         /// <summary>
         /// This method handles pin change events from the Serial port object
         /// </summary>
-        private void serialPort1_PinChanged(object sender, SerialPinChangedEventArgs e)
+        private void serialPort_PinChanged(object sender, SerialPinChangedEventArgs e)
         {
             string str = "";
             MsgType type = MsgType.None;
