@@ -151,7 +151,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		private System.Windows.Forms.MenuItem menuItem1;
 		private bool bEnableDiagnostics;
 		private bool bChangeSetup;
-		private System.Windows.Forms.MenuItem miOpenCloseSeperator;
+		private System.Windows.Forms.MenuItem miOpenCloseSeparator;
 		private System.Windows.Forms.Label label16;
 		private System.Windows.Forms.Label label17;
 		private System.Windows.Forms.Button btnSetNewSampleRate;
@@ -162,7 +162,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		private System.Timers.Timer timerTxLED;
 		private System.Windows.Forms.Timer timerBluetoothMonitor;
 		private System.Windows.Forms.CheckBox cbPreviewData;
-		private System.Windows.Forms.StatusBarPanel sbpRecodingStatus;
+		private System.Windows.Forms.StatusBarPanel sbpRecordingStatus;
 		private System.Windows.Forms.StatusBarPanel sbpSpacer2;
 		private System.Windows.Forms.StatusBarPanel sbpCommsIcon;
 		private System.Windows.Forms.StatusBarPanel sbpRecordIcon;
@@ -198,7 +198,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		private System.Windows.Forms.MenuItem menuDiags;
 		private System.Windows.Forms.MenuItem miDongleDiagnostics;
 		private System.Windows.Forms.MenuItem miAutoConnectDiagnostics;
-		private System.Windows.Forms.MenuItem miComTimeOutSeperator;
+		private System.Windows.Forms.MenuItem miComTimeOutSeparator;
 		private SetupFile setupFileModified;
 		[System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
         private static extern IntPtr SendMessage(IntPtr hwnd, uint Msg, IntPtr wParam, IntPtr lParam);
@@ -799,7 +799,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.menuFile = new System.Windows.Forms.MenuItem();
 			this.miOpenPort = new System.Windows.Forms.MenuItem();
 			this.miClosePort = new System.Windows.Forms.MenuItem();
-			this.miOpenCloseSeperator = new System.Windows.Forms.MenuItem();
+			this.miOpenCloseSeparator = new System.Windows.Forms.MenuItem();
 			this.miEstablishComms = new System.Windows.Forms.MenuItem();
 			this.menuItem1 = new System.Windows.Forms.MenuItem();
 			this.miCaptureStart = new System.Windows.Forms.MenuItem();
@@ -813,7 +813,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.miPairEd3 = new System.Windows.Forms.MenuItem();
 			this.menuItem3 = new System.Windows.Forms.MenuItem();
 			this.miCommSettings = new System.Windows.Forms.MenuItem();
-			this.miComTimeOutSeperator = new System.Windows.Forms.MenuItem();
+			this.miComTimeOutSeparator = new System.Windows.Forms.MenuItem();
 			this.miEnableComTimeout = new System.Windows.Forms.MenuItem();
 			this.menuDiags = new System.Windows.Forms.MenuItem();
 			this.miDongleDiagnostics = new System.Windows.Forms.MenuItem();
@@ -824,7 +824,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.sbpCommsIcon = new System.Windows.Forms.StatusBarPanel();
 			this.sbpLeft = new System.Windows.Forms.StatusBarPanel();
 			this.sbpRecordIcon = new System.Windows.Forms.StatusBarPanel();
-			this.sbpRecodingStatus = new System.Windows.Forms.StatusBarPanel();
+			this.sbpRecordingStatus = new System.Windows.Forms.StatusBarPanel();
 			this.sbpSpacer2 = new System.Windows.Forms.StatusBarPanel();
 			this.sbpDisk = new System.Windows.Forms.StatusBarPanel();
 			this.sbpComms = new System.Windows.Forms.StatusBarPanel();
@@ -917,7 +917,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			((System.ComponentModel.ISupportInitialize)(this.sbpCommsIcon)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpLeft)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpRecordIcon)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.sbpRecodingStatus)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.sbpRecordingStatus)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpSpacer2)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpDisk)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpComms)).BeginInit();
@@ -961,7 +961,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.menuFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					 this.miOpenPort,
 																					 this.miClosePort,
-																					 this.miOpenCloseSeperator,
+																					 this.miOpenCloseSeparator,
 																					 this.miEstablishComms,
 																					 this.menuItem1,
 																					 this.miCaptureStart,
@@ -984,10 +984,10 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.miClosePort.Text = "Close Port";
 			this.miClosePort.Click += new System.EventHandler(this.menuCommClose_Click);
 			// 
-			// miOpenCloseSeperator
+			// miOpenCloseSeparator
 			// 
-			this.miOpenCloseSeperator.Index = 2;
-			this.miOpenCloseSeperator.Text = "-";
+			this.miOpenCloseSeparator.Index = 2;
+			this.miOpenCloseSeparator.Text = "-";
 			// 
 			// miEstablishComms
 			// 
@@ -1034,7 +1034,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 																					  this.miPairEd3,
 																					  this.menuItem3,
 																					  this.miCommSettings,
-																					  this.miComTimeOutSeperator,
+																					  this.miComTimeOutSeparator,
 																					  this.miEnableComTimeout});
 			this.menuComms.RadioCheck = true;
 			this.menuComms.Text = "Communications";
@@ -1075,11 +1075,11 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.miCommSettings.Text = "Manual Com Settings";
 			this.miCommSettings.Click += new System.EventHandler(this.miCommSettings_Click);
 			// 
-			// miComTimeOutSeperator
+			// miComTimeOutSeparator
 			// 
-			this.miComTimeOutSeperator.DefaultItem = true;
-			this.miComTimeOutSeperator.Index = 6;
-			this.miComTimeOutSeperator.Text = "-";
+			this.miComTimeOutSeparator.DefaultItem = true;
+			this.miComTimeOutSeparator.Index = 6;
+			this.miComTimeOutSeparator.Text = "-";
 			// 
 			// miEnableComTimeout
 			// 
@@ -1130,7 +1130,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 																						  this.sbpCommsIcon,
 																						  this.sbpLeft,
 																						  this.sbpRecordIcon,
-																						  this.sbpRecodingStatus,
+																						  this.sbpRecordingStatus,
 																						  this.sbpSpacer2,
 																						  this.sbpDisk,
 																						  this.sbpComms,
@@ -1163,11 +1163,11 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.sbpRecordIcon.Name = "sbpRecordIcon";
 			this.sbpRecordIcon.Width = 24;
 			// 
-			// sbpRecodingStatus
+			// sbpRecordingStatus
 			// 
-			this.sbpRecodingStatus.Name = "sbpRecodingStatus";
-			this.sbpRecodingStatus.Text = "Recording Off";
-			this.sbpRecodingStatus.Width = 106;
+			this.sbpRecordingStatus.Name = "sbpRecordingStatus";
+			this.sbpRecordingStatus.Text = "Recording Off";
+			this.sbpRecordingStatus.Width = 106;
 			// 
 			// sbpSpacer2
 			// 
@@ -2094,7 +2094,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			((System.ComponentModel.ISupportInitialize)(this.sbpCommsIcon)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpLeft)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpRecordIcon)).EndInit();
-			((System.ComponentModel.ISupportInitialize)(this.sbpRecodingStatus)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.sbpRecordingStatus)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpSpacer2)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpDisk)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpComms)).EndInit();
@@ -3982,7 +3982,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
                     btnStopCapture.Enabled = true;
                     miCaptureStart.Enabled = false;
                     miCaptureStop.Enabled = true;
-                    sbpRecodingStatus.Text = "Recording On";
+                    sbpRecordingStatus.Text = "Recording On";
                     sbpRecordIcon.Icon = txRxLedIcon.RecordingOn();
 
                     // Tell ED3 manager that we have started a new trial (if its running)
@@ -4012,7 +4012,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
                 tbCaptureStop.Text = DateTime.Now.ToLongTimeString();
 				DatabaseLogging = false;
 				lblDatabaseName.Text = "---";
-				sbpRecodingStatus.Text = "Recording Off";
+				sbpRecordingStatus.Text = "Recording Off";
 				sbpRecordIcon.Icon = txRxLedIcon.RecordingOff();
 			}
 			catch(Exception except)
@@ -4061,7 +4061,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		{
 			miOpenPort.Visible = bEnableDiagnostics;
 			miClosePort.Visible = bEnableDiagnostics;
-			miOpenCloseSeperator.Visible = bEnableDiagnostics;
+			miOpenCloseSeparator.Visible = bEnableDiagnostics;
 		}
 
 		private void btnSetNewSampleRate_Click(object sender, System.EventArgs e)
@@ -4156,7 +4156,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 				miPairEd3.Enabled = false;
 			}
 			miEnableComTimeout.Visible = bEnableDiagnostics;
-			miComTimeOutSeperator.Visible =  bEnableDiagnostics;
+			miComTimeOutSeparator.Visible =  bEnableDiagnostics;
 		}
 
 		private void miManualComms_Click(object sender, System.EventArgs e)

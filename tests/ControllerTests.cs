@@ -316,7 +316,7 @@ namespace Ed3Tests
 						}
 						c.Call("btnStartCapture_Click");
 						Assert.True(bBox, arrCase[0] + ": no " + arrCase[1]);
-						Assert.Equal("Recording Off", c.Get<StatusBarPanel>("sbpRecodingStatus").Text);
+						Assert.Equal("Recording Off", c.Get<StatusBarPanel>("sbpRecordingStatus").Text);
 						Assert.True(c.Get<Button>("btnStartCapture").Enabled);
 						Assert.True(c.Get<CheckBox>("cbPreviewData").Enabled);
 					}
