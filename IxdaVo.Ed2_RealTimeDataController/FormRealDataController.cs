@@ -2089,7 +2089,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			this.Name = "FormRealDataController";
 			this.Text = "ED3 Real Time Data Capture";
 			this.Load += new System.EventHandler(this.FormRealDataController_Load);
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.FormRealTimeSim_Closing);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.FormRealDataController_Closing);
 			this.Resize += new System.EventHandler(this.FormRealDataController_Resize);
 			((System.ComponentModel.ISupportInitialize)(this.sbpCommsIcon)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.sbpLeft)).EndInit();
@@ -3281,7 +3281,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 		/// Called when the form closes itself. Free any resources and save
 		/// the settings the user last used
 		/// </summary>
-		private void FormRealTimeSim_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void FormRealDataController_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			// Free resources
 			SaveSettings();
