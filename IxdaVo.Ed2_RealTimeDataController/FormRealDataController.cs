@@ -4175,10 +4175,10 @@ namespace IxdaVo.Ed2_RealTimeDataController
 
 		private void miPairEd3_Click(object sender, System.EventArgs e)
 		{
-			FormPairConnection b = new FormPairConnection();
-			if(b.ShowDialog() == DialogResult.OK)
+			FormPairConnection formPairConnection = new FormPairConnection();
+			if(formPairConnection.ShowDialog() == DialogResult.OK)
 			{
-				int nPort = b.BluetoothComPort();
+				int nPort = formPairConnection.BluetoothComPort();
 				if(nPort != 0)
 				{
 					portCtrl1.PortNo = (short)nPort;
