@@ -2664,8 +2664,8 @@ namespace IxdaVo.Ed2_RealTimeDataController
 										this.Text="ED3 Real Time Data Capture - Serial No:" + strSerNo;
                                     	
 										// Look up the sensitivity
-										dP1Sen = (double)(256)/double.Parse(calFile.Detector1ISCF);
-										dP2Sen = (double)(256)/double.Parse(calFile.Detector2ISCF);
+										dP1Sen = 256/double.Parse(calFile.Detector1ISCF);
+										dP2Sen = 256/double.Parse(calFile.Detector2ISCF);
 										// Sensitivity is 256 divided by the detector's ISCF. It is
 										// rounded to 3 decimals by formatting and re-parsing, so
 										// the view and the text boxes get the same value: ISCF 300
@@ -3198,7 +3198,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 				eState = eNewState;
 				strExpectedResponse = "";
 				panelControls.Enabled = false;
-				switch( (State)eNewState)
+				switch( eNewState)
 				{
 					case State.ChangeTimeRequest :
 						{
@@ -3305,7 +3305,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			// back to Idle.
 			if(bTimeoutOccurred)
 			{
-				switch( (State)eState)
+				switch( eState)
 				{
 					case State.ChangeTimeRequest:
 					{
@@ -3469,7 +3469,7 @@ namespace IxdaVo.Ed2_RealTimeDataController
 			else
 			{
 				// Processes Ring and Error Messges
-				switch( (State)eState)
+				switch( eState)
 				{
 					case State.ChangeTimeRequest:
 					{

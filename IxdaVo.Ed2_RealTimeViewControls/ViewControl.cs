@@ -122,7 +122,7 @@ namespace IxdaVo.Ed2_RealTimeViewControls
 			double[] dSensitivity = { dP1Sensitivity, dP2Sensitivity };
 			for (int nDetr = 0; nDetr < nNoOfDetectors && nDetr < 2; nDetr++)
 			{
-				double dCps = CalcFinite((double)nCounts[nDetr] / (double)dataRecord.SampleRate);
+				double dCps = CalcFinite((double)nCounts[nDetr] / dataRecord.SampleRate);
 				double dDoseRate = CalcFinite(dCps / dSensitivity[nDetr]);
 				if (!bUkFormat)
 				{
