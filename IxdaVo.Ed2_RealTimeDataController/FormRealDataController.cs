@@ -3102,10 +3102,10 @@ namespace IxdaVo.Ed2_RealTimeDataController
 					",Time: " + dr.SampleDateTime.ToString("dd/MM/yyyy HH:mm:ss")+
 					",P1 Counts: " + dr.Detector1Counts + ",P2 Counts: " + dr.Detector2Counts, CommType.All);    
 				// Time arithmetic done like this because ED3 doesn't keep up with msecs
-				nStartTicks = this.dtCaptureStart.Ticks / 10000000;
+				nStartTicks = this.dtCaptureStart.Ticks / TimeSpan.TicksPerSecond;
 				// Both times are cut to whole seconds (10,000,000 ticks each). A record stamped
 				// 12:00:05 is therefore kept for a capture started at 12:00:05.700.
-				nRecordTicks = dr.SampleDateTime.Ticks / 10000000;
+				nRecordTicks = dr.SampleDateTime.Ticks / TimeSpan.TicksPerSecond;
 				if(nRecordTicks >= nStartTicks)
 				{
 					StoreRealTimeData(dr);
