@@ -19,8 +19,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         SiLabsMessageType eLastMessageSent;
         RunState eState;
         string strCmdBuf;
-        int nEstablshCommandCount;
-        int nAtZvMonitorForSucessCount;
+        int nEstablishCommandCount;
+        int nAtZvMonitorForSuccessCount;
         int nAtZvMonitorForFailCount;
         int nDiscardTimerCount;
         int nComPort;
@@ -331,7 +331,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
                     WriteToLog("Discarding data complete, running");
                     timerSequence.Start();
-                    nEstablshCommandCount = 0;
+                    nEstablishCommandCount = 0;
                     GoToNextState();
                 }
                 else
@@ -433,14 +433,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         // the send from the discard tick (count 1) plus two timeout re-sends
                         // (counts 2 and 3). With 3 s of discarding and 2 s per timeout, the
                         // sequence gives up after about 9 s.
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                             RequestData(SiLabsMessageType.None);
                             DisplayNotConnected();
@@ -452,27 +452,27 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     WriteToLog("Timeout occurred waiting for response to Get " + eLastMessageSent.ToString());
                     if (eState == RunState.SequenceEstablishConnection)
                     {
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.ResetKcDevice);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                     }
                     else if (eState == RunState.SequenceEstablishPairing)
                     {
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.ResetKcDevice);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                     }
@@ -598,14 +598,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         RequestData(SiLabsMessageType.None);
                         break;
                     case SiLabsMessageType.Establish_Ed3_Presence:
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                         break;
@@ -624,14 +624,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     case SiLabsMessageType.ResetKcDevice:
                         if (eState == RunState.SequenceEstablishConnection)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -755,8 +755,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     // Reset to 0 when the reset is acknowledged. At the 10000 ms interval, 3 ticks
                     // means giving up 20 to 30 s after the acknowledgement, depending on where the
                     // running timer was.
-                    nAtZvMonitorForSucessCount++;
-                    if (nAtZvMonitorForSucessCount >= 3)
+                    nAtZvMonitorForSuccessCount++;
+                    if (nAtZvMonitorForSuccessCount >= 3)
                     {
                         eLastMessageSent = SiLabsMessageType.None;
                         eState = RunState.Off;
@@ -948,7 +948,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             WriteToLog("Message Rx, starts with *11, ED3 is connected: " + strCmd);
                             eLastMessageSent = SiLabsMessageType.None;
                             eState = RunState.Off;
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             WriteToStatusMsg("ED3 is connected");
                             DisplayConnectedOK();
                             // Display establish connection successful
@@ -959,7 +959,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // GoToNextState below sends "AT Reset" because of this. The retry
                             // count restarts at 0 for the reset.
                             eLastMessageSent = SiLabsMessageType.ResetKcDevice;
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                         }
                         else
                         {
@@ -976,15 +976,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // handled in the bDiscardData branch, and timerSequence gives up
                                 // after 3 of its ticks.
                                 eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                nEstablshCommandCount = 0;
-                                nAtZvMonitorForSucessCount = 0;         // Start counting after being told to monitor for success
+                                nEstablishCommandCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;         // Start counting after being told to monitor for success
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else if (eState == RunState.SequenceEstablishPairing)
                             {
                                 eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                nEstablshCommandCount = 0;
-                                nAtZvMonitorForSucessCount = 0;         // Start counting after being told to monitor for success
+                                nEstablishCommandCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;         // Start counting after being told to monitor for success
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else 
@@ -1154,7 +1154,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // No command is sent while in this type. Later lines fall to
                             // "Discarding data (4)".
                             eLastMessageSent = SiLabsMessageType.MonitorForDiscoverySuccess;    // Wait and see if enabled connect moves to command mode
-                            nAtZvMonitorForSucessCount = 0;         // Start counting after being told to monitor for success
+                            nAtZvMonitorForSuccessCount = 0;         // Start counting after being told to monitor for success
                             nAtZvMonitorForFailCount = 0;
                         }
                         else
@@ -1188,7 +1188,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // Sends the presence check again with a fresh retry count. A "*11:"
                             // reply then reports the connection as made.
                             eLastMessageSent = SiLabsMessageType.Establish_Ed3_Presence;    // Wait and see if enabled connect moves to command mode
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                         }
                         else if (strCmd.StartsWith ("-> ConnectFail"))    // Connection last attempt failed, 
                         {

@@ -33,8 +33,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// true means incoming lines are not treated as a reply to a command.
         /// </summary>
         bool bDiscardData = true;
-        int nEstablshCommandCount;
-        int nAtZvMonitorForSucessCount;
+        int nEstablishCommandCount;
+        int nAtZvMonitorForSuccessCount;
         int nAtZvMonitorForFailCount;
         int nNumOfDiscoveredDevices;
         int nDevicesDecoded;
@@ -335,7 +335,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     nDiscardTimerCount = 0;
                     WriteToLog("Discarding data complete, running");
                     timerSequence.Start();
-                    nEstablshCommandCount = 0;
+                    nEstablishCommandCount = 0;
                     GoToNextState();
                 }
                 else
@@ -452,14 +452,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         {
                             // The same three-send limit applies when the reply times out. After
                             // the limit the run ends and the failure is shown.
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                                 RequestData(SiLabsMessageType.None);
                                 DisplayNotConnected();
@@ -471,27 +471,27 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         WriteToLog("Timeout occurred waiting for response to Get " + eLastMessageSent.ToString());
                         if (eState == RunState.SequenceEstablishConnection)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
                         else if (eState == RunState.SequenceEstablishPairing)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -622,17 +622,17 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         break;
 
                     case SiLabsMessageType.Establish_Ed3_Presence:
-                        // nEstablshCommandCount counts the sends. Starting from 0 it allows three
+                        // nEstablishCommandCount counts the sends. Starting from 0 it allows three
                         // sends (counts 1, 2, 3), and the call after that resets it to 0 and stops
                         // sending.
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                         break;
@@ -655,14 +655,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     case SiLabsMessageType.ResetKcDevice:
                         if (eState == RunState.SequenceEstablishConnection)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -800,10 +800,10 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 timerSequence.Start();
                 if (eLastMessageSent == SiLabsMessageType.MonitorForConnectionSuccess)
                 {
-                    nAtZvMonitorForSucessCount++;
+                    nAtZvMonitorForSuccessCount++;
                     // timerSequence ticks every 2000 ms, so 15 ticks give about 30 s to connect.
                     // The counter is zeroed when the reset is acknowledged.
-                    if (nAtZvMonitorForSucessCount >= 15)
+                    if (nAtZvMonitorForSuccessCount >= 15)
                     {
                         eLastMessageSent = SiLabsMessageType.None;
                         eState = RunState.Off;
@@ -823,10 +823,10 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 timerSequence.Start();
                 if (eLastMessageSent == SiLabsMessageType.MonitorForDiscoverySuccess)
                 {
-                    nAtZvMonitorForSucessCount++;
+                    nAtZvMonitorForSuccessCount++;
                     // 25 ticks of 2000 ms give about 50 s for discovery. The counter is shared
                     // with connection monitoring and is zeroed when discovery is acknowledged.
-                    if (nAtZvMonitorForSucessCount >= 25)
+                    if (nAtZvMonitorForSuccessCount >= 25)
                     {
                         WriteToLog("ED3 Discovery failed.");
                         WriteToStatusMsg("ED3 Discovery Failed");
@@ -1028,7 +1028,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 WriteToLog("Message Rx, starts with *11, ED3 is connected: " + strCmd);
                                 eLastMessageSent = SiLabsMessageType.None;
                                 eState = RunState.Off;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 WriteToStatusMsg("ED3 Connected");
                                 DisplayConnectedOK();
                             }
@@ -1038,7 +1038,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // eState is left unchanged, so in the connection phase the reset
                                 // goes out next with a fresh retry count.
                                 eLastMessageSent = SiLabsMessageType.ResetKcDevice;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                             }
                             else
                             {
@@ -1056,15 +1056,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     // eState: connection waits for "-> [BypassMode]" and pairing
                                     // waits for "-> [CommandMode]".
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else if (eState == RunState.SequenceEstablishPairing)
                                 {
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else
@@ -1248,7 +1248,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 WriteToLog("Discovery Mode: Acknowledged: " + strCmd);
                                 WriteToStatusMsg("Entering Discovery Mode...");
                                 eLastMessageSent = SiLabsMessageType.MonitorForDiscoverySuccess;
-                                nAtZvMonitorForSucessCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else
@@ -1283,7 +1283,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // The GoToNextState call below sends the presence probe immediately,
                             // with the retry count starting again from 0.
                             eLastMessageSent = SiLabsMessageType.Establish_Ed3_Presence;
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                         }
                         else if (strCmd.StartsWith("-> ConnectFail"))
                         {

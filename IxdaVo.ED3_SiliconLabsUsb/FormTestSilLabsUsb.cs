@@ -38,12 +38,12 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// at 3 it is zeroed and the command is dropped. The presence command therefore goes out at
         /// most three times: once at the start, then up to two more at about 2 s apart.
         /// </summary>
-        int nEstablshCommandCount;
+        int nEstablishCommandCount;
         /// <summary>
         /// Counts timerSequence ticks while a Monitor type is pending. It is shared by connection
         /// (limit 3) and discovery (limit 5).
         /// </summary>
-        int nAtZvMonitorForSucessCount;
+        int nAtZvMonitorForSuccessCount;
         /// <summary>
         /// Counts "-&gt; ConnectFail" lines while waiting for reboot; at 10 the connection attempt
         /// is abandoned.
@@ -260,7 +260,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     timerSequence.Start();
                     // Zeroed here so the first command gets its full set of retries. GoToNextState
                     // raises the count to 1 as it sends.
-                    nEstablshCommandCount = 0;
+                    nEstablishCommandCount = 0;
                     GoToNextState();
                 }
                 else
@@ -399,14 +399,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         if (eState == RunState.SequenceEstablishConnection)
                         {
                             // only timeout 3 times
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                                 RequestData(SiLabsMessageType.None);
                                 eState = RunState.Off;
@@ -418,28 +418,28 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         if (eState == RunState.SequenceEstablishConnection)
                         {
                             // only timeout 3 times waiting for reset to be processed
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
                         else if (eState == RunState.SequenceEstablishPairing)
                         {
                             // only timeout 3 times waiting for reset to be processed
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -565,14 +565,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         // Reached only when the presence reply was neither "*11:" nor
                         // ErrNoAtPrefix, because those change eLastMessageSent or eState.
                         case SiLabsMessageType.Establish_Ed3_Presence:
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                             break;
@@ -595,14 +595,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             if (eState == RunState.SequenceEstablishConnection)
                             {
                                 // only do reset 3 times whilst waiting for process to complete
-                                if (nEstablshCommandCount < 3)
+                                if (nEstablishCommandCount < 3)
                                 {
-                                    nEstablshCommandCount+=1;
+                                    nEstablishCommandCount+=1;
                                     RequestData(SiLabsMessageType.ResetKcDevice);
                                 }
                                 else
                                 {
-                                    nEstablshCommandCount = 0;
+                                    nEstablishCommandCount = 0;
                                     RequestData(SiLabsMessageType.None);
                                 }
                             }
@@ -732,8 +732,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 if (eLastMessageSent == SiLabsMessageType.MonitorForConnectionSuccess)
                 {
                     // we don't know this state, so don't know what is happening, fail
-                    nAtZvMonitorForSucessCount+=1;
-                    if (nAtZvMonitorForSucessCount >= 3)
+                    nAtZvMonitorForSuccessCount+=1;
+                    if (nAtZvMonitorForSuccessCount >= 3)
                     {
                         eLastMessageSent = SiLabsMessageType.None;
                         eState = RunState.Off;
@@ -749,8 +749,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 if (eLastMessageSent == SiLabsMessageType.MonitorForDiscoverySuccess)
                 {
                     // we don't know this state, so don't know what is happening, fail
-                    nAtZvMonitorForSucessCount+=1;
-                    if (nAtZvMonitorForSucessCount >= 5)
+                    nAtZvMonitorForSuccessCount+=1;
+                    if (nAtZvMonitorForSuccessCount >= 5)
                     {
                         WriteToLog("ED3 Discovery failed.");
                         eLastMessageSent = SiLabsMessageType.None;
@@ -906,7 +906,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // data discarded
                                 eLastMessageSent = SiLabsMessageType.None;
                                 eState = RunState.Off;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                             }
                             else if(strCmd.StartsWith("-> ErrNoAtPrefix"))
                             {
@@ -915,7 +915,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // The next command is chosen here, and GoToNextState sends it. The
                                 // count restarts for the reset retries.
                                 eLastMessageSent = SiLabsMessageType.ResetKcDevice;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                             }
                             else
                             {
@@ -933,8 +933,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 {
                                     // if AT Reset accepted retry Establish Ed3 Presence connection request
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else if (eState == RunState.SequenceEstablishPairing)
@@ -942,8 +942,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     // Pairing reuses this monitor type. Its branch waits for "->
                                     // [CommandMode]" and then moves on to discovery.
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else
@@ -1129,7 +1129,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // MonitorForDiscoverySuccess branch; the counters are zeroed for
                                 // its 5-tick limit.
                                 eLastMessageSent = SiLabsMessageType.MonitorForDiscoverySuccess;
-                                nAtZvMonitorForSucessCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else
@@ -1160,7 +1160,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         WriteToLog("Reboot Complete, entered Bypass Mode: " + strCmd);
                         // GoToNextState sends presence again with the count restarting from 0.
                         eLastMessageSent = SiLabsMessageType.Establish_Ed3_Presence;
-                        nEstablshCommandCount = 0;
+                        nEstablishCommandCount = 0;
                     }
                     else if (strCmd.StartsWith("-> ConnectFail"))
                     {
