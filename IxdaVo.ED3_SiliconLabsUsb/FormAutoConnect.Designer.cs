@@ -141,7 +141,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             this.Name = "FormAutoConnect";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "ED3 Auto Connect";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormTestSilLabsUsb_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormAutoConnect_FormClosing);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -776,7 +776,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             }
         }
 
-        private void FormTestSilLabsUsb_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormAutoConnect_FormClosing(object sender, FormClosingEventArgs e)
         {
             ClosePort();
             // Set on every close, whatever the connection outcome.

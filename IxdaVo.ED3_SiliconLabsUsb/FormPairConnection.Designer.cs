@@ -205,7 +205,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             this.Name = "FormPairConnection";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "ED3 Bluetooth Discovery";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormTestSilLabsUsb_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormPairConnection_FormClosing);
             this.panel1.ResumeLayout(false);
             this.panel1.PerformLayout();
             this.panel2.ResumeLayout(false);

@@ -843,7 +843,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             }
         }
 
-        private void FormTestSilLabsUsb_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormPairConnection_FormClosing(object sender, FormClosingEventArgs e)
         {
             ClosePort();
             this.DialogResult = DialogResult.OK;  // inform owner form that customer wants to proceed with pairing
