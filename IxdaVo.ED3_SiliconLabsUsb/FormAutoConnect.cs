@@ -128,8 +128,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// <returns></returns>
         private List <SilLabsUsbInfo> GetDeviceData()
         {
-            int ftStatus = SilLabsUsbChipWrap.CP210x_DEVICE_NOT_FOUND;
-            IntPtr ftHandle = System.IntPtr.Zero;
+            int status = SilLabsUsbChipWrap.CP210x_DEVICE_NOT_FOUND;
+            IntPtr deviceHandle = System.IntPtr.Zero;
             uint numDevs = 0;
             List<SilLabsUsbInfo> foundInterfaces = new List<SilLabsUsbInfo>();
             byte ptRetLength = 0;
@@ -138,15 +138,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
             try
             {
-                ftStatus = SilLabsUsbChipWrap.getNumDevices(ref numDevs);
-                if ((SilLabsUsbChipWrap.CP210x_SUCCESS == ftStatus) && (numDevs > 0))
+                status = SilLabsUsbChipWrap.getNumDevices(ref numDevs);
+                if ((SilLabsUsbChipWrap.CP210x_SUCCESS == status) && (numDevs > 0))
                 {
                     for (int i = 0; i < numDevs; i++)
                     {
                         SilLabsUsbInfo silLab = new SilLabsUsbInfo();
 
-                        ftStatus = SilLabsUsbChipWrap.getProductString((uint)i, Desc, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
-                        if (ftStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
+                        status = SilLabsUsbChipWrap.getProductString((uint)i, Desc, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
+                        if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                         {
                             WriteToLog ("Product Id: " + Desc.ToString());
                             char[] separator = { '#' };
@@ -160,14 +160,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             silLab.Vid_Pid = subString[1];
                             try
                             {
-                                ftStatus = SilLabsUsbChipWrap.open ((uint)i, ref ftHandle);
-                                if (ftStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
+                                status = SilLabsUsbChipWrap.open ((uint)i, ref deviceHandle);
+                                if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                                 {
-                                    ftStatus = SilLabsUsbChipWrap.getDeviceProductString (ftHandle,
+                                    status = SilLabsUsbChipWrap.getDeviceProductString (deviceHandle,
                                                                               Desc2,
                                                                               ref ptRetLength,
                                                                               (bool)true);
-                                    if (ftStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
+                                    if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                                     {
                                         // Only devices whose product string starts with "ED3" are
                                         // kept, and only if a COM port number can be read for
@@ -183,7 +183,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                             if (nComPort != - 1)
                                             {
                                                 silLab.ProductString = Desc.ToString();
-                                                silLab.InterfaceStatus = ftStatus;
+                                                silLab.InterfaceStatus = status;
                                                 silLab.PortNum = nComPort;
                                                 foundInterfaces.Add(silLab);
                                             }
@@ -198,7 +198,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             {
                                 // Closes the handle from this iteration before the next device is
                                 // examined.
-                                SilLabsUsbChipWrap.close(ftHandle);
+                                SilLabsUsbChipWrap.close(deviceHandle);
                             }
                         }
                     }
@@ -221,8 +221,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             RegistryKey curSet   = hklm.OpenSubKey("System");
             RegistryKey enumKey  = curSet.OpenSubKey(@"CurrentControlSet\Enum\USB\");
             
-            string strPortNum = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
-            RegistryKey devKey  = enumKey.OpenSubKey(strPortNum);
+            string strPath = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
+            RegistryKey devKey  = enumKey.OpenSubKey(strPath);
             
             // GetValue returns null when PortName is absent. The Replace below then throws, and
             // the caller's catch skips the device.

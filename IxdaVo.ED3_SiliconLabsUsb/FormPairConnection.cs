@@ -115,10 +115,10 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             }
         
             string strLog;
-            foreach (SilLabsUsbInfo ftdiDevice in Ed3Interfaces)
+            foreach (SilLabsUsbInfo usbInfo in Ed3Interfaces)
             {
-                strLog = ""; strLog += "\r\nProduct: " + ftdiDevice.ProductString + "\r\nSerial No: " + ftdiDevice.SerialNoString 
-                    + "\r\nVID_PID: " + ftdiDevice.Vid_Pid + "\r\nCOM Port: " + ftdiDevice.PortNum.ToString() + "\r\n";
+                strLog = ""; strLog += "\r\nProduct: " + usbInfo.ProductString + "\r\nSerial No: " + usbInfo.SerialNoString 
+                    + "\r\nVID_PID: " + usbInfo.Vid_Pid + "\r\nCOM Port: " + usbInfo.PortNum.ToString() + "\r\n";
                 WriteToLog(strLog);
             }
             if (Ed3Interfaces.Count > 1)
@@ -150,9 +150,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             IntPtr pDevice = IntPtr.Zero;
             UInt32 numDevices = 0;
             List<SilLabsUsbInfo> Devices = new List<SilLabsUsbInfo>();
-            Byte portnum = 0;
+            Byte returnLength = 0;
             StringBuilder buf = new StringBuilder(SilLabsUsbChipWrap.CP210x_MAX_DEVICE_STRLEN);
-            StringBuilder serialStr = new StringBuilder(SilLabsUsbChipWrap.CP210x_MAX_SERIAL_STRLEN);
+            StringBuilder deviceString = new StringBuilder(SilLabsUsbChipWrap.CP210x_MAX_SERIAL_STRLEN);
 
             try
             {
@@ -182,20 +182,20 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 status = SilLabsUsbChipWrap.open((UInt32)i, ref pDevice);
                                 if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                                 {
-                                    status = SilLabsUsbChipWrap.getDeviceProductString(pDevice, serialStr, ref portnum, true);
+                                    status = SilLabsUsbChipWrap.getDeviceProductString(pDevice, deviceString, ref returnLength, true);
                                     // A device is listed only if its device product string starts
                                     // with "ED3" and its COM port resolves from the registry.
-                                    if ((status == SilLabsUsbChipWrap.CP210x_SUCCESS) && serialStr.ToString().StartsWith("ED3"))
+                                    if ((status == SilLabsUsbChipWrap.CP210x_SUCCESS) && deviceString.ToString().StartsWith("ED3"))
                                     {
-                                        int compPort = -1;
+                                        int nPort = -1;
                                         
                                     
-                                        compPort = GetEd3DongleComPort(devInfo.Vid_Pid, devInfo.SerialNoString);
-                                        if (compPort != -1)
+                                        nPort = GetEd3DongleComPort(devInfo.Vid_Pid, devInfo.SerialNoString);
+                                        if (nPort != -1)
                                         {
                                             devInfo.ProductString = buf.ToString();
                                             devInfo.InterfaceStatus = status;
-                                            devInfo.PortNum = compPort;
+                                            devInfo.PortNum = nPort;
                                             Devices.Add(devInfo);
                                         }
                                     }
@@ -223,12 +223,12 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
         private int GetEd3DongleComPort(string vid_pid, string serial)
         {
-            int nCompPort = -1;
+            int nPort = -1;
             RegistryKey Lm = Registry.LocalMachine;
             RegistryKey sys = Lm.OpenSubKey("System");
             RegistryKey enums = sys.OpenSubKey(@"CurrentControlSet\Enum\USB\");
-            string strComPort = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
-            RegistryKey comPortKey = enums.OpenSubKey(strComPort);
+            string strPath = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
+            RegistryKey comPortKey = enums.OpenSubKey(strPath);
             string strPortName = (string)comPortKey.GetValue("PortName");
             comPortKey.Close();
             enums.Close();
@@ -238,13 +238,13 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             strPortName = strPortName.Replace("COM", "");
             try
             {
-                nCompPort = int.Parse(strPortName);
+                nPort = int.Parse(strPortName);
             }
             catch
             {
-                nCompPort = -1;
+                nPort = -1;
             }
-            return nCompPort;
+            return nPort;
         }
 
 

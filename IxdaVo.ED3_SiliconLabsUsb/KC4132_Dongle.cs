@@ -74,7 +74,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 {
                     for (int i = 0; i < (int)numDevices; i++)  // Device interface PER LOOP
                     {
-                        SilLabsUsbInfo ITrace = new SilLabsUsbInfo();
+                        SilLabsUsbInfo usbInfo = new SilLabsUsbInfo();
 
                         status = SilLabsUsbChipWrap.getProductString((uint)i, productString, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
                         if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
@@ -87,8 +87,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // element 2 the serial, which together name the registry key. A path
                             // with fewer than three parts throws here and the outer catch ends the
                             // whole scan with the list built so far.
-                            ITrace.SerialNoString = split[2];
-                            ITrace.Vid_Pid = split[1];
+                            usbInfo.SerialNoString = split[2];
+                            usbInfo.Vid_Pid = split[1];
                             try
                             {
                                 // The same handle variable is reused for every device, and the
@@ -103,15 +103,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     {
 
                                         int nComPort = -1;
-                                        nComPort = GetEd3DongleComPort(ITrace.Vid_Pid,ITrace.SerialNoString);
+                                        nComPort = GetEd3DongleComPort(usbInfo.Vid_Pid,usbInfo.SerialNoString);
                                         // -1 means no usable port was read, so the device is left
                                         // out of the result.
                                         if (nComPort != -1)
                                         {
-                                            ITrace.ProductString = productString.ToString();
-                                            ITrace.InterfaceStatus= status; 
-                                            ITrace.PortNum = nComPort;
-                                            TempList.Add(ITrace);
+                                            usbInfo.ProductString = productString.ToString();
+                                            usbInfo.InterfaceStatus= status; 
+                                            usbInfo.PortNum = nComPort;
+                                            TempList.Add(usbInfo);
                                         }
                                     }
 
@@ -145,8 +145,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             RegistryKey rk2 = rk1.OpenSubKey("CurrentControlSet\\Enum\\USB\\");
             // The path is built from the VID/PID and serial read above; a missing key makes rk3
             // null and the next line throws to the caller's catch.
-            string strinf = vid_pid+"\\\\" +serial+ "\\\\Device Parameters\\\\"; ;
-            RegistryKey rk3 = rk2.OpenSubKey(strinf);
+            string strPath = vid_pid+"\\\\" +serial+ "\\\\Device Parameters\\\\"; ;
+            RegistryKey rk3 = rk2.OpenSubKey(strPath);
             string PortName = (string)rk3.GetValue("PortName");
             rk3.Close();
             rk2.Close();
