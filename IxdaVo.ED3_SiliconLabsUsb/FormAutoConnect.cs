@@ -381,11 +381,11 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 {
                     // If more than 32000 chars in log, clean out the older half
                     int nCount = tbLog.Lines.Length;
-                    int nLenth = tbLog.Text.Length;
+                    int nLength = tbLog.Text.Length;
                     int nChars = tbLog.GetFirstCharIndexFromLine(nCount / 2);
 
-                    int nCharsLeftTocopy = nLenth - nChars;
-                    tbLog.Text = tbLog.Text.Remove(nChars, nCharsLeftTocopy);
+                    int nCharsLeftToCopy = nLength - nChars;
+                    tbLog.Text = tbLog.Text.Remove(nChars, nCharsLeftToCopy);
                     tbLog.Text = "Auto Cleared Log\r\n" + tbLog.Text;
                 }
             }

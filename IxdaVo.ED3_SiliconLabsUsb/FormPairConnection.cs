@@ -392,15 +392,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
         private void DisplayLogMessage(string strMessage)
         {
-            int n1, n2, n3;
+            int nHalf, nStart, nSize;
             try
             {
                 if (tbLog.Text.Length > 32000)
                 {
-                    n1 = tbLog.Lines.Length / 2;
-                    n2 = tbLog.GetFirstCharIndexFromLine(n1);
-                    n3 = tbLog.Text.Length - n2;
-                    tbLog.Text = tbLog.Text.Remove(n2, n3);
+                    nHalf = tbLog.Lines.Length / 2;
+                    nStart = tbLog.GetFirstCharIndexFromLine(nHalf);
+                    nSize = tbLog.Text.Length - nStart;
+                    tbLog.Text = tbLog.Text.Remove(nStart, nSize);
                     tbLog.Text = "Auto Cleared Log\r\n" + tbLog.Text;
                 }
             }

@@ -805,9 +805,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         {
             try
             {
-                string nCount, log;
+                string strBuf, log;
                 int index;
-                nCount = "";
+                strBuf = "";
                 log = "";
                 switch (ea.EventType)
                 {
@@ -815,21 +815,21 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         // get chars to strlog
                         try
                         {
-                            InputFromPort(out nCount);
-                            nCount = nCount.Replace("\n", "");
-                            strCmdBuf = strCmdBuf + nCount;
+                            InputFromPort(out strBuf);
+                            strBuf = strBuf.Replace("\n", "");
+                            strCmdBuf = strCmdBuf + strBuf;
                             do
                             {
                                 index = strCmdBuf.IndexOf('\r');
                                 if (index >= 0)
                                 {
                                     // process all commands before \r stripping sup command
-                                    string strValidLengthOrError = "";
+                                    string strCmd = "";
                                     if (index > 0)
                                     {
-                                        strValidLengthOrError = strCmdBuf.Substring(0, index);
-                                        strCmdBuf = strCmdBuf.Remove(0, strValidLengthOrError.Length);
-                                        InvokeCommandProcessing(strValidLengthOrError);
+                                        strCmd = strCmdBuf.Substring(0, index);
+                                        strCmdBuf = strCmdBuf.Remove(0, strCmd.Length);
+                                        InvokeCommandProcessing(strCmd);
                                     }
                                     else
                                     {
