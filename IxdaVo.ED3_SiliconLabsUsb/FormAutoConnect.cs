@@ -166,7 +166,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     status = SilLabsUsbChipWrap.getDeviceProductString (deviceHandle,
                                                                               Desc2,
                                                                               ref ptRetLength,
-                                                                              (bool)true);
+                                                                              true);
                                     if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                                     {
                                         // Only devices whose product string starts with "ED3" are

@@ -164,7 +164,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     {
                         SilLabsUsbInfo devInfo = new SilLabsUsbInfo();
                         // Get device info
-                        status = SilLabsUsbChipWrap.getProductString((UInt32)i, buf, (UInt32)SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
+                        status = SilLabsUsbChipWrap.getProductString((UInt32)i, buf, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
                         if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                         {
                             WriteToLog("Product Id: " + buf.ToString());

@@ -130,7 +130,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             else
             {
                 // With one dongle its port is used without asking.
-                nudComPort.Value = (decimal)Ed3Interfaces[0].PortNum;
+                nudComPort.Value = Ed3Interfaces[0].PortNum;
             }
         }
         /// <summary>
@@ -157,7 +157,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         SilLabsUsbInfo silusbinfo = new SilLabsUsbInfo();
                         // Asks for the full device path rather than the product name, which is why
                         // the result is split on '#'.
-                        nStatus = SilLabsUsbChipWrap.getProductString((uint)ndevice, sbProduct, (uint)SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
+                        nStatus = SilLabsUsbChipWrap.getProductString((uint)ndevice, sbProduct, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
                         if (nStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
                         {
                             WriteToLog("Product Id: " + sbProduct.ToString());
