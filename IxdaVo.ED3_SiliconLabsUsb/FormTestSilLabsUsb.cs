@@ -362,7 +362,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// </summary>
         private void GoToNextState()
         {
-            int ndelay;
             // this defines the sequencing of commands to send and responses to expect
             if (eState == RunState.TimeoutEstablishConnection || eState == RunState.TimeoutEstablishPairing || eState == RunState.SingleTimeout)
             {
@@ -552,10 +551,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 else
                 {
                     // introduced a delay to stop this happening, giving more opportunity to decode data and always better to have data sending working
-                    ndelay = 75;
                     // This sleep runs on the UI thread, so the UI and any serial thread waiting on
                     // Invoke are held for 75 ms before each send.
-                    Thread.Sleep(ndelay);
+                    Thread.Sleep(75);
                     // we have received a response
                     switch (eLastMessageSent)
                     {
