@@ -358,8 +358,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
         #region Boiler plate logging/invoke
 
-        #region Boiler plate logging/invoke
-
         private void WriteToLog(string strMessage)
         {
             if (this.InvokeRequired)
@@ -399,8 +397,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             tbLog.Text = DateTime.Now.ToShortDateString() + "," + DateTime.Now.ToLongTimeString() + ":" + strMessage + 
                                     "\r\n" + tbLog.Text;
         }
-        #endregion
-
         #endregion
 
 
