@@ -1416,7 +1416,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         {
             SendSingleCommand(SiLabsMessageType.DisableAutoConnect);
         }
-        private void btnSmartCableSetup_Click(object sender, EventArgs e)
+        private void btnEnableAutoConnect_Click(object sender, EventArgs e)
         {
             try
             {
@@ -1859,7 +1859,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             this.btnEnableAutoConnect.TabIndex = 16;
             this.btnEnableAutoConnect.Text = "Enable AutoConnect to ID";
             this.btnEnableAutoConnect.UseVisualStyleBackColor = true;
-            this.btnEnableAutoConnect.Click += new System.EventHandler(this.btnSmartCableSetup_Click);
+            this.btnEnableAutoConnect.Click += new System.EventHandler(this.btnEnableAutoConnect_Click);
             // 
             // comboEd3Addresses
             // 
