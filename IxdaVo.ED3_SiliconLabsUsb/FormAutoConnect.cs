@@ -19,8 +19,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         SiLabsMessageType eLastMessageSent;
         RunState eState;
         string strCmdBuf;
-        int nEstablshCommandCount;
-        int nAtZvMonitorForSucessCount;
+        int nEstablishCommandCount;
+        int nAtZvMonitorForSuccessCount;
         int nAtZvMonitorForFailCount;
         int nDiscardTimerCount;
         int nComPort;
@@ -128,8 +128,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// <returns></returns>
         private List <SilLabsUsbInfo> GetDeviceData()
         {
-            int ftStatus = SilLabsUsbChipWrap.CP210x_DEVICE_NOT_FOUND;
-            IntPtr ftHandle = System.IntPtr.Zero;
+            int status = SilLabsUsbChipWrap.CP210x_DEVICE_NOT_FOUND;
+            IntPtr deviceHandle = System.IntPtr.Zero;
             uint numDevs = 0;
             List<SilLabsUsbInfo> foundInterfaces = new List<SilLabsUsbInfo>();
             byte ptRetLength = 0;
@@ -138,15 +138,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
             try
             {
-                ftStatus = SilLabsUsbChipWrap.getNumDevices(ref numDevs);
-                if ((SilLabsUsbChipWrap.CP210x_SUCCESS == ftStatus) && (numDevs > 0))
+                status = SilLabsUsbChipWrap.getNumDevices(ref numDevs);
+                if ((SilLabsUsbChipWrap.CP210x_SUCCESS == status) && (numDevs > 0))
                 {
                     for (int i = 0; i < numDevs; i++)
                     {
                         SilLabsUsbInfo silLab = new SilLabsUsbInfo();
 
-                        ftStatus = SilLabsUsbChipWrap.getProductString((uint)i, Desc, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
-                        if (ftStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
+                        status = SilLabsUsbChipWrap.getProductString((uint)i, Desc, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
+                        if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                         {
                             WriteToLog ("Product Id: " + Desc.ToString());
                             char[] separator = { '#' };
@@ -160,14 +160,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             silLab.Vid_Pid = subString[1];
                             try
                             {
-                                ftStatus = SilLabsUsbChipWrap.open ((uint)i, ref ftHandle);
-                                if (ftStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
+                                status = SilLabsUsbChipWrap.open ((uint)i, ref deviceHandle);
+                                if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                                 {
-                                    ftStatus = SilLabsUsbChipWrap.getDeviceProductString (ftHandle,
+                                    status = SilLabsUsbChipWrap.getDeviceProductString (deviceHandle,
                                                                               Desc2,
                                                                               ref ptRetLength,
-                                                                              (bool)true);
-                                    if (ftStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
+                                                                              true);
+                                    if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                                     {
                                         // Only devices whose product string starts with "ED3" are
                                         // kept, and only if a COM port number can be read for
@@ -183,7 +183,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                             if (nComPort != - 1)
                                             {
                                                 silLab.ProductString = Desc.ToString();
-                                                silLab.InterfaceStatus = ftStatus;
+                                                silLab.InterfaceStatus = status;
                                                 silLab.PortNum = nComPort;
                                                 foundInterfaces.Add(silLab);
                                             }
@@ -198,7 +198,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             {
                                 // Closes the handle from this iteration before the next device is
                                 // examined.
-                                SilLabsUsbChipWrap.close(ftHandle);
+                                SilLabsUsbChipWrap.close(deviceHandle);
                             }
                         }
                     }
@@ -221,8 +221,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             RegistryKey curSet   = hklm.OpenSubKey("System");
             RegistryKey enumKey  = curSet.OpenSubKey(@"CurrentControlSet\Enum\USB\");
             
-            string strPortNum = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
-            RegistryKey devKey  = enumKey.OpenSubKey(strPortNum);
+            string strPath = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
+            RegistryKey devKey  = enumKey.OpenSubKey(strPath);
             
             // GetValue returns null when PortName is absent. The Replace below then throws, and
             // the caller's catch skips the device.
@@ -331,7 +331,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
                     WriteToLog("Discarding data complete, running");
                     timerSequence.Start();
-                    nEstablshCommandCount = 0;
+                    nEstablishCommandCount = 0;
                     GoToNextState();
                 }
                 else
@@ -358,8 +358,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
         #region Boiler plate logging/invoke
 
-        #region Boiler plate logging/invoke
-
         private void WriteToLog(string strMessage)
         {
             if (this.InvokeRequired)
@@ -381,11 +379,11 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 {
                     // If more than 32000 chars in log, clean out the older half
                     int nCount = tbLog.Lines.Length;
-                    int nLenth = tbLog.Text.Length;
+                    int nLength = tbLog.Text.Length;
                     int nChars = tbLog.GetFirstCharIndexFromLine(nCount / 2);
 
-                    int nCharsLeftTocopy = nLenth - nChars;
-                    tbLog.Text = tbLog.Text.Remove(nChars, nCharsLeftTocopy);
+                    int nCharsLeftToCopy = nLength - nChars;
+                    tbLog.Text = tbLog.Text.Remove(nChars, nCharsLeftToCopy);
                     tbLog.Text = "Auto Cleared Log\r\n" + tbLog.Text;
                 }
             }
@@ -399,8 +397,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             tbLog.Text = DateTime.Now.ToShortDateString() + "," + DateTime.Now.ToLongTimeString() + ":" + strMessage + 
                                     "\r\n" + tbLog.Text;
         }
-        #endregion
-
         #endregion
 
 
@@ -433,14 +429,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         // the send from the discard tick (count 1) plus two timeout re-sends
                         // (counts 2 and 3). With 3 s of discarding and 2 s per timeout, the
                         // sequence gives up after about 9 s.
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                             RequestData(SiLabsMessageType.None);
                             DisplayNotConnected();
@@ -452,27 +448,27 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     WriteToLog("Timeout occurred waiting for response to Get " + eLastMessageSent.ToString());
                     if (eState == RunState.SequenceEstablishConnection)
                     {
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.ResetKcDevice);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                     }
                     else if (eState == RunState.SequenceEstablishPairing)
                     {
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.ResetKcDevice);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                     }
@@ -598,14 +594,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         RequestData(SiLabsMessageType.None);
                         break;
                     case SiLabsMessageType.Establish_Ed3_Presence:
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                         break;
@@ -624,14 +620,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     case SiLabsMessageType.ResetKcDevice:
                         if (eState == RunState.SequenceEstablishConnection)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -755,8 +751,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     // Reset to 0 when the reset is acknowledged. At the 10000 ms interval, 3 ticks
                     // means giving up 20 to 30 s after the acknowledgement, depending on where the
                     // running timer was.
-                    nAtZvMonitorForSucessCount++;
-                    if (nAtZvMonitorForSucessCount >= 3)
+                    nAtZvMonitorForSuccessCount++;
+                    if (nAtZvMonitorForSuccessCount >= 3)
                     {
                         eLastMessageSent = SiLabsMessageType.None;
                         eState = RunState.Off;
@@ -776,7 +772,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             }
         }
 
-        private void FormTestSilLabsUsb_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormAutoConnect_FormClosing(object sender, FormClosingEventArgs e)
         {
             ClosePort();
             // Set on every close, whatever the connection outcome.
@@ -948,7 +944,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             WriteToLog("Message Rx, starts with *11, ED3 is connected: " + strCmd);
                             eLastMessageSent = SiLabsMessageType.None;
                             eState = RunState.Off;
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             WriteToStatusMsg("ED3 is connected");
                             DisplayConnectedOK();
                             // Display establish connection successful
@@ -959,7 +955,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // GoToNextState below sends "AT Reset" because of this. The retry
                             // count restarts at 0 for the reset.
                             eLastMessageSent = SiLabsMessageType.ResetKcDevice;
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                         }
                         else
                         {
@@ -976,15 +972,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // handled in the bDiscardData branch, and timerSequence gives up
                                 // after 3 of its ticks.
                                 eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                nEstablshCommandCount = 0;
-                                nAtZvMonitorForSucessCount = 0;         // Start counting after being told to monitor for success
+                                nEstablishCommandCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;         // Start counting after being told to monitor for success
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else if (eState == RunState.SequenceEstablishPairing)
                             {
                                 eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                nEstablshCommandCount = 0;
-                                nAtZvMonitorForSucessCount = 0;         // Start counting after being told to monitor for success
+                                nEstablishCommandCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;         // Start counting after being told to monitor for success
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else 
@@ -1154,7 +1150,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // No command is sent while in this type. Later lines fall to
                             // "Discarding data (4)".
                             eLastMessageSent = SiLabsMessageType.MonitorForDiscoverySuccess;    // Wait and see if enabled connect moves to command mode
-                            nAtZvMonitorForSucessCount = 0;         // Start counting after being told to monitor for success
+                            nAtZvMonitorForSuccessCount = 0;         // Start counting after being told to monitor for success
                             nAtZvMonitorForFailCount = 0;
                         }
                         else
@@ -1188,7 +1184,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // Sends the presence check again with a fresh retry count. A "*11:"
                             // reply then reports the connection as made.
                             eLastMessageSent = SiLabsMessageType.Establish_Ed3_Presence;    // Wait and see if enabled connect moves to command mode
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                         }
                         else if (strCmd.StartsWith ("-> ConnectFail"))    // Connection last attempt failed, 
                         {

@@ -33,8 +33,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// true means incoming lines are not treated as a reply to a command.
         /// </summary>
         bool bDiscardData = true;
-        int nEstablshCommandCount;
-        int nAtZvMonitorForSucessCount;
+        int nEstablishCommandCount;
+        int nAtZvMonitorForSuccessCount;
         int nAtZvMonitorForFailCount;
         int nNumOfDiscoveredDevices;
         int nDevicesDecoded;
@@ -115,10 +115,10 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             }
         
             string strLog;
-            foreach (SilLabsUsbInfo ftdiDevice in Ed3Interfaces)
+            foreach (SilLabsUsbInfo usbInfo in Ed3Interfaces)
             {
-                strLog = ""; strLog += "\r\nProduct: " + ftdiDevice.ProductString + "\r\nSerial No: " + ftdiDevice.SerialNoString 
-                    + "\r\nVID_PID: " + ftdiDevice.Vid_Pid + "\r\nCOM Port: " + ftdiDevice.PortNum.ToString() + "\r\n";
+                strLog = ""; strLog += "\r\nProduct: " + usbInfo.ProductString + "\r\nSerial No: " + usbInfo.SerialNoString 
+                    + "\r\nVID_PID: " + usbInfo.Vid_Pid + "\r\nCOM Port: " + usbInfo.PortNum.ToString() + "\r\n";
                 WriteToLog(strLog);
             }
             if (Ed3Interfaces.Count > 1)
@@ -150,9 +150,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             IntPtr pDevice = IntPtr.Zero;
             UInt32 numDevices = 0;
             List<SilLabsUsbInfo> Devices = new List<SilLabsUsbInfo>();
-            Byte portnum = 0;
+            Byte returnLength = 0;
             StringBuilder buf = new StringBuilder(SilLabsUsbChipWrap.CP210x_MAX_DEVICE_STRLEN);
-            StringBuilder serialStr = new StringBuilder(SilLabsUsbChipWrap.CP210x_MAX_SERIAL_STRLEN);
+            StringBuilder deviceString = new StringBuilder(SilLabsUsbChipWrap.CP210x_MAX_SERIAL_STRLEN);
 
             try
             {
@@ -164,7 +164,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     {
                         SilLabsUsbInfo devInfo = new SilLabsUsbInfo();
                         // Get device info
-                        status = SilLabsUsbChipWrap.getProductString((UInt32)i, buf, (UInt32)SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
+                        status = SilLabsUsbChipWrap.getProductString((UInt32)i, buf, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
                         if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                         {
                             WriteToLog("Product Id: " + buf.ToString());
@@ -182,20 +182,20 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 status = SilLabsUsbChipWrap.open((UInt32)i, ref pDevice);
                                 if (status == SilLabsUsbChipWrap.CP210x_SUCCESS)
                                 {
-                                    status = SilLabsUsbChipWrap.getDeviceProductString(pDevice, serialStr, ref portnum, true);
+                                    status = SilLabsUsbChipWrap.getDeviceProductString(pDevice, deviceString, ref returnLength, true);
                                     // A device is listed only if its device product string starts
                                     // with "ED3" and its COM port resolves from the registry.
-                                    if ((status == SilLabsUsbChipWrap.CP210x_SUCCESS) && serialStr.ToString().StartsWith("ED3"))
+                                    if ((status == SilLabsUsbChipWrap.CP210x_SUCCESS) && deviceString.ToString().StartsWith("ED3"))
                                     {
-                                        int compPort = -1;
+                                        int nPort = -1;
                                         
                                     
-                                        compPort = GetEd3DongleComPort(devInfo.Vid_Pid, devInfo.SerialNoString);
-                                        if (compPort != -1)
+                                        nPort = GetEd3DongleComPort(devInfo.Vid_Pid, devInfo.SerialNoString);
+                                        if (nPort != -1)
                                         {
                                             devInfo.ProductString = buf.ToString();
                                             devInfo.InterfaceStatus = status;
-                                            devInfo.PortNum = compPort;
+                                            devInfo.PortNum = nPort;
                                             Devices.Add(devInfo);
                                         }
                                     }
@@ -223,12 +223,12 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
         private int GetEd3DongleComPort(string vid_pid, string serial)
         {
-            int nCompPort = -1;
+            int nPort = -1;
             RegistryKey Lm = Registry.LocalMachine;
             RegistryKey sys = Lm.OpenSubKey("System");
             RegistryKey enums = sys.OpenSubKey(@"CurrentControlSet\Enum\USB\");
-            string strComPort = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
-            RegistryKey comPortKey = enums.OpenSubKey(strComPort);
+            string strPath = vid_pid + @"\\" + serial + @"\\Device Parameters\\";
+            RegistryKey comPortKey = enums.OpenSubKey(strPath);
             string strPortName = (string)comPortKey.GetValue("PortName");
             comPortKey.Close();
             enums.Close();
@@ -238,13 +238,13 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             strPortName = strPortName.Replace("COM", "");
             try
             {
-                nCompPort = int.Parse(strPortName);
+                nPort = int.Parse(strPortName);
             }
             catch
             {
-                nCompPort = -1;
+                nPort = -1;
             }
-            return nCompPort;
+            return nPort;
         }
 
 
@@ -335,7 +335,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     nDiscardTimerCount = 0;
                     WriteToLog("Discarding data complete, running");
                     timerSequence.Start();
-                    nEstablshCommandCount = 0;
+                    nEstablishCommandCount = 0;
                     GoToNextState();
                 }
                 else
@@ -392,15 +392,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
 
         private void DisplayLogMessage(string strMessage)
         {
-            int n1, n2, n3;
+            int nHalf, nStart, nSize;
             try
             {
                 if (tbLog.Text.Length > 32000)
                 {
-                    n1 = tbLog.Lines.Length / 2;
-                    n2 = tbLog.GetFirstCharIndexFromLine(n1);
-                    n3 = tbLog.Text.Length - n2;
-                    tbLog.Text = tbLog.Text.Remove(n2, n3);
+                    nHalf = tbLog.Lines.Length / 2;
+                    nStart = tbLog.GetFirstCharIndexFromLine(nHalf);
+                    nSize = tbLog.Text.Length - nStart;
+                    tbLog.Text = tbLog.Text.Remove(nStart, nSize);
                     tbLog.Text = "Auto Cleared Log\r\n" + tbLog.Text;
                 }
             }
@@ -452,14 +452,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         {
                             // The same three-send limit applies when the reply times out. After
                             // the limit the run ends and the failure is shown.
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                                 RequestData(SiLabsMessageType.None);
                                 DisplayNotConnected();
@@ -471,27 +471,27 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         WriteToLog("Timeout occurred waiting for response to Get " + eLastMessageSent.ToString());
                         if (eState == RunState.SequenceEstablishConnection)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
                         else if (eState == RunState.SequenceEstablishPairing)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -622,17 +622,17 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         break;
 
                     case SiLabsMessageType.Establish_Ed3_Presence:
-                        // nEstablshCommandCount counts the sends. Starting from 0 it allows three
+                        // nEstablishCommandCount counts the sends. Starting from 0 it allows three
                         // sends (counts 1, 2, 3), and the call after that resets it to 0 and stops
                         // sending.
-                        if (nEstablshCommandCount < 3)
+                        if (nEstablishCommandCount < 3)
                         {
-                            nEstablshCommandCount++;
+                            nEstablishCommandCount++;
                             RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                         }
                         else
                         {
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                             RequestData(SiLabsMessageType.None);
                         }
                         break;
@@ -655,14 +655,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     case SiLabsMessageType.ResetKcDevice:
                         if (eState == RunState.SequenceEstablishConnection)
                         {
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount++;
+                                nEstablishCommandCount++;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -800,10 +800,10 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 timerSequence.Start();
                 if (eLastMessageSent == SiLabsMessageType.MonitorForConnectionSuccess)
                 {
-                    nAtZvMonitorForSucessCount++;
+                    nAtZvMonitorForSuccessCount++;
                     // timerSequence ticks every 2000 ms, so 15 ticks give about 30 s to connect.
                     // The counter is zeroed when the reset is acknowledged.
-                    if (nAtZvMonitorForSucessCount >= 15)
+                    if (nAtZvMonitorForSuccessCount >= 15)
                     {
                         eLastMessageSent = SiLabsMessageType.None;
                         eState = RunState.Off;
@@ -823,10 +823,10 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 timerSequence.Start();
                 if (eLastMessageSent == SiLabsMessageType.MonitorForDiscoverySuccess)
                 {
-                    nAtZvMonitorForSucessCount++;
+                    nAtZvMonitorForSuccessCount++;
                     // 25 ticks of 2000 ms give about 50 s for discovery. The counter is shared
                     // with connection monitoring and is zeroed when discovery is acknowledged.
-                    if (nAtZvMonitorForSucessCount >= 25)
+                    if (nAtZvMonitorForSuccessCount >= 25)
                     {
                         WriteToLog("ED3 Discovery failed.");
                         WriteToStatusMsg("ED3 Discovery Failed");
@@ -843,7 +843,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             }
         }
 
-        private void FormTestSilLabsUsb_FormClosing(object sender, FormClosingEventArgs e)
+        private void FormPairConnection_FormClosing(object sender, FormClosingEventArgs e)
         {
             ClosePort();
             this.DialogResult = DialogResult.OK;  // inform owner form that customer wants to proceed with pairing
@@ -1028,7 +1028,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 WriteToLog("Message Rx, starts with *11, ED3 is connected: " + strCmd);
                                 eLastMessageSent = SiLabsMessageType.None;
                                 eState = RunState.Off;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 WriteToStatusMsg("ED3 Connected");
                                 DisplayConnectedOK();
                             }
@@ -1038,7 +1038,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // eState is left unchanged, so in the connection phase the reset
                                 // goes out next with a fresh retry count.
                                 eLastMessageSent = SiLabsMessageType.ResetKcDevice;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                             }
                             else
                             {
@@ -1056,15 +1056,15 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     // eState: connection waits for "-> [BypassMode]" and pairing
                                     // waits for "-> [CommandMode]".
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else if (eState == RunState.SequenceEstablishPairing)
                                 {
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else
@@ -1248,7 +1248,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 WriteToLog("Discovery Mode: Acknowledged: " + strCmd);
                                 WriteToStatusMsg("Entering Discovery Mode...");
                                 eLastMessageSent = SiLabsMessageType.MonitorForDiscoverySuccess;
-                                nAtZvMonitorForSucessCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else
@@ -1283,7 +1283,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             // The GoToNextState call below sends the presence probe immediately,
                             // with the retry count starting again from 0.
                             eLastMessageSent = SiLabsMessageType.Establish_Ed3_Presence;
-                            nEstablshCommandCount = 0;
+                            nEstablishCommandCount = 0;
                         }
                         else if (strCmd.StartsWith("-> ConnectFail"))
                         {

@@ -38,12 +38,12 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// at 3 it is zeroed and the command is dropped. The presence command therefore goes out at
         /// most three times: once at the start, then up to two more at about 2 s apart.
         /// </summary>
-        int nEstablshCommandCount;
+        int nEstablishCommandCount;
         /// <summary>
         /// Counts timerSequence ticks while a Monitor type is pending. It is shared by connection
         /// (limit 3) and discovery (limit 5).
         /// </summary>
-        int nAtZvMonitorForSucessCount;
+        int nAtZvMonitorForSuccessCount;
         /// <summary>
         /// Counts "-&gt; ConnectFail" lines while waiting for reboot; at 10 the connection attempt
         /// is abandoned.
@@ -130,7 +130,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             else
             {
                 // With one dongle its port is used without asking.
-                nudComPort.Value = (decimal)Ed3Interfaces[0].PortNum;
+                nudComPort.Value = Ed3Interfaces[0].PortNum;
             }
         }
         /// <summary>
@@ -157,7 +157,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         SilLabsUsbInfo silusbinfo = new SilLabsUsbInfo();
                         // Asks for the full device path rather than the product name, which is why
                         // the result is split on '#'.
-                        nStatus = SilLabsUsbChipWrap.getProductString((uint)ndevice, sbProduct, (uint)SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
+                        nStatus = SilLabsUsbChipWrap.getProductString((uint)ndevice, sbProduct, SilLabsUsbChipWrap.CP210x_RETURN_FULL_PATH);
                         if (nStatus == SilLabsUsbChipWrap.CP210x_SUCCESS)
                         {
                             WriteToLog("Product Id: " + sbProduct.ToString());
@@ -260,7 +260,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                     timerSequence.Start();
                     // Zeroed here so the first command gets its full set of retries. GoToNextState
                     // raises the count to 1 as it sends.
-                    nEstablshCommandCount = 0;
+                    nEstablishCommandCount = 0;
                     GoToNextState();
                 }
                 else
@@ -362,7 +362,6 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         /// </summary>
         private void GoToNextState()
         {
-            int ndelay;
             // this defines the sequencing of commands to send and responses to expect
             if (eState == RunState.TimeoutEstablishConnection || eState == RunState.TimeoutEstablishPairing || eState == RunState.SingleTimeout)
             {
@@ -399,14 +398,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         if (eState == RunState.SequenceEstablishConnection)
                         {
                             // only timeout 3 times
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 WriteToLog("No response from ED3 dongle, please ensure Dongle is connected.");
                                 RequestData(SiLabsMessageType.None);
                                 eState = RunState.Off;
@@ -418,28 +417,28 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         if (eState == RunState.SequenceEstablishConnection)
                         {
                             // only timeout 3 times waiting for reset to be processed
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
                         else if (eState == RunState.SequenceEstablishPairing)
                         {
                             // only timeout 3 times waiting for reset to be processed
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.ResetKcDevice);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                         }
@@ -552,10 +551,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 else
                 {
                     // introduced a delay to stop this happening, giving more opportunity to decode data and always better to have data sending working
-                    ndelay = 75;
                     // This sleep runs on the UI thread, so the UI and any serial thread waiting on
                     // Invoke are held for 75 ms before each send.
-                    Thread.Sleep(ndelay);
+                    Thread.Sleep(75);
                     // we have received a response
                     switch (eLastMessageSent)
                     {
@@ -565,14 +563,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         // Reached only when the presence reply was neither "*11:" nor
                         // ErrNoAtPrefix, because those change eLastMessageSent or eState.
                         case SiLabsMessageType.Establish_Ed3_Presence:
-                            if (nEstablshCommandCount < 3)
+                            if (nEstablishCommandCount < 3)
                             {
-                                nEstablshCommandCount+=1;
+                                nEstablishCommandCount+=1;
                                 RequestData(SiLabsMessageType.Establish_Ed3_Presence);
                             }
                             else
                             {
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                                 RequestData(SiLabsMessageType.None);
                             }
                             break;
@@ -595,14 +593,14 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                             if (eState == RunState.SequenceEstablishConnection)
                             {
                                 // only do reset 3 times whilst waiting for process to complete
-                                if (nEstablshCommandCount < 3)
+                                if (nEstablishCommandCount < 3)
                                 {
-                                    nEstablshCommandCount+=1;
+                                    nEstablishCommandCount+=1;
                                     RequestData(SiLabsMessageType.ResetKcDevice);
                                 }
                                 else
                                 {
-                                    nEstablshCommandCount = 0;
+                                    nEstablishCommandCount = 0;
                                     RequestData(SiLabsMessageType.None);
                                 }
                             }
@@ -732,8 +730,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 if (eLastMessageSent == SiLabsMessageType.MonitorForConnectionSuccess)
                 {
                     // we don't know this state, so don't know what is happening, fail
-                    nAtZvMonitorForSucessCount+=1;
-                    if (nAtZvMonitorForSucessCount >= 3)
+                    nAtZvMonitorForSuccessCount+=1;
+                    if (nAtZvMonitorForSuccessCount >= 3)
                     {
                         eLastMessageSent = SiLabsMessageType.None;
                         eState = RunState.Off;
@@ -749,8 +747,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                 if (eLastMessageSent == SiLabsMessageType.MonitorForDiscoverySuccess)
                 {
                     // we don't know this state, so don't know what is happening, fail
-                    nAtZvMonitorForSucessCount+=1;
-                    if (nAtZvMonitorForSucessCount >= 5)
+                    nAtZvMonitorForSuccessCount+=1;
+                    if (nAtZvMonitorForSuccessCount >= 5)
                     {
                         WriteToLog("ED3 Discovery failed.");
                         eLastMessageSent = SiLabsMessageType.None;
@@ -805,9 +803,9 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         {
             try
             {
-                string nCount, log;
+                string strBuf, log;
                 int index;
-                nCount = "";
+                strBuf = "";
                 log = "";
                 switch (ea.EventType)
                 {
@@ -815,21 +813,21 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         // get chars to strlog
                         try
                         {
-                            InputFromPort(out nCount);
-                            nCount = nCount.Replace("\n", "");
-                            strCmdBuf = strCmdBuf + nCount;
+                            InputFromPort(out strBuf);
+                            strBuf = strBuf.Replace("\n", "");
+                            strCmdBuf = strCmdBuf + strBuf;
                             do
                             {
                                 index = strCmdBuf.IndexOf('\r');
                                 if (index >= 0)
                                 {
                                     // process all commands before \r stripping sup command
-                                    string strValidLengthOrError = "";
+                                    string strCmd = "";
                                     if (index > 0)
                                     {
-                                        strValidLengthOrError = strCmdBuf.Substring(0, index);
-                                        strCmdBuf = strCmdBuf.Remove(0, strValidLengthOrError.Length);
-                                        InvokeCommandProcessing(strValidLengthOrError);
+                                        strCmd = strCmdBuf.Substring(0, index);
+                                        strCmdBuf = strCmdBuf.Remove(0, strCmd.Length);
+                                        InvokeCommandProcessing(strCmd);
                                     }
                                     else
                                     {
@@ -906,7 +904,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // data discarded
                                 eLastMessageSent = SiLabsMessageType.None;
                                 eState = RunState.Off;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                             }
                             else if(strCmd.StartsWith("-> ErrNoAtPrefix"))
                             {
@@ -915,7 +913,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // The next command is chosen here, and GoToNextState sends it. The
                                 // count restarts for the reset retries.
                                 eLastMessageSent = SiLabsMessageType.ResetKcDevice;
-                                nEstablshCommandCount = 0;
+                                nEstablishCommandCount = 0;
                             }
                             else
                             {
@@ -933,8 +931,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 {
                                     // if AT Reset accepted retry Establish Ed3 Presence connection request
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else if (eState == RunState.SequenceEstablishPairing)
@@ -942,8 +940,8 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                     // Pairing reuses this monitor type. Its branch waits for "->
                                     // [CommandMode]" and then moves on to discovery.
                                     eLastMessageSent = SiLabsMessageType.MonitorForConnectionSuccess;
-                                    nEstablshCommandCount = 0;
-                                    nAtZvMonitorForSucessCount = 0;
+                                    nEstablishCommandCount = 0;
+                                    nAtZvMonitorForSuccessCount = 0;
                                     nAtZvMonitorForFailCount = 0;
                                 }
                                 else
@@ -1129,7 +1127,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                                 // MonitorForDiscoverySuccess branch; the counters are zeroed for
                                 // its 5-tick limit.
                                 eLastMessageSent = SiLabsMessageType.MonitorForDiscoverySuccess;
-                                nAtZvMonitorForSucessCount = 0;
+                                nAtZvMonitorForSuccessCount = 0;
                                 nAtZvMonitorForFailCount = 0;
                             }
                             else
@@ -1160,7 +1158,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
                         WriteToLog("Reboot Complete, entered Bypass Mode: " + strCmd);
                         // GoToNextState sends presence again with the count restarting from 0.
                         eLastMessageSent = SiLabsMessageType.Establish_Ed3_Presence;
-                        nEstablshCommandCount = 0;
+                        nEstablishCommandCount = 0;
                     }
                     else if (strCmd.StartsWith("-> ConnectFail"))
                     {
@@ -1418,7 +1416,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
         {
             SendSingleCommand(SiLabsMessageType.DisableAutoConnect);
         }
-        private void btnSmartCableSetup_Click(object sender, EventArgs e)
+        private void btnEnableAutoConnect_Click(object sender, EventArgs e)
         {
             try
             {
@@ -1861,7 +1859,7 @@ namespace IxdaVo.ED3_SiliconLabsUsb
             this.btnEnableAutoConnect.TabIndex = 16;
             this.btnEnableAutoConnect.Text = "Enable AutoConnect to ID";
             this.btnEnableAutoConnect.UseVisualStyleBackColor = true;
-            this.btnEnableAutoConnect.Click += new System.EventHandler(this.btnSmartCableSetup_Click);
+            this.btnEnableAutoConnect.Click += new System.EventHandler(this.btnEnableAutoConnect_Click);
             // 
             // comboEd3Addresses
             // 
