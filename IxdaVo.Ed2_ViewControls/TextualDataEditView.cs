@@ -62,7 +62,7 @@ namespace IxdaVo.Ed2_ViewControls
         /// </summary>
         private int    nScrollPosition = 0;
         private System.Windows.Forms.Panel panelSummary;
-        private System.Windows.Forms.Label lbllUnits;
+        private System.Windows.Forms.Label lblUnits;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.RadioButton rbEnableBelow;
         private System.Windows.Forms.RadioButton rbDisableAbove;
@@ -731,7 +731,7 @@ namespace IxdaVo.Ed2_ViewControls
             tbMaxDoserateP1.Text += " " + strDoserateUnits;
             tbTotalDoseP2.Text += " " + strDoserateUnits.Replace("/h","");
             tbMaxDoserateP2.Text += " " + strDoserateUnits;
-            lbllUnits.Text = strDoserateUnits;
+            lblUnits.Text = strDoserateUnits;
             
             // This sets the flag, but ReDrawDataGrid clears it again after calling this method.
             bDataModified = true;
@@ -874,7 +874,7 @@ namespace IxdaVo.Ed2_ViewControls
             this.rbDisableAbove = new System.Windows.Forms.RadioButton();
             this.rbEnableBelow = new System.Windows.Forms.RadioButton();
             this.nudValue = new System.Windows.Forms.NumericUpDown();
-            this.lbllUnits = new System.Windows.Forms.Label();
+            this.lblUnits = new System.Windows.Forms.Label();
             this.panelSummary = new System.Windows.Forms.Panel();
             this.tbNoDisabled = new System.Windows.Forms.TextBox();
             this.cbGridlines = new System.Windows.Forms.CheckBox();
@@ -1004,7 +1004,7 @@ namespace IxdaVo.Ed2_ViewControls
             this.groupBox1.Controls.Add(this.rbDisableAbove);
             this.groupBox1.Controls.Add(this.rbEnableBelow);
             this.groupBox1.Controls.Add(this.nudValue);
-            this.groupBox1.Controls.Add(this.lbllUnits);
+            this.groupBox1.Controls.Add(this.lblUnits);
             this.groupBox1.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.groupBox1.Location = new System.Drawing.Point(379, 5);
             this.groupBox1.Name = "groupBox1";
@@ -1084,15 +1084,15 @@ namespace IxdaVo.Ed2_ViewControls
             0,
             0});
             // 
-            // lbllUnits
+            // lblUnits
             // 
-            this.lbllUnits.FlatStyle = System.Windows.Forms.FlatStyle.System;
-            this.lbllUnits.Location = new System.Drawing.Point(240, 27);
-            this.lbllUnits.Name = "lbllUnits";
-            this.lbllUnits.Size = new System.Drawing.Size(40, 16);
-            this.lbllUnits.TabIndex = 29;
-            this.lbllUnits.Text = "uSV/h";
-            this.lbllUnits.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblUnits.FlatStyle = System.Windows.Forms.FlatStyle.System;
+            this.lblUnits.Location = new System.Drawing.Point(240, 27);
+            this.lblUnits.Name = "lblUnits";
+            this.lblUnits.Size = new System.Drawing.Size(40, 16);
+            this.lblUnits.TabIndex = 29;
+            this.lblUnits.Text = "uSV/h";
+            this.lblUnits.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // panelSummary
             // 
