@@ -680,7 +680,7 @@ namespace IxdaVo.Ed2_ViewControls
             // table order. Example: enabled P1 doses 1.0 and 2.5 with a disabled row between them
             // give totals 1.0, 0, 3.5, and a summary of 3.5. P1 and P2 are both summed whatever
             // detectors are fitted.
-            dsTrialData.TrialDataRow memTable = null;
+            dsTrialData.TrialDataRow dataRow = null;
              
             // data storage for totals
             Double totalDoseP1 = 0;
@@ -693,31 +693,31 @@ namespace IxdaVo.Ed2_ViewControls
 
             for (int n=0;n<newTrialDataSet.TrialRunData.TrialData.Rows.Count;n++)
             {
-                memTable = (dsTrialData.TrialDataRow)newTrialDataSet.TrialRunData.TrialData.Rows[n];
+                dataRow = (dsTrialData.TrialDataRow)newTrialDataSet.TrialRunData.TrialData.Rows[n];
 
-                if (memTable.Enable == true)
+                if (dataRow.Enable == true)
                 {
-                    totalDoseP1 = totalDoseP1 + memTable.P1_Dose;
-                    memTable.P1_TotalDose = totalDoseP1;
+                    totalDoseP1 = totalDoseP1 + dataRow.P1_Dose;
+                    dataRow.P1_TotalDose = totalDoseP1;
 
-                    if (memTable.P1_Doserate > maxDoserateP1)
+                    if (dataRow.P1_Doserate > maxDoserateP1)
                     {
-                        maxDoserateP1 = memTable.P1_Doserate;
+                        maxDoserateP1 = dataRow.P1_Doserate;
                     }
 
-                    totalDoseP2 = totalDoseP2 + memTable.P2_Dose;
-                    memTable.P2_TotalDose = totalDoseP2;
+                    totalDoseP2 = totalDoseP2 + dataRow.P2_Dose;
+                    dataRow.P2_TotalDose = totalDoseP2;
 
-                    if (memTable.P2_Doserate > maxDoserateP2)
+                    if (dataRow.P2_Doserate > maxDoserateP2)
                     {
-                        maxDoserateP2 = memTable.P2_Doserate;
+                        maxDoserateP2 = dataRow.P2_Doserate;
                     }
                 }
                 else
                 {
                     // if disabled
-                    memTable.P1_TotalDose = 0;
-                    memTable.P2_TotalDose = 0;
+                    dataRow.P1_TotalDose = 0;
+                    dataRow.P2_TotalDose = 0;
                     nDisabledCount = nDisabledCount + 1;
                 }
             }
