@@ -115,7 +115,7 @@ namespace IxdaVo.Ed2_ViewControls
 			SoftwareFX.ChartFX.Borders.ImageBorder imageBorder1 = new SoftwareFX.ChartFX.Borders.ImageBorder(SoftwareFX.ChartFX.Borders.ImageBorderType.None);
 			SoftwareFX.ChartFX.SeriesAttributes seriesAttributes1 = new SoftwareFX.ChartFX.SeriesAttributes();
 			SoftwareFX.ChartFX.SeriesAttributes seriesAttributes2 = new SoftwareFX.ChartFX.SeriesAttributes();
-			SoftwareFX.ChartFX.SeriesAttributes SeriesAttributes1 = new SoftwareFX.ChartFX.SeriesAttributes();
+			SoftwareFX.ChartFX.SeriesAttributes seriesAttributes3 = new SoftwareFX.ChartFX.SeriesAttributes();
 			SoftwareFX.ChartFX.TitleDockable titleDockable1 = new SoftwareFX.ChartFX.TitleDockable();
 			this.chartData = new SoftwareFX.ChartFX.Chart();
 			this.panelButtons = new System.Windows.Forms.Panel();
@@ -165,7 +165,7 @@ namespace IxdaVo.Ed2_ViewControls
 			this.chartData.Series.AddRange(new SoftwareFX.ChartFX.SeriesAttributes[] {
 																						 seriesAttributes1,
 																						 seriesAttributes2,
-																						 SeriesAttributes1});
+																						 seriesAttributes3});
 			this.chartData.SerLegBox = true;
 			this.chartData.SerLegBoxObj.Alignment = SoftwareFX.ChartFX.ToolAlignment.Near;
 			this.chartData.SerLegBoxObj.AutoSize = false;
