@@ -658,8 +658,8 @@ namespace IxdaVo.Ed2_ViewControls
 						// Ticks are 100 ns each, so dividing by 10,000,000 gives whole seconds and
 						// drops the fraction. For example, 12:00:05.7 and 12:00:05.2 both become
 						// the same second, so a record in the same second as dt stops the count.
-						long dtSecs = dt.Ticks/ 10000000;
-						long dtrecsecs = dataTrial.Record_Date.Ticks/10000000;
+						long dtSecs = dt.Ticks/ TimeSpan.TicksPerSecond;
+						long dtrecsecs = dataTrial.Record_Date.Ticks/TimeSpan.TicksPerSecond;
 						if(dtrecsecs < dtSecs)
 						{
 							nRecordPosition ++;
