@@ -10,14 +10,11 @@ namespace IxdaVo.Ed2_ViewControls
 
 
 	/// <summary>
-	/// Trial Data Set
+	/// Trial Data Set: loads trial rows into the typed dataset, works out counts per second, dose
+	/// rate, dose and running totals for each row, and writes back only the Enabled flag.
 	/// </summary>
 	public class TrialDataSet
 	{
-		/// <summary>
-		/// Loads trial rows into the typed dataset, works out counts per second, dose rate, dose
-		/// and running totals for each row, and writes back only the Enabled flag.
-		/// </summary>
 		private TrialDataSummary	tmData;
         private OleDbDataAdapter    daTrialData;
         private OleDbCommand        cmdSelectData;
